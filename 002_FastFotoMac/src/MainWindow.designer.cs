@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace FastFotoMac
+{
+	[Register ("MainWindow")]
+	partial class MainWindow
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace FastFotoMac.View
+{
+	[Register ("ViewEnhancmentController")]
+	partial class ViewEnhancmentController
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace FastFotoMac
+{
+	[Register ("ViewScanRepeatController")]
+	partial class ViewScanRepeatController
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace FastFotoMac
+{
+	partial class WindowScan
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+
+	partial class WindowScanController
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

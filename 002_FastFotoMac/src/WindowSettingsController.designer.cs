@@ -1,0 +1,9 @@
+namespace FastFotoMac
+{
+	partial class WindowSettingsController
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}
