@@ -1,3 +1,4 @@
+using FastFotoCore.Config;
 using FastFotoCore.ErrorMessageDialog;
 using FastFotoCore.Localization;
 using FastFotoCore.ScanJob;

@@ -5,6 +5,16 @@ using NLog;
 namespace FastFotoCore {
 	public static class Log {
 		/// <summary>
+		/// Stream names shared by several callers.
+		/// </summary>
+		public static class Service {
+			public const string ui = "ui";
+			public const string scanning = "scanning";
+			public const string localization = "localization";
+			public const string twain_window_suppressor = "twain_window_suppressor";
+		}
+
+		/// <summary>
 		/// Runs once on first use of Log, so unhandled exceptions are logged only after some log
 		/// call has been made.
 		/// </summary>

@@ -1,4 +1,3 @@
-using Enhancement;
 using FastFotoCore.Localization;
 using System;
 using System.IO;

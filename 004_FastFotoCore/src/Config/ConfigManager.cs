@@ -1,11 +1,8 @@
-using FastFotoCore.ControlellerEnchancent;
-using FastFotoCore.CoreFtpFile;
-using FastFotoCore.DirWatcher;
 using FastFotoCore.ErrorMessageDialog;
 using FastFotoCore.Localization;
 using FastFotoCore.PushButtonCore;
 using FastFotoCore.Utils;
-using MonoMac.Foundation;
+using Foundation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

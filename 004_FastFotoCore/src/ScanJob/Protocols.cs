@@ -5,7 +5,7 @@ using TWAINWorkingGroupToolkit;
 
 namespace FastFotoCore.ScanJob
 {
-    public class Protocols
+    namespace Protocols
     {
         /// <summary>
         /// Every message type here is marked [Serializable] because TransportMessage carries them
@@ -28,6 +28,31 @@ namespace FastFotoCore.ScanJob
                 this.message = message;
                 this.messageNumber = messageNumber;
             }
+        }
+
+        [Serializable]
+        public struct Ping
+        {
+        }
+
+        [Serializable]
+        public struct Pong
+        {
+        }
+
+        [Serializable]
+        public struct CancelScan
+        {
+        }
+
+        /// <summary>
+        /// ErrorMessage codes that are not scanner faults.
+        /// </summary>
+        public static class Error
+        {
+            public const TWAIN.STS Success = TWAIN.STS.SUCCESS;
+            public const TWAIN.STS CancelScanning = TWAIN.STS.CANCEL;
+            public const TWAIN.STS ScanServiceManyMessageRetry = (TWAIN.STS)(-1);
         }
 
         [Serializable]

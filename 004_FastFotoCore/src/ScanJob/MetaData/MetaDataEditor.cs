@@ -218,9 +218,6 @@ namespace FastFotoCore.ScanJob.MetaData
 				if (string.IsNullOrEmpty(tagsBag)) {
 					return tags.ToArray();
 				}
-				// Parsing the Bag's inner XML as a document fails if it holds more than one root
-				// element.
-				doc.LoadXml(tagsBag); //rdf:li
 				foreach (XmlNode node in doc.GetElementsByTagName("rdf:li")) {
 					string tag = node.InnerText;
 					if (string.IsNullOrEmpty(tag)) {
@@ -228,7 +225,6 @@ namespace FastFotoCore.ScanJob.MetaData
 					}
 					// Undoes the manual escaping done by AddMetaInfo.
 					tags.Add (tag.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\""));
-					break;
 				}
 			}
 			return tags.ToArray();
