@@ -175,6 +175,7 @@ namespace FastFotoCore.Config
             Log.Debug("config_manager", "Config Reset");
 			var oldLanguage = language;
 			CreateDefaultConfig();
+			configJson.ListChanged += ConfigJsonOnListChanged;
 			SaveConfig();
 		}
 
