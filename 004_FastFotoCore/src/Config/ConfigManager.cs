@@ -1288,6 +1288,39 @@ namespace FastFotoCore.Config
 			}
 		}
 
+		/// <summary>
+		/// OAuth client id sent with the authorization and token requests. The default is a
+		/// placeholder; the real id is set in config.json.
+		/// </summary>
+		public static string googleDriveClientId
+		{
+			get { return TryGetValue("google_drive_client_id", "YOUR_GOOGLE_CLIENT_ID"); }
+		}
+
+		/// <summary>
+		/// Google's OAuth 2.0 token endpoint, where codes and refresh tokens become access tokens.
+		/// </summary>
+		public static string googleDriveTokenUrl
+		{
+			get { return TryGetValue("google_drive_token_url", "https://oauth2.googleapis.com/token"); }
+		}
+
+		/// <summary>
+		/// Base address of the Drive v3 API (file and folder metadata), without a trailing slash.
+		/// </summary>
+		public static string googleDriveApiUrl
+		{
+			get { return TryGetValue("google_drive_api_url", "https://www.googleapis.com/drive/v3"); }
+		}
+
+		/// <summary>
+		/// Base address of the Drive v3 upload API (file content), without a trailing slash.
+		/// </summary>
+		public static string googleDriveUploadUrl
+		{
+			get { return TryGetValue("google_drive_upload_url", "https://www.googleapis.com/upload/drive/v3"); }
+		}
+
 		//
 		// Facebook Services
 		//
