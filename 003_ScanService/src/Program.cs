@@ -9,8 +9,8 @@ using FastFotoCore.Config;
 using FastFotoCore.ModelInfo;
 using FastFotoCore.ScanJob.Protocols;
 using FastFotoCore.TransportClientServer;
-using MonoMac.AppKit;
-using MonoMac.Foundation;
+using AppKit;
+using Foundation;
 using TWAINWorkingGroup;
 using TWAINWorkingGroupToolkit;
 using Log = FastFotoCore.Log;
@@ -389,7 +389,7 @@ namespace ScanService
 
             if (ModelInfo.photoLutSupprted)
             {
-                SetCapability("ICAP_GAMMA,TWON_ONEVALUE,TW_FIX32,1.8");
+                SetCapability("ICAP_GAMMA,TWON_ONEVALUE,TWTY_FIX32,1.8");
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the TWAIN Working Group's C# toolkit (TWAINCS): TWAIN's data groups, data argument
 // types, messages and status codes, with TWAIN's own names and values. A condition code is its
 // TWCC_ value plus STSCC, as the toolkit folds return and condition codes into one STS.
+// The members that 003 calls are in Toolkit.cs; the simulated scanner behind them is in Scanner.cs.
 namespace TWAINWorkingGroup
 {
 	public partial class TWAIN
@@ -67,5 +68,8 @@ namespace TWAINWorkingGroupToolkit
 			DAMAGEDCORNER = TWAIN.STS.DAMAGEDCORNER, FOCUSERROR = TWAIN.STS.FOCUSERROR, DOCTOOLIGHT = TWAIN.STS.DOCTOOLIGHT,
 			DOCTOODARK = TWAIN.STS.DOCTOODARK, NOMEDIA = TWAIN.STS.NOMEDIA
 		}
+
+		/// <summary>What the report-image callback asks of the driver next.</summary>
+		public enum MSG { RESET = TWAIN.MSG.RESET, ENDXFER = TWAIN.MSG.ENDXFER }
 	}
 }

@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Threading.Tasks;
+using FastFotoCore.Config;
+using FastFotoCore.ScanJob.Protocols;
+using FastFotoCore.TransportClientServer;
+using TWAINWorkingGroup;
+using TWAINWorkingGroupToolkit;
+using Xunit;
+
+namespace FastFoto.Tests
+{
+	/// <summary>
+	/// The scanner helper (003, run with mono as its own process) against the simulated scanner, driven over the
+	/// transport the way ScanJob drives it.
+	/// </summary>
+	public class ScanServiceTests
+	{
+		sealed class Helper : IDisposable
+		{
+			readonly TransportServer _server = new TransportServer();
+			readonly Process _process;
+			public readonly BlockingCollection<object> messages = new BlockingCollection<object>();
+
+			public Helper(string feeder, string home)
+			{
+				_server.handleMessageDelegate += m =>
+				{
+					if (m.message is TwainResponse) _server.responsesQueue[m.messageNumber] = m.message;
+					else if (m.message is Ping) _server.SendMessageAsync(new Pong(), m.messageNumber);
+					else messages.Add(m.message);
+				};
+				_server.InitializeConnection();
+				var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScanService.exe");
+				var info = new ProcessStartInfo("mono", $"\"{exe}\" {_server.listenerPort}") { UseShellExecute = false };
+				info.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
+				info.EnvironmentVariables["TMPDIR"] = home;
+				info.EnvironmentVariables.Remove(SimulatedFeeder);
+				if (feeder != null) info.EnvironmentVariables[SimulatedFeeder] = feeder;
+				_process = Process.Start(info);
+				Assert.True(Task.Run(() => _server.AcceptClient()).Wait(30000), "ScanService did not connect");
+				_server.BeginReading("test");
+			}
+
+			public TwainResponse Send(TWAIN.DAT dat, TWAIN.MSG msg, string memRef = null)
+			{
+				object response = null;
+				_server.SendMessageSync(new TwainRequest { dg = TWAIN.DG.CONTROL, dat = dat, msg = msg, sz_memRef = memRef },
+					r => response = r);
+				return Assert.IsType<TwainResponse>(response);
+			}
+
+			public void Enable() =>
+				_server.SendMessageAsync(new TwainRequest { dg = TWAIN.DG.CONTROL, dat = TWAIN.DAT.USERINTERFACE, msg = TWAIN.MSG.ENABLEDS, sz_memRef = "0,0" });
+
+			public T Next<T>()
+			{
+				object message;
+				Assert.True(messages.TryTake(out message, 20000), "no message from ScanService");
+				return Assert.IsType<T>(message);
+			}
+
+			public void Dispose()
+			{
+				_server.Disconnect();
+				if (!_process.WaitForExit(10000)) _process.Kill();
+			}
+		}
+
+		const string SimulatedFeeder = "FASTFOTO_FEEDER";
+
+		static void Photo(string folder, string name, bool plain)
+		{
+			using (var bitmap = new Bitmap(60, 40))
+			{
+				for (int x = 0; x < 60; x++)
+					for (int y = 0; y < 40; y++)
+						bitmap.SetPixel(x, y, plain ? Color.White : Color.FromArgb(x * 4, y * 6, 128));
+				bitmap.Save(Path.Combine(folder, name), ImageFormat.Jpeg);
+			}
+		}
+
+		static string Open(Helper helper)
+		{
+			var identity = helper.Send(TWAIN.DAT.IDENTITY, TWAIN.MSG.GETFIRST);
+			Assert.Equal(TWAINCSToolkit.STS.SUCCESS, identity.sts);
+			Assert.Contains(ConfigManager.twainID, identity.sz_memRef);
+			Assert.Equal(TWAINCSToolkit.STS.ENDOFLIST, helper.Send(TWAIN.DAT.IDENTITY, TWAIN.MSG.GETNEXT).sts);
+			Assert.Equal(TWAINCSToolkit.STS.SUCCESS, helper.Send(TWAIN.DAT.IDENTITY, TWAIN.MSG.OPENDS, identity.sz_memRef).sts);
+			return identity.sz_memRef;
+		}
+
+		[Fact]
+		public void FeederIsScannedWithBacksAtTheChosenResolution()
+		{
+			var home = TestHome.Init();
+			ConfigManager.shouldScanPhotoBack = true;
+			ConfigManager.shouldScanInHighResolution = true;
+			var feeder = Directory.CreateDirectory(Path.Combine(home, "feeder")).FullName;
+			Photo(feeder, "1.jpg", false);
+			Photo(feeder, "1_b.jpg", false);
+			Photo(feeder, "2.jpg", false);
+			Photo(feeder, "2_b.jpg", true); // a blank back, skipped
+
+			using (var helper = new Helper(feeder, home))
+			{
+				Open(helper);
+				helper.Enable();
+				foreach (var (page, frame) in new[] { (1, 1), (1, 2), (2, 1) })
+				{
+					var update = helper.Next<ScanUpdate>();
+					Assert.Equal(page, update.pageNumber);
+					Assert.Equal(frame, update.frameNumber);
+					using (var image = new Bitmap(update.pathToScannedFoto))
+						Assert.Equal(new Size(120, 80), image.Size); // 600 dpi from 300 dpi photos
+				}
+				Assert.Equal(2, helper.Next<ScanDone>().scannedCount);
+			}
+		}
+
+		[Fact]
+		public void EmptyFeederReportsNoMediaAndNoFeederNoScanner()
+		{
+			var home = TestHome.Init();
+			var feeder = Directory.CreateDirectory(Path.Combine(home, "feeder")).FullName;
+			using (var helper = new Helper(feeder, home))
+			{
+				Open(helper);
+				helper.Enable();
+				Assert.Equal(TWAIN.STS.NOMEDIA, helper.Next<ErrorMessage>().errorCode);
+			}
+			using (var helper = new Helper(null, home))
+				Assert.Equal(TWAINCSToolkit.STS.ENDOFLIST, helper.Send(TWAIN.DAT.IDENTITY, TWAIN.MSG.GETFIRST).sts);
+		}
+	}
+}
