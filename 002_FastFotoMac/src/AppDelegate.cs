@@ -1,5 +1,7 @@
 using Foundation;
 using AppKit;
+using FastFotoCore.Config;
+using FastFotoCore.Ui;
 
 namespace FastFotoMac
 {
@@ -20,6 +22,27 @@ namespace FastFotoMac
             FastFotoCore.Log.Debug("version", "Current version: {0}", version);
 
             service.Init();
+        }
+
+        /// <summary>
+        /// Until setup has been completed the setup wizard shows; afterwards the tray icon, and
+        /// then a scan when the push button launched the app, or else the main window.
+        /// </summary>
+        public override void DidFinishLaunching(NSNotification notification)
+        {
+            bool wasLaunchByPushButton;
+            EventManager.SubscribePushButton(out wasLaunchByPushButton);
+            if (!ConfigManager.isConfigurationCompleted)
+            {
+                UiManager.instance.ShowView("detect_scanner", "window_setup");
+                UiManager.instance.ShowWindow("window_setup");
+                return;
+            }
+            TrayIcon.Show();
+            if (wasLaunchByPushButton)
+                MacLaunchUtility.OnPushButtonPress();
+            else
+                UiManager.instance.ShowWindow("window_main");
         }
         
         /// <summary>

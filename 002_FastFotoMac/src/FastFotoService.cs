@@ -72,6 +72,7 @@ namespace FastFotoMac
             InstallationUtility.CheckProgramsInstallation();
 
             UiManager.Init(new UiFactoryMac(), new UIWindowFacadeMac());
+            FastFotoCore.ScanJob.BaseScanJob.InitScanJob();
 
             // General startup
             NotifierFactory.TryInit(_notificationProvider);
@@ -337,7 +338,7 @@ namespace FastFotoMac
 				}
 
 				else {
-					MetaDataEditor.ModifyExif(outputStream, captureDate, MetaDataEditor.Orientation.Landscape);
+					MetaDataEditor.ModifyExif(outputStream, captureDate, MetaDataEditor.Orientation.OrientationNone);
 				}
 			}
 		}
@@ -454,7 +455,7 @@ namespace FastFotoMac
 		[Export("showPhotosIsNotSetupWindow")]
 		public void ShowPhotosIsNotSetupWindow() {
 			string window = (ConfigManager.isRtoLLanguage) ? "window_cancel_rtl" : "window_cancel";
-			UiManager.instance.ShowWindow(window, DialogCancelType.ALERT_APPS_UNSAVE);
+			UiManager.instance.ShowWindow(window, DialogCancelType.PhotosIsNotSetup);
 		}
 
 		[Export("getIsPhotosSetup")]
@@ -574,8 +575,8 @@ namespace FastFotoMac
 			{
 				WindowAlertRToLController alert = new WindowAlertRToLController();
 				alert.Message = string.Format("upload_warning".ToLocalize(), message);
-				alert.Button1 = FastFotoCore.ErrorMessageDialog.Enum.ErrorMessageButton.CONTINUE;
-				alert.Button2 = FastFotoCore.ErrorMessageDialog.Enum.ErrorMessageButton.CANCEL;
+				alert.Button1 = FastFotoCore.ErrorMessageDialog.Enum.ErrorMessageButton.Continue;
+				alert.Button2 = FastFotoCore.ErrorMessageDialog.Enum.ErrorMessageButton.Cancel;
 				status = ((long)alert.RunModal() == (long)NSAlertButtonReturn.First);
 			}
 			else {

@@ -57,10 +57,10 @@ namespace FastFotoMac
                     // Reset before each pass so the update callback fires only for changes seen in
                     // this pass.
                     isProgramsChanged = false;
-                    CheckInstalledByQuery(_bundleIdMivolixScan2, _pathMivolixScan2, PushButtonProgram.mivolixScan2);
-                    CheckInstalledByQuery(_bundleIdDCP, _pathDCP, PushButtonProgram.DCP);
-                    CheckInstalledByQuery(_bundleIdScanSmart, _pathScanSmart, PushButtonProgram.scanSmart);
-                    CheckInstalledByQuery(_bundleIdABBYY, _pathABBYY, PushButtonProgram.ABBYY);
+                    CheckInstalledByQuery(_bundleIdMivolixScan2, _pathMivolixScan2, PushButtonProgram.MivolixScan);
+                    CheckInstalledByQuery(_bundleIdDCP, _pathDCP, PushButtonProgram.MivolixDocumentCapturePro);
+                    CheckInstalledByQuery(_bundleIdScanSmart, _pathScanSmart, PushButtonProgram.MivolixScanSmart);
+                    CheckInstalledByQuery(_bundleIdABBYY, _pathABBYY, PushButtonProgram.MivolixAbbyy);
                     // A button binding to a program that is no longer present is cleared. This
                     // runs after the checks above, so it sees this pass's results.
                     PushButtonProgram oldProgram = ConfigManager.bindedPushButtonProgram;

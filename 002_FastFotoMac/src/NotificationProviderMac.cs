@@ -4,7 +4,6 @@ using Foundation;
 using AppKit;
 
 using FastFotoCore;
-using FastFotoCore.Files;
 using FastFotoCore.Notifications;
 using FastFotoCore.Localization;
 using FastFotoCore.Config;

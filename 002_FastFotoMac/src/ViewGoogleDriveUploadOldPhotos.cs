@@ -2,6 +2,10 @@ using Foundation;
 using System;
 using AppKit;
 using FastFotoCore;
+using Config = FastFotoCore.Config;
+using Localization = FastFotoCore.Localization;
+using Ui = FastFotoCore.Ui;
+using Utils = FastFotoCore.Utils;
 
 namespace FastFotoMac
 {

@@ -2,6 +2,8 @@ using System;
 using AppKit;
 using Foundation;
 using FastFotoCore;
+using Config = FastFotoCore.Config;
+using Ui = FastFotoCore.Ui;
 
 namespace FastFotoMac
 {

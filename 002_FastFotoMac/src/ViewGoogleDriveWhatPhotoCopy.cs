@@ -2,6 +2,9 @@ using Foundation;
 using System;
 using AppKit;
 using FastFotoCore;
+using Config = FastFotoCore.Config;
+using Localization = FastFotoCore.Localization;
+using Ui = FastFotoCore.Ui;
 
 namespace FastFotoMac
 {

@@ -1,6 +1,7 @@
 using FastFotoCore.Ui;
 using Foundation;
 using AppKit;
+using UiInterface = FastFotoCore.Ui.UiInterface;
 
 namespace FastFotoMac
 {

@@ -66,8 +66,8 @@ namespace FastFotoMac
 			SetFrameSize(new CGSize(viewHeader.Frame.Width, height));
 
 			nfloat cursorMetalPositionY = 0;
-			TryDrawView(viewDocumentCapture, InstallationUtility.IsProgramInstalled(PushButtonProgram.DocumentCapturePro), ref cursorMetalPositionY);
-			TryDrawView(viewScan, InstallationUtility.IsProgramInstalled(PushButtonProgram.AdvancedScanning), ref cursorMetalPositionY);
+			TryDrawView(viewDocumentCapture, InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixDocumentCapturePro), ref cursorMetalPositionY);
+			TryDrawView(viewScan, InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixScan), ref cursorMetalPositionY);
 			// The FastFoto row is always shown and the receipt row never, which matches the base
 			// count of 1 in GetTrayMenuHeight.
 			TryDrawView(viewFastFoto, true, ref cursorMetalPositionY);
@@ -123,9 +123,9 @@ namespace FastFotoMac
 		/// </summary>
 		private void UpdateButtonsState()
 		{
-			buttonDocumentScanning.State = GetState(ConfigManager.bindedPushButtonProgram == PushButtonProgram.DocumentCapturePro);
-			buttonAdvancedScanning.State = GetState(ConfigManager.bindedPushButtonProgram == PushButtonProgram.AdvancedScanning);
-			buttonPhotoScanning.State = GetState(ConfigManager.bindedPushButtonProgram == PushButtonProgram.FastFoto);
+			buttonDocumentScanning.State = GetState(ConfigManager.bindedPushButtonProgram == PushButtonProgram.MivolixDocumentCapturePro);
+			buttonAdvancedScanning.State = GetState(ConfigManager.bindedPushButtonProgram == PushButtonProgram.MivolixScan);
+			buttonPhotoScanning.State = GetState(ConfigManager.bindedPushButtonProgram == PushButtonProgram.MivolixFastFoto);
 			buttonReceiptScanning.State = GetState(false);
 		}
 
@@ -158,12 +158,12 @@ namespace FastFotoMac
 			nfloat height = viewHeader.Frame.Height;
 			int viewButtonCount = 1;
 			
-			if (InstallationUtility.IsProgramInstalled(PushButtonProgram.DocumentCapturePro))
+			if (InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixDocumentCapturePro))
 			{
 				viewButtonCount += 1;
 			}
 
-			if (InstallationUtility.IsProgramInstalled(PushButtonProgram.AdvancedScanning))
+			if (InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixScan))
 			{
 				viewButtonCount += 1;
 			}
@@ -179,14 +179,14 @@ namespace FastFotoMac
 		[Action("OnClickDocumentCapture:")]
 		private void OnClickDocumentCapture(NSObject sender)
 		{
-			ConfigManager.bindedPushButtonProgram = PushButtonProgram.DocumentCapturePro;
+			ConfigManager.bindedPushButtonProgram = PushButtonProgram.MivolixDocumentCapturePro;
 			UpdateButtonsState();
 		}
 
 		[Action("OnClickFastFoto:")]
 		void OnClickFastFoto(NSObject sender)
 		{
-			ConfigManager.bindedPushButtonProgram = PushButtonProgram.FastFoto;
+			ConfigManager.bindedPushButtonProgram = PushButtonProgram.MivolixFastFoto;
 			UpdateButtonsState();
 		}
 
@@ -203,7 +203,7 @@ namespace FastFotoMac
 		[Action("OnClickScan:")]
 		void OnClickScan(NSObject sender)
 		{
-			ConfigManager.bindedPushButtonProgram = PushButtonProgram.AdvancedScanning;
+			ConfigManager.bindedPushButtonProgram = PushButtonProgram.MivolixScan;
 			UpdateButtonsState();
 		}
 

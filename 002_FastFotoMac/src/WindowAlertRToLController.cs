@@ -123,14 +123,14 @@ namespace FastFotoMac {
 		private void onPushFirstButton(NSObject sender){
 			// 1001 for a cancel button, 1000 for any other, matching the pair NSAlert uses for its
 			// first and second buttons.
-			var returnState = (nint)(Button1 == ErrorMessageDialogEnum.ErrorMessageButton.CANCEL ? 1001 : 1000);
+			var returnState = (nint)(Button1 == ErrorMessageDialogEnum.ErrorMessageButton.Cancel ? 1001 : 1000);
 
 			CloseWindow (returnState);
 		}
 
 		[Action ("onPushSecondButton:")]
 		private void onPushSecondButton(NSObject sender){
-			var returnState = (nint)(Button2 == ErrorMessageDialogEnum.ErrorMessageButton.CANCEL ? 1001 : 1000);
+			var returnState = (nint)(Button2 == ErrorMessageDialogEnum.ErrorMessageButton.Cancel ? 1001 : 1000);
 			
 			CloseWindow (returnState);
 		}
@@ -150,13 +150,13 @@ namespace FastFotoMac {
 
 		ErrorMessageDialogEnum.ErrorMessageButton ErrorMessageButtonFromString (string stringButton)
 		{
-			var re = ErrorMessageDialogEnum.ErrorMessageButton.OK;
+			var re = ErrorMessageDialogEnum.ErrorMessageButton.Ok;
 			// Comparison is against the current localized texts, so changing language while the
 			// alert is open breaks the match.
 			if (stringButton == "button_continue".ToLocalize ()) {
-				re = ErrorMessageDialogEnum.ErrorMessageButton.CONTINUE;
+				re = ErrorMessageDialogEnum.ErrorMessageButton.Continue;
 			} else if (stringButton == "button_cancel".ToLocalize ()) {
-				re = ErrorMessageDialogEnum.ErrorMessageButton.CANCEL;
+				re = ErrorMessageDialogEnum.ErrorMessageButton.Cancel;
 			}
 
 			return re;
@@ -164,11 +164,11 @@ namespace FastFotoMac {
 
 		string StringFromErrorMessageButton(ErrorMessageDialogEnum.ErrorMessageButton button) {
 			switch (button) {
-				case ErrorMessageDialogEnum.ErrorMessageButton.OK:
+				case ErrorMessageDialogEnum.ErrorMessageButton.Ok:
 					return "button_ok".ToLocalize();
-				case ErrorMessageDialogEnum.ErrorMessageButton.CONTINUE:
+				case ErrorMessageDialogEnum.ErrorMessageButton.Continue:
 					return "button_continue".ToLocalize();
-				case ErrorMessageDialogEnum.ErrorMessageButton.CANCEL:
+				case ErrorMessageDialogEnum.ErrorMessageButton.Cancel:
 					return "button_cancel".ToLocalize();
 				// Unknown values leave the button with an empty title, which reads back as OK.
 				default: return "";

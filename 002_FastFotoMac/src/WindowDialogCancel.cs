@@ -49,15 +49,16 @@ namespace FastFotoMac
 		#region public api
 		public void OnClickYes ()
 		{
-			// The dialog is hidden first, so the action runs after its modal loop has ended. This
-			// matters when the action opens or closes other windows.
-			UiManager.instance.HideWindow ("window_cancel");
+			// The dialog that owns this model (window_cancel or window_cancel_rtl) is hidden first,
+			// so the action runs after its modal loop has ended. This matters when the action opens
+			// or closes other windows.
+			((IWindow)_windowController).Hide ();
 			DoOnClickYes();
 		}
 
 		public void OnClickCancel ()
 		{
-			UiManager.instance.HideWindow ("window_cancel");
+			((IWindow)_windowController).Hide ();
 			DoOnClickCancel();
 		}
 		#endregion
@@ -163,9 +164,9 @@ namespace FastFotoMac
 		/// Maps each dialog type to its model class. Every class must have a public constructor
 		/// taking one NSObject, because it is built by reflection in UpdateModel.
 		/// </summary>
-		private Dictionary<DialogCancelType, Type> _dictDialogCancelTypes = new Dictionary<DialogCancelType, Type>(){{DialogCancelType.Setup, typeof(FastFotoMac.WindowModelCancelSetup)}, 
-																														                 {DialogCancelType.EnhancementProgress, typeof(FastFotoMac.WindowModelCancelEnhancement)}, 
-																														                 {DialogCancelType.Settings, typeof(FastFotoMac.WindowModelCancelSettings)},
+		private Dictionary<DialogCancelType, Type> _dictDialogCancelTypes = new Dictionary<DialogCancelType, Type>(){{DialogCancelType.CancelSetup, typeof(FastFotoMac.WindowModelCancelSetup)}, 
+																														                 {DialogCancelType.CancelEnhancement, typeof(FastFotoMac.WindowModelCancelEnhancement)}, 
+																														                 {DialogCancelType.CancelSettingsChanges, typeof(FastFotoMac.WindowModelCancelSettings)},
 																														                 {DialogCancelType.PhotosIsNotSetup, typeof(FastFotoMac.WindowModelPhotosIsNotSetup)}};
 		private WindowModelCancelBase _model;
 

@@ -6,6 +6,7 @@ using FastFotoCore.Ui;
 using FastFotoCore;
 using FastFotoCore.Localization;
 using System.Collections.Generic;
+using UiInterface = FastFotoCore.Ui.UiInterface;
 
 namespace FastFotoMac
 {
@@ -24,10 +25,10 @@ namespace FastFotoMac
 		/// </summary>
 		Dictionary<DialogCancelType, Type> _dictDialogCancelTypes = 
 			new Dictionary<DialogCancelType, Type> {
-				{ DialogCancelType.Setup, typeof(WindowModelCancelSetup) },
-				{ DialogCancelType.Enhancement, typeof(WindowModelCancelEnhancement) },
-				{ DialogCancelType.Settings, typeof(WindowModelCancelSettings) },
-				{ DialogCancelType.PhotoNotSetup, typeof(WindowModelPhotosIsNotSetup) }
+				{ DialogCancelType.CancelSetup, typeof(WindowModelCancelSetup) },
+				{ DialogCancelType.CancelEnhancement, typeof(WindowModelCancelEnhancement) },
+				{ DialogCancelType.CancelSettingsChanges, typeof(WindowModelCancelSettings) },
+				{ DialogCancelType.PhotosIsNotSetup, typeof(WindowModelPhotosIsNotSetup) }
 			};
 
 		#region Constructors

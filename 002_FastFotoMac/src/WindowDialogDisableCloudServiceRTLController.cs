@@ -4,6 +4,7 @@ using AppKit;
 using Foundation;
 using FastFotoCore.Ui;
 using FastFotoCore;
+using UiInterface = FastFotoCore.Ui.UiInterface;
 namespace FastFotoMac
 {
 	[AttWindow ("window_disable_cloud_service_rtl")]

@@ -2,6 +2,7 @@ using System;
 using Foundation;
 using AppKit;
 using FastFotoCore;
+using Ui = FastFotoCore.Ui;
 
 namespace FastFotoMac
 {

@@ -94,11 +94,11 @@ namespace FastFotoMac
             UpdateDropboxView ();
             // The bottom section is hidden only when both companion apps are installed. Each
             // companion panel is hidden once its own app is installed.
-            viewTabScanBottom.Hidden = InstallationUtility.IsProgramInstalled (PushButtonProgram.DocumentCapture)
-                                       && InstallationUtility.IsProgramInstalled (PushButtonProgram.AbbyyFineReader);
+            viewTabScanBottom.Hidden = InstallationUtility.IsProgramInstalled (PushButtonProgram.MivolixDocumentCapturePro)
+                                       && InstallationUtility.IsProgramInstalled (PushButtonProgram.MivolixAbbyy);
             viewDocumentCapturePro.Hidden =
-                InstallationUtility.IsProgramInstalled (PushButtonProgram.DocumentCapture);
-            viewAbbyyFineReader.Hidden = InstallationUtility.IsProgramInstalled (PushButtonProgram.AbbyyFineReader);
+                InstallationUtility.IsProgramInstalled (PushButtonProgram.MivolixDocumentCapturePro);
+            viewAbbyyFineReader.Hidden = InstallationUtility.IsProgramInstalled (PushButtonProgram.MivolixAbbyy);
             // When the document companion is installed and the other is not, the remaining panel
             // moves into the first panel's slot so no empty gap is left. This move is never
             // reversed here, so it relies on the nib layout on a later start.
@@ -126,7 +126,7 @@ namespace FastFotoMac
             TryDrawView (viewTabScanMivolixScan, InstallationUtility.IsProgramInstalled (PushButtonProgram.MivolixScan),
                 ref cursorPositionY);
             TryDrawView (viewTabScanDocumentCapture,
-                InstallationUtility.IsProgramInstalled (PushButtonProgram.DocumentCapture), ref cursorPositionY);
+                InstallationUtility.IsProgramInstalled (PushButtonProgram.MivolixDocumentCapturePro), ref cursorPositionY);
             TryDrawView (viewTabScanBottom, true, ref cursorPositionY);
         }
 
@@ -239,7 +239,7 @@ namespace FastFotoMac
             // Starts at 1 because the FastFoto row is always shown. The receipt row is never
             // shown, so it is not counted.
             var countProgramInstalled = 1;
-            if (InstallationUtility.IsProgramInstalled (PushButtonProgram.DocumentCapture))
+            if (InstallationUtility.IsProgramInstalled (PushButtonProgram.MivolixDocumentCapturePro))
                 countProgramInstalled++;
             if (InstallationUtility.IsProgramInstalled (PushButtonProgram.MivolixScan))
                 countProgramInstalled++;
@@ -278,10 +278,10 @@ namespace FastFotoMac
             // Exactly one of the three buttons is On when the bound program is one of these three.
             // If it is any other program, all three are Off.
             buttonDocumentScanning.State = GetState (ConfigManager.bindedPushButtonProgram ==
-                                                     PushButtonProgram.DocumentCapture);
+                                                     PushButtonProgram.MivolixDocumentCapturePro);
             buttonAdvancedScanning.State =
                 GetState (ConfigManager.bindedPushButtonProgram == PushButtonProgram.MivolixScan);
-            buttonPhotoScanning.State = GetState (ConfigManager.bindedPushButtonProgram == PushButtonProgram.FastFoto);
+            buttonPhotoScanning.State = GetState (ConfigManager.bindedPushButtonProgram == PushButtonProgram.MivolixFastFoto);
         }
 
         private NSCellStateValue GetState (bool isChecked)
@@ -405,14 +405,14 @@ namespace FastFotoMac
         [Action ("OnClickDocumentScanning:")]
         void OnClickDocumentScanning (NSObject sender)
         {
-            ConfigManager.bindedPushButtonProgram = PushButtonProgram.DocumentCapture;
+            ConfigManager.bindedPushButtonProgram = PushButtonProgram.MivolixDocumentCapturePro;
             UpdateButtonsSelectedProgramState ();
         }
 
         [Action ("OnClickPhotoScanning:")]
         void OnClickPhotoScanning (NSObject sender)
         {
-            ConfigManager.bindedPushButtonProgram = PushButtonProgram.FastFoto;
+            ConfigManager.bindedPushButtonProgram = PushButtonProgram.MivolixFastFoto;
             UpdateButtonsSelectedProgramState ();
         }
 

@@ -5,12 +5,9 @@ using Foundation;
 
 using FastFotoCore;
 using FastFotoCore.Config;
-using FastFotoCore.Files;
-using FastFotoCore.Scanning;
 using FastFotoCore.Ui;
 using FastFotoCore.Ui.UiInterface;
 
-using FastFotoMac.Ui.Control.ControlTabImport;
 
 namespace FastFotoMac
 {

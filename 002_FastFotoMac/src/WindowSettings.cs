@@ -214,16 +214,16 @@ namespace FastFotoMac
                 // When both documentCaptureSupported and scanSmartSupported are true, the
                 // ScanSmart check below overwrites this visibility. It also replaces the label
                 // text.
-                viewDocumentCapturePro.Hidden = InstallationUtility.IsProgramInstalled(PushButtonProgram.DocumentCapture);
+                viewDocumentCapturePro.Hidden = InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixDocumentCapturePro);
             }
             
             if (ModelInfo.scanSmartSupported)
             {
-                viewDocumentCapturePro.Hidden = InstallationUtility.IsProgramInstalled(PushButtonProgram.ScanSmart);
+                viewDocumentCapturePro.Hidden = InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixScanSmart);
                 labelWithDocumentCapturePro.StringValue = "with Mivolix ScanSmart";
             }
 
-            viewAbbyyFineReader.Hidden = InstallationUtility.IsProgramInstalled(PushButtonProgram.FineReader) || !ModelInfo.fineReaderSupported;
+            viewAbbyyFineReader.Hidden = InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixAbbyy) || !ModelInfo.fineReaderSupported;
             // The bottom block is hidden only when neither the DocumentCapture/ScanSmart row nor
             // the FineReader row is visible.
             viewTabScanBottom.Hidden = viewDocumentCapturePro.Hidden && viewAbbyyFineReader.Hidden;
@@ -256,12 +256,12 @@ namespace FastFotoMac
             TryDrawView(viewTabScanTop, true, ref cursorPositionY);
             // The receipt row shows only when ScanSmart is installed and the model supports it.
             // Either condition alone keeps it hidden and leaves no space.
-            TryDrawView(viewTabScanReceiptOrganizer, InstallationUtility.IsProgramInstalled(PushButtonProgram.ScanSmart) &&
+            TryDrawView(viewTabScanReceiptOrganizer, InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixScanSmart) &&
                 ModelInfo.scanSmartSupported, ref cursorPositionY);
             TryDrawView(viewTabScanFastFoto, true, ref cursorPositionY);
             // The MivolixScan row is always hidden here, so it never takes vertical space.
             TryDrawView(viewTabScanMivolixScan, false, ref cursorPositionY);
-            TryDrawView(viewTabScanDocumentCapture, InstallationUtility.IsProgramInstalled(PushButtonProgram.DocumentCapture) && 
+            TryDrawView(viewTabScanDocumentCapture, InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixDocumentCapturePro) && 
                 ModelInfo.documentCaptureSupported, ref cursorPositionY);
             TryDrawView(viewTabScanBottom, true, ref cursorPositionY);
         }
@@ -351,12 +351,12 @@ namespace FastFotoMac
 
             // Tag 0 is JPEG and tag 1 is TIFF. Any other file type leaves the matrix selection
             // unchanged.
-            if (ConfigManager.fileType == ConfigManager.FileType.Jpeg)
+            if (ConfigManager.fileType == ConfigManager.FileType.JPEG)
             {
                 this.fileFormatSettings.SelectCell(this.fileFormatSettings.CellWithTag(0));
             }
 
-            if (ConfigManager.fileType == ConfigManager.FileType.Tiff)
+            if (ConfigManager.fileType == ConfigManager.FileType.TIFF)
             {
                 this.fileFormatSettings.SelectCell(this.fileFormatSettings.CellWithTag(1));
             }
@@ -1198,11 +1198,11 @@ namespace FastFotoMac
             // leave fileType unchanged.
             if (this.fileFormatSettings.SelectedTag == 0)
             {
-                ConfigManager.fileType = ConfigManager.FileType.Jpeg;
+                ConfigManager.fileType = ConfigManager.FileType.JPEG;
             }
             if (this.fileFormatSettings.SelectedTag == 1)
             {
-                ConfigManager.fileType = ConfigManager.FileType.Tiff;
+                ConfigManager.fileType = ConfigManager.FileType.TIFF;
             }
         }
 
@@ -1289,11 +1289,11 @@ namespace FastFotoMac
             nfloat height = viewTabScanBottom.Frame.Height + viewTabScanTop.Frame.Height;
             int programCount = 1;
 
-            if(InstallationUtility.IsProgramInstalled(PushButtonProgram.DocumentCapture))
+            if(InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixDocumentCapturePro))
             {
                 programCount++;
             }
-            if (InstallationUtility.IsProgramInstalled(PushButtonProgram.FPMivolixScan))
+            if (InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixScan))
             {
                 programCount++;
             }
@@ -1327,7 +1327,7 @@ namespace FastFotoMac
 
         private void ShowDialogSetupPhotos()
         {
-			UiManager.instance.ShowWindow("window_cancel", DialogCancelType.WaitingForPhotsSettingToBeChanged);
+			UiManager.instance.ShowWindow("window_cancel", DialogCancelType.PhotosIsNotSetup);
         }
 
         private bool TryShowWarningChangeNotApplied()

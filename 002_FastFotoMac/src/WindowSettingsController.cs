@@ -90,7 +90,7 @@ namespace FastFotoMac
 				// The settings modal must be stopped before another modal dialog starts, otherwise
 				// the cancel dialog would be nested inside it.
 				NSApplication.SharedApplication.StopModal();
-				UiManager.instance.ShowWindow("window_cancel", DialogCancelType.Settings);
+				UiManager.instance.ShowWindow("window_cancel", DialogCancelType.CancelSettingsChanges);
 			}
 			else
 			{

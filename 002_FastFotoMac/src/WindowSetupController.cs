@@ -112,7 +112,7 @@ namespace FastFotoMac
         public void OnTryingClose()
         {
             if (!UiManager.instance.GetIsViewShownOnWindow("congratulations", "window_setup"))
-                UiManager.instance.ShowWindow("window_cancel", DialogCancelType.SETUP_INTRODUCTION);
+                UiManager.instance.ShowWindow("window_cancel", DialogCancelType.CancelSetup);
             else
             {
                 Hide();

@@ -9,7 +9,6 @@ using Foundation;
 using FastFotoCore;
 using FastFotoCore.Config;
 using FastFotoCore.Localization;
-using FastFotoCore.Main;
 using FastFotoCore.Ui;
 
 namespace FastFotoMac.View

@@ -10,6 +10,7 @@ using FastFotoCore.Ui;
 using FastFotoCore.Ui.UiInterface;
 using FastFotoMac.Window;
 using ImageIO;
+using MetaData = FastFotoCore.ScanJob.MetaData;
 
 namespace FastFotoMac.View
 {
@@ -52,24 +53,24 @@ namespace FastFotoMac.View
 				var url = NSUrl.CreateFileUrl(destinationPath, false, null);
 				CGImageSource image = CGImageSource.FromUrl(url);
 				CoreImage.CIImageOrientation? orientation = image?.GetProperties(null)?.Orientation;
-				MetaData.MetaDataEditor.Orientation orientationToSet = MetaData.MetaDataEditor.Orientation.TopLeft;
+				MetaData.MetaDataEditor.Orientation orientationToSet = MetaData.MetaDataEditor.Orientation.OrientationNone;
 				if(orientation.HasValue)
 				{
 					switch(orientation)
 					{
 						case CoreImage.CIImageOrientation.TopLeft:
-							orientationToSet = MetaData.MetaDataEditor.Orientation.TopLeft;
+							orientationToSet = MetaData.MetaDataEditor.Orientation.OrientationNone;
 							break;
 						case CoreImage.CIImageOrientation.BottomRight:
-							orientationToSet = MetaData.MetaDataEditor.Orientation.BottomRight;
+							orientationToSet = MetaData.MetaDataEditor.Orientation.Orientation180;
 							break;
 						// LeftBottom and RightTop are mapped crosswise to the editor's values,
 						// unlike the two cases above.
 						case CoreImage.CIImageOrientation.LeftBottom:
-							orientationToSet = MetaData.MetaDataEditor.Orientation.RightTop;
+							orientationToSet = MetaData.MetaDataEditor.Orientation.Orientation90;
 							break;
 						case CoreImage.CIImageOrientation.RightTop:
-							orientationToSet = MetaData.MetaDataEditor.Orientation.LeftBottom;
+							orientationToSet = MetaData.MetaDataEditor.Orientation.Orientation270;
 							break;
 					}
 				}

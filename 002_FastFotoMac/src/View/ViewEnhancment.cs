@@ -95,7 +95,7 @@ namespace FastFotoMac.View
 		{
 			// Only opens the confirmation dialog. The enhancement is cancelled later by the
 			// dialog's Yes handler.
-			UiManager.instance.ShowWindow ("window_cancel", DialogCancelType.EnhancementProgress);
+			UiManager.instance.ShowWindow ("window_cancel", DialogCancelType.CancelEnhancement);
 		}
 
 		private void UpdateProgres()

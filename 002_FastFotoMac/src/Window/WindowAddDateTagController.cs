@@ -2,7 +2,6 @@ using System;
 
 using AppKit;
 using Foundation;
-using FastFotoCore.Main;
 using FastFotoCore.Ui;
 using FastFotoCore.Ui.UiInterface;
 

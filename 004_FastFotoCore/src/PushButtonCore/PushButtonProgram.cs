@@ -1,6 +1,6 @@
 namespace FastFotoCore.PushButtonCore {
     /// <summary>
-    /// Members are numbered 0 to 4 in declaration order, so reordering changes their numeric
+    /// Members are numbered 0 to 5 in declaration order, so reordering changes their numeric
     /// values.
     /// </summary>
     public enum PushButtonProgram {
@@ -8,6 +8,7 @@ namespace FastFotoCore.PushButtonCore {
         MivolixScan,
         MivolixDocumentCapturePro,
         MivolixScanSmart,
-        MivolixAbbyy
+        MivolixAbbyy,
+        none
     }
 }
