@@ -1,0 +1,187 @@
+// Stand-in for Xamarin.Mac's AppKit.NSApplication and NSApplicationDelegate. Main creates the
+// entry assembly's NSApplicationDelegate subclass, calls WillFinishLaunching and
+// DidFinishLaunching, starts the text console (StandInConsole) and runs the main loop on the
+// calling thread until Terminate. Modal sessions are nested loops.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Foundation;
+
+namespace AppKit
+{
+	public enum NSApplicationActivationPolicy : long { Regular = 0, Accessory = 1, Prohibited = 2 }
+	public enum NSApplicationTerminateReply : ulong { Cancel = 0, Now = 1, Later = 2 }
+
+	public enum NSModalResponse : long { OK = 1, Cancel = 0, Stop = -1000, Abort = -1001, Continue = -1002 }
+
+	public class NSApplicationDelegate : NSObject
+	{
+		public NSApplicationDelegate () { }
+		public NSApplicationDelegate (IntPtr handle) : base (handle) { }
+		public virtual void WillFinishLaunching (NSNotification notification) { }
+		public virtual void DidFinishLaunching (NSNotification notification) { }
+		public virtual void WillTerminate (NSNotification notification) { }
+		public virtual void DidBecomeActive (NSNotification notification) { }
+		public virtual void DidResignActive (NSNotification notification) { }
+		public virtual NSApplicationTerminateReply ApplicationShouldTerminate (NSApplication sender) => NSApplicationTerminateReply.Now;
+		public virtual bool ApplicationShouldTerminateAfterLastWindowClosed (NSApplication sender) => false;
+		public virtual bool ApplicationShouldHandleReopen (NSApplication sender, bool hasVisibleWindows) => true;
+		public virtual void OpenUrls (NSApplication application, NSUrl[] urls) { }
+	}
+
+	public class NSApplication : NSResponder
+	{
+		class ModalSession
+		{
+			public NSWindow Window;
+			public bool Stopped;
+			public nint Code = (nint) (long) NSModalResponse.Stop;
+		}
+
+		static NSApplication _shared;
+		static readonly object _lock = new object ();
+		readonly List<NSWindow> _windows = new List<NSWindow> ();
+		readonly Stack<ModalSession> _modal = new Stack<ModalSession> ();
+		bool _terminated;
+
+		public static NSApplication SharedApplication {
+			get {
+				lock (_lock)
+					return _shared ?? (_shared = new NSApplication ());
+			}
+		}
+
+		public static bool CheckForIllegalCrossThreadCalls { get; set; }
+		public static bool CheckForEventAndDelegateMismatches { get; set; }
+
+		/// <summary>Makes the calling thread the main thread.</summary>
+		public static void Init () => MainLoop.SetMainThread ();
+
+		public static void Main (string[] args)
+		{
+			var app = SharedApplication;
+			var entry = Assembly.GetEntryAssembly ();
+			var type = entry?.GetTypes ().FirstOrDefault (t => typeof (NSApplicationDelegate).IsAssignableFrom (t) && !t.IsAbstract);
+			if (app.Delegate == null && type != null)
+				app.Delegate = (NSApplicationDelegate) Activator.CreateInstance (type, true);
+			app.Delegate?.WillFinishLaunching (new NSNotification ("NSApplicationWillFinishLaunchingNotification", app));
+			app.Delegate?.DidFinishLaunching (new NSNotification ("NSApplicationDidFinishLaunchingNotification", app));
+			StandInConsole.Start ();
+			app.Run ();
+		}
+
+		public NSApplicationDelegate Delegate { get; set; }
+		public NSApplicationActivationPolicy ActivationPolicy { get; set; }
+		public NSMenu MainMenu { get; set; }
+		public NSImage ApplicationIconImage { get; set; }
+		public bool Active { get; private set; } = true;
+		public NSWindow KeyWindow { get; internal set; }
+		public NSWindow MainWindow => KeyWindow;
+		public NSWindow[] Windows { get { lock (_windows) return _windows.ToArray (); } }
+		public NSWindow ModalWindow { get { lock (_modal) return _modal.Count > 0 ? _modal.Peek ().Window : null; } }
+
+		internal void AddWindow (NSWindow w) { lock (_windows) _windows.Add (w); }
+
+		public void Run () => MainLoop.Run (() => _terminated);
+
+		public void Stop (NSObject sender) { _terminated = true; MainLoop.Wake (); }
+
+		/// <summary>Calls the delegate's WillTerminate, then ends the process.</summary>
+		public void Terminate (NSObject sender)
+		{
+			if (!NSThread.IsMain) {
+				MainLoop.Post (() => Terminate (sender));
+				return;
+			}
+			if (Delegate != null && Delegate.ApplicationShouldTerminate (this) == NSApplicationTerminateReply.Cancel)
+				return;
+			Delegate?.WillTerminate (new NSNotification ("NSApplicationWillTerminateNotification", this));
+			_terminated = true;
+			Console.WriteLine ("[app] terminated");
+			Console.Out.Flush ();
+			Environment.Exit (0);
+		}
+
+		/// <summary>Shows the window and serves the main queue until StopModal(WithCode) or until the window closes.</summary>
+		public nint RunModalForWindow (NSWindow window)
+		{
+			var session = new ModalSession { Window = window };
+			lock (_modal)
+				_modal.Push (session);
+			window.MakeKeyAndOrderFront (this);
+			try {
+				MainLoop.Run (() => session.Stopped || !window.IsVisible || _terminated);
+			} finally {
+				lock (_modal) {
+					if (_modal.Count > 0 && _modal.Peek () == session)
+						_modal.Pop ();
+				}
+			}
+			return session.Code;
+		}
+
+		public nint RunModalSession (IntPtr session) => (nint) (long) NSModalResponse.Continue;
+
+		public void StopModal () => StopModalWithCode ((nint) (long) NSModalResponse.Stop);
+
+		public void StopModalWithCode (nint code)
+		{
+			lock (_modal) {
+				if (_modal.Count == 0)
+					return;
+				var s = _modal.Peek ();
+				s.Stopped = true;
+				s.Code = code;
+			}
+			MainLoop.Wake ();
+		}
+
+		public void AbortModal () => StopModalWithCode ((nint) (long) NSModalResponse.Abort);
+
+		/// <summary>Runs nested main loops until the condition holds (alerts, panels).</summary>
+		internal void RunNested (Func<bool> done) => MainLoop.Run (() => done () || _terminated);
+
+		public void ActivateIgnoringOtherApps (bool flag) => Active = true;
+		public void Deactivate () => Active = false;
+		public void Hide (NSObject sender) { }
+		public void Unhide (NSObject sender) { }
+		public void ArrangeInFront (NSObject sender) { }
+		public void RequestUserAttention (long type) { }
+		public void OrderFrontStandardAboutPanel (NSObject sender) { }
+
+		public void BeginSheet (NSWindow sheet, NSWindow docWindow) => sheet.MakeKeyAndOrderFront (this);
+		public void EndSheet (NSWindow sheet) => sheet.OrderOut (this);
+		public void EndSheet (NSWindow sheet, nint returnCode) => sheet.OrderOut (this);
+
+		/// <summary>How a window is named on the console: title, controller class and UiManager name.</summary>
+		internal static string Describe (NSWindow w)
+		{
+			var parts = new List<string> ();
+			parts.Add ("\"" + (string.IsNullOrEmpty (w.Title) ? (w.StandInName ?? "") : w.Title) + "\"");
+			var c = w.WindowController;
+			if (c != null)
+				parts.Add (c.GetType ().Name);
+			else if (w.GetType () != typeof (NSWindow))
+				parts.Add (w.GetType ().Name);
+			var name = WindowName (w);
+			if (name != null)
+				parts.Add (name);
+			return string.Join (" ", parts);
+		}
+
+		/// <summary>The UiManager name from the controller's [AttWindow("...")] attribute, if any.</summary>
+		internal static string WindowName (NSWindow w)
+		{
+			var c = w.WindowController;
+			if (c == null)
+				return w.StandInName;
+			foreach (var a in c.GetType ().GetCustomAttributes (true)) {
+				var f = a.GetType ().GetField ("windowName");
+				if (f != null)
+					return f.GetValue (a) as string;
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,515 @@
+// Stand-in for Xamarin.Mac's AppKit windows and controllers: NSWindow, NSWindowDelegate,
+// NSWindowController, NSViewController, NSPopover, NSStatusBar/NSStatusItem and NSScreen, plus the
+// nib stand-in (NibLoader). A window becoming visible or hidden is printed as "[window] ...".
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CoreGraphics;
+using Foundation;
+
+namespace AppKit
+{
+	[Flags]
+	public enum NSWindowStyle : ulong { Borderless = 0, Titled = 1, Closable = 2, Miniaturizable = 4, Resizable = 8, Utility = 16, FullSizeContentView = 1 << 15 }
+	public enum NSBackingStore : ulong { Retained = 0, Nonretained = 1, Buffered = 2 }
+	public enum NSWindowLevel : long { Normal = 0, Floating = 3, ModalPanel = 8, MainMenu = 24, Status = 25, PopUpMenu = 101, ScreenSaver = 1000 }
+	public enum NSWindowButton : ulong { CloseButton = 0, MiniaturizeButton = 1, ZoomButton = 2 }
+	public enum NSRectEdge : ulong { MinXEdge = 0, MinYEdge = 1, MaxXEdge = 2, MaxYEdge = 3 }
+	public enum NSPopoverBehavior : long { ApplicationDefined = 0, Transient = 1, Semitransient = 2 }
+
+	public class NSWindowDelegate : NSObject
+	{
+		public NSWindowDelegate () { }
+		public NSWindowDelegate (IntPtr handle) : base (handle) { }
+		public virtual bool WindowShouldClose (NSObject sender) => true;
+		public virtual void WillClose (NSNotification notification) { }
+		public virtual void DidResize (NSNotification notification) { }
+		public virtual void DidBecomeKey (NSNotification notification) { }
+		public virtual void DidResignKey (NSNotification notification) { }
+		public virtual void DidMove (NSNotification notification) { }
+		public virtual void DidMiniaturize (NSNotification notification) { }
+	}
+
+	public class NSWindow : NSResponder
+	{
+		NSView _contentView;
+		CGRect _frame = new CGRect (0, 0, 480, 360);
+		bool _visible;
+
+		public NSWindow () { Register (); }
+		public NSWindow (IntPtr handle) : base (handle) { Register (); }
+		public NSWindow (NSCoder coder) : base (coder) { Register (); }
+		protected NSWindow (NSObjectFlag t) : base (t) { Register (); }
+		public NSWindow (CGRect contentRect, NSWindowStyle aStyle, NSBackingStore bufferingType, bool deferCreation)
+		{
+			_frame = contentRect;
+			StyleMask = aStyle;
+			Register ();
+		}
+
+		void Register () => NSApplication.SharedApplication.AddWindow (this);
+
+		public string Title { get; set; } = "";
+		public NSWindowStyle StyleMask { get; set; } = NSWindowStyle.Titled | NSWindowStyle.Closable;
+		public NSWindowLevel Level { get; set; }
+		public NSColor BackgroundColor { get; set; }
+		public bool ReleasedWhenClosed { get; set; }
+		public bool IsReleasedWhenClosed { get => ReleasedWhenClosed; set => ReleasedWhenClosed = value; }
+		public bool HasShadow { get; set; } = true;
+		public bool Opaque { get; set; } = true;
+		public bool MovableByWindowBackground { get; set; }
+		public bool TitlebarAppearsTransparent { get; set; }
+		public nfloat AlphaValue { get; set; } = 1;
+		public bool HidesOnDeactivate { get; set; }
+		public NSAppearance Appearance { get; set; }
+		public NSWindowController WindowController { get; set; }
+		public NSWindowDelegate Delegate { get; set; }
+		public NSObject WeakDelegate { get => Delegate; set => Delegate = value as NSWindowDelegate; }
+		public bool IsKeyWindow => _visible && NSApplication.SharedApplication.KeyWindow == this;
+		public bool IsMainWindow => IsKeyWindow;
+		public bool IsMiniaturized { get; private set; }
+		public NSScreen Screen => NSScreen.MainScreen;
+
+		/// <summary>Name used by the console when this window has no title (status item, popover).</summary>
+		internal string StandInName { get; set; }
+
+		public event EventHandler WillClose;
+		public event EventHandler DidResize;
+		public event EventHandler DidBecomeKey;
+
+		public NSView ContentView {
+			get {
+				if (_contentView == null)
+					ContentView = new NSView (new CGRect (CGPoint.Empty, _frame.Size));
+				return _contentView;
+			}
+			set {
+				_contentView?.MoveToWindow (null);
+				_contentView = value;
+				if (value != null) {
+					value.RemoveFromSuperview ();
+					value.MoveToWindow (this);
+				}
+			}
+		}
+
+		public NSViewController ContentViewController {
+			get => ContentView?.ViewController;
+			set => ContentView = value?.View;
+		}
+
+		public CGRect Frame => _frame;
+		public bool IsVisible { get => _visible; set => SetVisible (value); }
+
+		public void SetFrame (CGRect frame, bool display)
+		{
+			bool resized = frame.Size != _frame.Size;
+			_frame = frame;
+			if (resized)
+				OnResize ();
+		}
+		public void SetFrame (CGRect frame, bool display, bool animate) => SetFrame (frame, display);
+		public void SetContentSize (CGSize size)
+		{
+			ContentView.SetFrameSize (size);
+			SetFrame (new CGRect (_frame.Location, size), true);
+		}
+		public void SetFrameOrigin (CGPoint origin) => _frame = new CGRect (origin, _frame.Size);
+		public void SetFrameTopLeftPoint (CGPoint point) => _frame = new CGRect (new CGPoint (point.X, point.Y - _frame.Height), _frame.Size);
+		public CGRect ContentRectFor (CGRect frame) => frame;
+		public CGRect FrameRectFor (CGRect content) => content;
+		public void Center () { }
+		public void Display () { }
+		public void DisplayIfNeeded () { }
+		public void Update () { }
+		public NSButton StandardWindowButton (NSWindowButton b) => new NSButton ();
+		public bool MakeFirstResponder (NSResponder responder) => true;
+
+		void OnResize ()
+		{
+			var n = new NSNotification ("NSWindowDidResizeNotification", this);
+			Delegate?.DidResize (n);
+			DidResize?.Invoke (this, EventArgs.Empty);
+		}
+
+		internal void SetVisible (bool visible)
+		{
+			if (_visible == visible)
+				return;
+			_visible = visible;
+			Console.WriteLine ("[window] " + (visible ? "shown: " : "hidden: ") + NSApplication.Describe (this));
+			if (visible) {
+				NSApplication.SharedApplication.KeyWindow = this;
+				Delegate?.DidBecomeKey (new NSNotification ("NSWindowDidBecomeKeyNotification", this));
+				DidBecomeKey?.Invoke (this, EventArgs.Empty);
+			} else if (NSApplication.SharedApplication.KeyWindow == this) {
+				NSApplication.SharedApplication.KeyWindow = null;
+			}
+			MainLoop.Wake ();
+		}
+
+		public virtual void MakeKeyAndOrderFront (NSObject sender) => SetVisible (true);
+		public virtual void OrderFront (NSObject sender) => SetVisible (true);
+		public virtual void OrderFrontRegardless () => SetVisible (true);
+		public virtual void MakeKeyWindow () => SetVisible (true);
+		public virtual void MakeMainWindow () => SetVisible (true);
+		public virtual void OrderOut (NSObject sender) => SetVisible (false);
+		public void OrderBack (NSObject sender) { }
+		public void Miniaturize (NSObject sender) { IsMiniaturized = true; }
+		public void Deminiaturize (NSObject sender) { IsMiniaturized = false; }
+
+		/// <summary>Closes: WillClose goes to the delegate and the event, then the window hides.</summary>
+		public virtual void Close ()
+		{
+			var n = new NSNotification ("NSWindowWillCloseNotification", this);
+			Delegate?.WillClose (n);
+			WillClose?.Invoke (this, EventArgs.Empty);
+			SetVisible (false);
+		}
+
+		/// <summary>The close button: the delegate's WindowShouldClose may refuse, otherwise Close.</summary>
+		public virtual void PerformClose (NSObject sender)
+		{
+			if (Delegate != null && !Delegate.WindowShouldClose (this))
+				return;
+			Close ();
+		}
+
+		public void BeginSheet (NSWindow sheet, Action<nint> completionHandler)
+		{
+			var code = NSApplication.SharedApplication.RunModalForWindow (sheet);
+			completionHandler?.Invoke (code);
+		}
+		public void EndSheet (NSWindow sheet) => sheet.Close ();
+		public void EndSheet (NSWindow sheet, nint returnCode) { NSApplication.SharedApplication.StopModalWithCode (returnCode); sheet.Close (); }
+
+		public override string ToString () => NSApplication.Describe (this);
+	}
+
+	public class NSPanel : NSWindow
+	{
+		public NSPanel () { }
+		public NSPanel (IntPtr handle) : base (handle) { }
+		public NSPanel (NSCoder coder) : base (coder) { }
+		public bool FloatingPanel { get; set; }
+	}
+
+	public class NSWindowController : NSResponder
+	{
+		NSWindow _window;
+		bool _loading;
+
+		public NSWindowController () { }
+		public NSWindowController (IntPtr handle) : base (handle) { }
+		public NSWindowController (NSCoder coder) : base (coder) { }
+		public NSWindowController (string windowNibName) { WindowNibName = windowNibName; }
+		public NSWindowController (string windowNibName, NSObject owner) { WindowNibName = windowNibName; }
+		public NSWindowController (NSWindow window) { Window = window; }
+
+		public string WindowNibName { get; }
+		public bool IsWindowLoaded => _window != null;
+		public NSObject Document { get; set; }
+		public bool ShouldCascadeWindows { get; set; }
+
+		/// <summary>With a nib name, the first read loads the nib stand-in (see NibLoader).</summary>
+		public virtual NSWindow Window {
+			get {
+				if (_window == null && WindowNibName != null && !_loading) {
+					_loading = true;
+					try {
+						WindowWillLoad ();
+						NibLoader.LoadWindow (this, w => { _window = w; w.WindowController = this; });
+					} finally {
+						_loading = false;
+					}
+					WindowDidLoad ();
+				}
+				return _window;
+			}
+			set {
+				_window = value;
+				if (value != null)
+					value.WindowController = this;
+			}
+		}
+
+		public virtual void WindowWillLoad () { }
+		public virtual void WindowDidLoad () { }
+		public virtual void LoadWindow () { var w = Window; }
+		public virtual void ShowWindow (NSObject sender) => Window?.MakeKeyAndOrderFront (sender);
+		public virtual void Close () => Window?.Close ();
+	}
+
+	public class NSViewController : NSResponder
+	{
+		NSView _view;
+		bool _loading;
+
+		public NSViewController () { }
+		public NSViewController (IntPtr handle) : base (handle) { }
+		public NSViewController (NSCoder coder) : base (coder) { }
+		public NSViewController (string nibNameOrNull, NSBundle nibBundleOrNull) { NibName = nibNameOrNull; NibBundle = nibBundleOrNull; }
+
+		public string NibName { get; }
+		public NSBundle NibBundle { get; }
+		public virtual string Title { get; set; }
+		public NSObject RepresentedObject { get; set; }
+		public bool IsViewLoaded => _view != null;
+		public NSViewController ParentViewController { get; private set; }
+		public NSViewController[] ChildViewControllers => _children.ToArray ();
+		readonly List<NSViewController> _children = new List<NSViewController> ();
+		public CGSize PreferredContentSize { get; set; }
+
+		/// <summary>With a nib name, the first read loads the nib stand-in (see NibLoader).</summary>
+		public virtual NSView View {
+			get {
+				if (_view == null && !_loading) {
+					_loading = true;
+					try {
+						if (NibName != null)
+							NibLoader.LoadView (this, v => SetView (v));
+						else
+							LoadView ();
+					} finally {
+						_loading = false;
+					}
+					ViewDidLoad ();
+				}
+				return _view;
+			}
+			set => SetView (value);
+		}
+
+		void SetView (NSView v)
+		{
+			_view = v;
+			if (v != null)
+				v.ViewController = this;
+		}
+
+		public virtual void LoadView ()
+		{
+			if (_view == null)
+				SetView (new NSView ());
+		}
+		public virtual void ViewDidLoad () { }
+		public virtual void ViewWillAppear () { }
+		public virtual void ViewDidAppear () { }
+		public virtual void ViewWillDisappear () { }
+		public virtual void ViewDidDisappear () { }
+		public void AddChildViewController (NSViewController child) { _children.Add (child); child.ParentViewController = this; }
+		public void RemoveFromParentViewController () { ParentViewController?._children.Remove (this); ParentViewController = null; }
+		public void DismissViewController (NSViewController vc) { }
+	}
+
+	public class NSPopover : NSResponder
+	{
+		NSWindow _window;
+
+		public NSPopover () { }
+		public NSPopover (IntPtr handle) : base (handle) { }
+		public NSPopover (NSCoder coder) : base (coder) { }
+
+		public NSViewController ContentViewController { get; set; }
+		public bool Animates { get; set; }
+		public NSPopoverBehavior Behavior { get; set; }
+		public CGSize ContentSize { get; set; }
+		public bool Shown => _window != null && _window.IsVisible;
+		public event EventHandler DidClose;
+		public event EventHandler WillShow;
+
+		/// <summary>Shows the content controller's view in a window of its own (named "popover").</summary>
+		public void Show (CGRect relativeToRect, NSView positioningView, NSRectEdge preferredEdge)
+		{
+			if (_window == null)
+				_window = new NSWindow { StandInName = "popover" };
+			var view = ContentViewController?.View;
+			if (view != null && _window.ContentView != view)
+				_window.ContentView = view;
+			WillShow?.Invoke (this, EventArgs.Empty);
+			_window.MakeKeyAndOrderFront (this);
+		}
+
+		public void PerformClose (NSObject sender) => Close ();
+
+		public void Close ()
+		{
+			if (!Shown)
+				return;
+			_window.OrderOut (this);
+			DidClose?.Invoke (this, EventArgs.Empty);
+		}
+	}
+
+	public class NSStatusItem : NSObject
+	{
+		readonly NSWindow _window = new NSWindow { StandInName = "status-item" };
+		NSView _view;
+
+		internal NSStatusItem (nfloat length) { Length = length; }
+		internal void Remove () => _window.OrderOut (this);
+
+		public nfloat Length { get; set; }
+		public string Title { get; set; }
+		public NSImage Image { get; set; }
+		public NSMenu Menu { get; set; }
+		public bool HighlightMode { get; set; }
+		public string ToolTip { get; set; }
+		public NSButton Button { get; } = new NSButton ();
+
+		/// <summary>The item's custom view lives in a window named "status-item", shown while the item exists.</summary>
+		public NSView View {
+			get => _view;
+			set {
+				_view = value;
+				var holder = new NSView ();
+				if (value != null)
+					holder.AddSubview (value);
+				_window.ContentView = holder;
+				_window.OrderFront (this);
+			}
+		}
+	}
+
+	public class NSStatusBar : NSObject
+	{
+		public static NSStatusBar SystemStatusBar { get; } = new NSStatusBar ();
+		public nfloat Thickness => 22;
+		public NSStatusItem CreateStatusItem (nfloat length) => new NSStatusItem (length);
+		public void RemoveStatusItem (NSStatusItem item) => item?.Remove ();
+	}
+
+	public class NSScreen : NSObject
+	{
+		public static NSScreen MainScreen { get; } = new NSScreen ();
+		public static NSScreen[] Screens => new [] { MainScreen };
+		public CGRect Frame => new CGRect (0, 0, 1440, 900);
+		public CGRect VisibleFrame => new CGRect (0, 0, 1440, 877);
+		public nfloat BackingScaleFactor => 1;
+	}
+
+	/// <summary>
+	/// The nib stand-in. A controller with a nib name gets, on first use of View or Window, an
+	/// instance of the class registered ([Register]) under that nib name, or else the base class.
+	/// Each [Outlet] property of the controller and of that view or window (and, a few levels deep,
+	/// of the objects made for them) that is null gets a new instance of its declared type; views
+	/// made this way become subviews of the view or window content they belong to. Then AwakeFromNib
+	/// runs on every object made, the root and the controller. A view controller whose own outlets
+	/// include the nib's class (a second, mirrored layout) gets a plain container view holding one
+	/// instance of that class as its first subview.
+	/// </summary>
+	public static class NibLoader
+	{
+		static Dictionary<string, Type> _registered;
+		const int MaxDepth = 4;
+
+		public static Type FindRegistered (string name)
+		{
+			if (_registered == null) {
+				var map = new Dictionary<string, Type> ();
+				foreach (var asm in AppDomain.CurrentDomain.GetAssemblies ()) {
+					Type[] types;
+					try { types = asm.GetTypes (); } catch (ReflectionTypeLoadException e) { types = e.Types.Where (t => t != null).ToArray (); } catch { continue; }
+					foreach (var t in types) {
+						var reg = t.GetCustomAttribute<RegisterAttribute> (false);
+						if (reg?.Name != null && typeof (NSObject).IsAssignableFrom (t) && !map.ContainsKey (reg.Name))
+							map [reg.Name] = t;
+					}
+				}
+				_registered = map;
+			}
+			return name != null && _registered.TryGetValue (name, out var type) ? type : null;
+		}
+
+		internal static void LoadWindow (NSWindowController owner, Action<NSWindow> setWindow)
+		{
+			var type = FindRegistered (owner.WindowNibName);
+			var window = (type != null && typeof (NSWindow).IsAssignableFrom (type) ? Create (type) as NSWindow : null) ?? new NSWindow ();
+			setWindow (window);
+			var made = new List<NSObject> ();
+			Fill (window, window.ContentView, made, 1);
+			Fill (owner, window.ContentView, made, 1);
+			Awake (made, window, owner);
+		}
+
+		internal static void LoadView (NSViewController owner, Action<NSView> setView)
+		{
+			var type = FindRegistered (owner.NibName);
+			if (type != null && !typeof (NSView).IsAssignableFrom (type))
+				type = null;
+			var made = new List<NSObject> ();
+			NSView root;
+			if (type != null && Outlets (owner.GetType ()).Any (p => p.PropertyType == type)) {
+				root = new NSView ();
+				var first = (NSView) Create (type);
+				root.AddSubview (first);
+				root.SetFrameSize (first.Frame.Size);
+				Fill (first, first, made, 1);
+				made.Add (first);
+			} else {
+				root = (type != null ? Create (type) as NSView : null) ?? new NSView ();
+			}
+			setView (root);
+			Fill (root, root, made, 1);
+			Fill (owner, root, made, 1, type);
+			Awake (made, root, owner);
+		}
+
+		static void Awake (List<NSObject> made, NSObject root, NSObject owner)
+		{
+			foreach (var o in made)
+				o.AwakeFromNib ();
+			root.AwakeFromNib ();
+			owner.AwakeFromNib ();
+		}
+
+		internal static IEnumerable<PropertyInfo> Outlets (Type type)
+		{
+			for (var t = type; t != null && t != typeof (NSObject); t = t.BaseType)
+				foreach (var p in t.GetProperties (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (p.IsDefined (typeof (OutletAttribute), false))
+						yield return p;
+		}
+
+		static void Fill (NSObject obj, NSView container, List<NSObject> made, int depth, Type skipAsSubview = null)
+		{
+			foreach (var p in Outlets (obj.GetType ())) {
+				if (p.GetIndexParameters ().Length > 0 || !p.CanRead || !p.CanWrite || p.GetValue (obj) != null)
+					continue;
+				var value = Create (p.PropertyType);
+				if (value == null)
+					continue;
+				p.SetValue (obj, value);
+				made.Add (value);
+				if (value is NSView view && container != null && view != container && p.PropertyType != skipAsSubview && view.Superview == null)
+					container.AddSubview (view);
+				if (depth < MaxDepth)
+					Fill (value, value as NSView, made, depth + 1);
+			}
+		}
+
+		/// <summary>A new object of the type: parameterless constructor, else (NSCoder), else (IntPtr).</summary>
+		internal static NSObject Create (Type type)
+		{
+			if (type.IsAbstract || !typeof (NSObject).IsAssignableFrom (type))
+				return null;
+			const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			NSObject o = null;
+			var ctor = type.GetConstructor (any, null, Type.EmptyTypes, null);
+			if (ctor != null)
+				o = (NSObject) ctor.Invoke (null);
+			else if ((ctor = type.GetConstructor (any, null, new [] { typeof (NSCoder) }, null)) != null)
+				o = (NSObject) ctor.Invoke (new object[] { new NSCoder () });
+			else if ((ctor = type.GetConstructor (any, null, new [] { typeof (IntPtr) }, null)) != null)
+				o = (NSObject) ctor.Invoke (new object[] { IntPtr.Zero });
+			if (o is NSMenu menu)
+				menu.FromNib = true;
+			if (o is NSMatrix matrix)
+				matrix.FromNib = true;
+			if (o is NSPopUpButton popup)
+				popup.Menu.FromNib = true;
+			return o;
+		}
+	}
+}

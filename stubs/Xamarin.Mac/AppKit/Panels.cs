@@ -1,0 +1,184 @@
+// Stand-in for Xamarin.Mac's AppKit dialogs and system services: NSAlert and NSOpenPanel/
+// NSSavePanel (printed as "[alert]" / "[open-panel]", answered from the console while a nested
+// loop waits) and NSWorkspace (what it opens is printed as "[open]").
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Foundation;
+
+namespace AppKit
+{
+	public enum NSAlertStyle : ulong { Warning = 0, Informational = 1, Critical = 2 }
+	public enum NSAlertButtonReturn : long { First = 1000, Second = 1001, Third = 1002 }
+
+	public class NSAlert : NSObject
+	{
+		readonly List<NSButton> _buttons = new List<NSButton> ();
+		nint? _answer;
+
+		/// <summary>The alert that waits for the console's "answer n", innermost first.</summary>
+		internal static readonly Stack<NSAlert> Waiting = new Stack<NSAlert> ();
+
+		public string MessageText { get; set; } = "";
+		public string InformativeText { get; set; } = "";
+		public NSAlertStyle AlertStyle { get; set; }
+		public NSImage Icon { get; set; }
+		public bool ShowsSuppressionButton { get; set; }
+		public NSButton SuppressionButton { get; } = new NSButton { Title = "Do not show this message again" };
+		public NSView AccessoryView { get; set; }
+		NSWindow _window;
+		public NSWindow Window => _window ?? (_window = new NSWindow { StandInName = "alert" });
+		public NSButton[] Buttons => _buttons.ToArray ();
+
+		public static NSAlert WithMessage (string message, string defaultButton, string alternateButton, string otherButton, string informativeText)
+		{
+			var a = new NSAlert { MessageText = message, InformativeText = informativeText ?? "" };
+			a.AddButton (defaultButton ?? "OK");
+			if (alternateButton != null) a.AddButton (alternateButton);
+			if (otherButton != null) a.AddButton (otherButton);
+			return a;
+		}
+
+		public NSButton AddButton (string title)
+		{
+			var b = new NSButton { Title = title ?? "", Tag = 1000 + _buttons.Count };
+			_buttons.Add (b);
+			return b;
+		}
+
+		/// <summary>Prints the alert and waits for "answer n"; returns 1000 + n - 1.</summary>
+		public nint RunModal ()
+		{
+			if (_buttons.Count == 0)
+				AddButton ("OK");
+			var buttons = string.Join ("  ", _buttons.Select ((b, i) => $"{i + 1}) {b.Title}"));
+			Console.WriteLine ($"[alert] {AlertStyle}: {MessageText}" + (string.IsNullOrEmpty (InformativeText) ? "" : " | " + InformativeText) + " | buttons: " + buttons);
+			lock (Waiting)
+				Waiting.Push (this);
+			try {
+				NSApplication.SharedApplication.RunNested (() => _answer.HasValue);
+			} finally {
+				lock (Waiting)
+					if (Waiting.Count > 0 && Waiting.Peek () == this)
+						Waiting.Pop ();
+			}
+			return _answer ?? (nint) (long) NSAlertButtonReturn.First;
+		}
+
+		public void BeginSheet (NSWindow window) => RunModal ();
+		public void BeginSheetForResponse (NSWindow window, Action<nint> onEnded) { var r = RunModal (); onEnded?.Invoke (r); }
+		public nint RunSheetModal (NSWindow window) => RunModal ();
+
+		/// <summary>Answers with button n (1-based).</summary>
+		internal bool Answer (int n)
+		{
+			if (n < 1 || n > _buttons.Count)
+				return false;
+			_answer = 1000 + n - 1;
+			MainLoop.Wake ();
+			return true;
+		}
+	}
+
+	public class NSSavePanel : NSWindow
+	{
+		nint? _result;
+
+		/// <summary>The panel that waits for the console's "choose" or "cancel", innermost first.</summary>
+		internal static readonly Stack<NSSavePanel> Waiting = new Stack<NSSavePanel> ();
+
+		public NSSavePanel () { StandInName = "panel"; }
+		public static NSSavePanel SavePanel => new NSSavePanel ();
+
+		public string Message { get; set; }
+		public string Prompt { get; set; }
+		public string NameFieldStringValue { get; set; }
+		public bool CanCreateDirectories { get; set; }
+		public string[] AllowedFileTypes { get; set; }
+		public bool ShowsHiddenFiles { get; set; }
+		public NSUrl DirectoryUrl { get; set; }
+		public NSUrl Url { get; protected set; }
+		public string Filename => Url?.Path;
+		/// <summary>The chosen path once the panel answered OK (else the start directory).</summary>
+		public string Directory => Url?.Path ?? DirectoryUrl?.Path;
+
+		protected virtual string Kind => "save-panel";
+		protected virtual string What => "save a file";
+
+		/// <summary>Prints the panel and waits for "choose PATH" (returns 1) or "cancel" (returns 0).</summary>
+		public virtual nint RunModal ()
+		{
+			_result = null;
+			Console.WriteLine ($"[{Kind}] " + (!string.IsNullOrEmpty (Message) ? Message : !string.IsNullOrEmpty (Title) ? Title : What) + (DirectoryUrl != null ? " start: " + DirectoryUrl.Path : "") + " | answer with: choose <path> | cancel");
+			lock (Waiting)
+				Waiting.Push (this);
+			try {
+				NSApplication.SharedApplication.RunNested (() => _result.HasValue);
+			} finally {
+				lock (Waiting)
+					if (Waiting.Count > 0 && Waiting.Peek () == this)
+						Waiting.Pop ();
+			}
+			return _result ?? 0;
+		}
+
+		public nint RunModal (string directory, string file) { if (directory != null) DirectoryUrl = NSUrl.FromFilename (directory); return RunModal (); }
+		public void BeginSheet (NSWindow window, Action<nint> onComplete) => onComplete?.Invoke (RunModal ());
+
+		internal virtual void Choose (string path)
+		{
+			Url = NSUrl.FromFilename (path);
+			_result = 1;
+			MainLoop.Wake ();
+		}
+
+		internal void Cancel ()
+		{
+			_result = 0;
+			MainLoop.Wake ();
+		}
+	}
+
+	public class NSOpenPanel : NSSavePanel
+	{
+		public NSOpenPanel () { StandInName = "open-panel"; }
+		public static NSOpenPanel OpenPanel => new NSOpenPanel ();
+
+		public bool CanChooseDirectories { get; set; }
+		public bool CanChooseFiles { get; set; } = true;
+		public bool AllowsMultipleSelection { get; set; }
+		public bool ResolvesAliases { get; set; } = true;
+		public NSUrl[] Urls => Url == null ? new NSUrl[0] : new [] { Url };
+		public string[] Filenames => Urls.Select (u => u.Path).ToArray ();
+
+		protected override string Kind => "open-panel";
+		protected override string What => CanChooseDirectories ? (CanChooseFiles ? "choose a file or folder" : "choose a folder") : "choose a file";
+	}
+
+	public enum NSWorkspaceLaunchOptions : ulong { Default = 0x00010000 }
+
+	public class NSRunningApplication : NSObject
+	{
+		public string LocalizedName { get; set; }
+		public string BundleIdentifier { get; set; }
+		public int ProcessIdentifier { get; set; }
+		public static NSRunningApplication CurrentApplication { get; } = new NSRunningApplication { LocalizedName = "FastFoto" };
+		public static NSRunningApplication[] GetRunningApplications (string bundleIdentifier) => new NSRunningApplication[0];
+		public bool Activate (ulong options) => true;
+		public bool Terminate () => true;
+	}
+
+	public class NSWorkspace : NSObject
+	{
+		public static NSWorkspace SharedWorkspace { get; } = new NSWorkspace ();
+
+		public bool OpenUrl (NSUrl url) { Console.WriteLine ("[open] " + url); return true; }
+		public bool OpenFile (string path) { Console.WriteLine ("[open] " + path); return true; }
+		public bool OpenFile (string path, string application) { Console.WriteLine ("[open] " + path + " with " + application); return true; }
+		public bool LaunchApplication (string name) { Console.WriteLine ("[open] application " + name); return true; }
+		public bool SelectFile (string path, string rootPath) { Console.WriteLine ("[open] reveal " + path); return true; }
+		public string FullPathForApplication (string name) => null;
+		public NSRunningApplication[] RunningApplications => new NSRunningApplication[0];
+		public NSImage IconForFile (string path) => new NSImage ();
+	}
+}

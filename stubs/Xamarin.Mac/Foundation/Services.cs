@@ -1,0 +1,263 @@
+// Stand-in for Xamarin.Mac's Foundation services that reach other programs or the system:
+// NSConnection (vended objects, called from the console), NSDistributedNotificationCenter
+// (posts are printed), NSAppleScript (printed, not run), NSAppleEventManager and
+// NSAppleEventDescriptor (events come from the console), NSUserNotification(Center) (printed),
+// NSUserDefaults (in memory), NSProcessInfo, NSHttpCookieStorage and NSUrlCache.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Foundation
+{
+	public class NSConnection : NSObject
+	{
+		internal static readonly Dictionary<string, NSObject> Services = new Dictionary<string, NSObject> ();
+
+		public string Name { get; private set; }
+		public NSObject RootObject { get; private set; }
+
+		/// <summary>Vends obj under name; the console's "call" command reaches it.</summary>
+		public static NSConnection CreateService (string name, NSObject root)
+		{
+			lock (Services)
+				Services [name] = root;
+			return new NSConnection { Name = name, RootObject = root };
+		}
+
+		public void Invalidate ()
+		{
+			lock (Services)
+				Services.Remove (Name);
+		}
+	}
+
+	public class NSNotificationCenter : NSObject
+	{
+		public static NSNotificationCenter DefaultCenter { get; } = new NSNotificationCenter ();
+		readonly List<Tuple<string, Action<NSNotification>>> _observers = new List<Tuple<string, Action<NSNotification>>> ();
+
+		public NSObject AddObserver (NSString name, Action<NSNotification> handler, NSObject fromObject = null)
+		{
+			_observers.Add (Tuple.Create ((string) name, handler));
+			return new NSObject ();
+		}
+
+		public virtual void PostNotificationName (string name, NSObject obj)
+		{
+			foreach (var o in _observers.Where (o => o.Item1 == name).ToList ())
+				o.Item2 (new NSNotification (name, obj));
+		}
+
+		public void RemoveObserver (NSObject observer) { }
+	}
+
+	public class NSDistributedNotificationCenter : NSNotificationCenter
+	{
+		public static NSDistributedNotificationCenter DefaultCenter { get; } = new NSDistributedNotificationCenter ();
+
+		public void PostNotificationName (string name, string anObject, NSDictionary userInfo, bool deliverImmediately)
+		{
+			Console.WriteLine ("[distributed-notification] " + name + (anObject != null ? " object=" + anObject : "") + (userInfo != null ? " " + userInfo : ""));
+		}
+
+		public void PostNotificationName (string name, string anObject, NSDictionary userInfo)
+			=> PostNotificationName (name, anObject, userInfo, false);
+
+		public override void PostNotificationName (string name, NSObject obj) => PostNotificationName (name, obj?.ToString (), null, false);
+	}
+
+	public class NSAppleScript : NSObject
+	{
+		public NSAppleScript (string source) { Source = source; }
+		public string Source { get; }
+
+		/// <summary>Nothing runs AppleScript here: the script is printed and succeeds.</summary>
+		public NSAppleEventDescriptor ExecuteAndReturnError (out NSDictionary errorInfo)
+		{
+			Console.WriteLine ("[applescript] " + (Source ?? "").Replace ("\r", "").Replace ("\n", " \\n "));
+			errorInfo = null;
+			return new NSAppleEventDescriptor ("");
+		}
+	}
+
+	public enum AEEventClass : uint { }
+	public enum AEEventID : uint { }
+
+	public class NSAppleEventDescriptor : NSObject
+	{
+		readonly Dictionary<uint, NSAppleEventDescriptor> _params = new Dictionary<uint, NSAppleEventDescriptor> ();
+
+		public NSAppleEventDescriptor () { }
+		public NSAppleEventDescriptor (string value) { StringValue = value; }
+		public NSAppleEventDescriptor (uint eventClass, uint eventID) { EventClass = eventClass; EventID = eventID; }
+
+		public uint EventClass { get; }
+		public uint EventID { get; }
+		public string StringValue { get; }
+		public int Int32Value {
+			get {
+				int.TryParse (StringValue, out int v);
+				return v;
+			}
+		}
+		public bool BooleanValue => StringValue == "1" || string.Equals (StringValue, "true", StringComparison.OrdinalIgnoreCase);
+
+		public static NSAppleEventDescriptor DescriptorWithString (string s) => new NSAppleEventDescriptor (s);
+		public NSAppleEventDescriptor DescriptorForKeyword (uint keyword) => _params.TryGetValue (keyword, out var d) ? d : null;
+		public NSAppleEventDescriptor ParamDescriptorForKeyword (uint keyword) => DescriptorForKeyword (keyword);
+		public void SetParamDescriptorforKeyword (NSAppleEventDescriptor d, uint keyword) => _params [keyword] = d;
+		public void SetDescriptorforKeyword (NSAppleEventDescriptor d, uint keyword) => _params [keyword] = d;
+		public override string ToString () => StringValue ?? $"event {EventClass}/{EventID}";
+	}
+
+	public class NSAppleEventManager : NSObject
+	{
+		internal readonly Dictionary<Tuple<uint, uint>, Tuple<NSObject, ObjCRuntime.Selector>> Handlers = new Dictionary<Tuple<uint, uint>, Tuple<NSObject, ObjCRuntime.Selector>> ();
+
+		public static NSAppleEventManager SharedAppleEventManager { get; } = new NSAppleEventManager ();
+
+		public void SetEventHandler (NSObject handler, ObjCRuntime.Selector handleEventSelector, AEEventClass eventClass, AEEventID eventID)
+		{
+			lock (Handlers)
+				Handlers [Tuple.Create ((uint) eventClass, (uint) eventID)] = Tuple.Create (handler, handleEventSelector);
+		}
+
+		public void RemoveEventHandler (AEEventClass eventClass, AEEventID eventID)
+		{
+			lock (Handlers)
+				Handlers.Remove (Tuple.Create ((uint) eventClass, (uint) eventID));
+		}
+	}
+
+	public class NSUserNotification : NSObject
+	{
+		public static readonly NSString NSUserNotificationDefaultSoundName = new NSString ("DefaultSoundName");
+		public string Title { get; set; }
+		public string Subtitle { get; set; }
+		public string InformativeText { get; set; }
+		public bool HasActionButton { get; set; }
+		public string ActionButtonTitle { get; set; } = "Show";
+		public string OtherButtonTitle { get; set; } = "Close";
+		public string SoundName { get; set; }
+		public NSDate DeliveryDate { get; set; }
+		public NSDictionary UserInfo { get; set; }
+		public string Identifier { get; set; }
+		public bool Presented { get; internal set; }
+	}
+
+	public class UNCDidActivateNotificationEventArgs : EventArgs
+	{
+		public UNCDidActivateNotificationEventArgs (NSUserNotification notification) { Notification = notification; }
+		public NSUserNotification Notification { get; }
+	}
+
+	public class UNCDidDeliverNotificationEventArgs : EventArgs
+	{
+		public UNCDidDeliverNotificationEventArgs (NSUserNotification notification) { Notification = notification; }
+		public NSUserNotification Notification { get; }
+	}
+
+	public delegate bool UNCShouldPresentNotification (NSUserNotificationCenter center, NSUserNotification notification);
+
+	public class NSUserNotificationCenter : NSObject
+	{
+		readonly List<NSUserNotification> _delivered = new List<NSUserNotification> ();
+
+		public static NSUserNotificationCenter DefaultUserNotificationCenter { get; } = new NSUserNotificationCenter ();
+
+		public UNCShouldPresentNotification ShouldPresentNotification { get; set; }
+		public event EventHandler<UNCDidActivateNotificationEventArgs> DidActivateNotification;
+		public event EventHandler<UNCDidDeliverNotificationEventArgs> DidDeliverNotification;
+
+		public NSUserNotification[] DeliveredNotifications { get { lock (_delivered) return _delivered.ToArray (); } }
+
+		/// <summary>Printed at once with its number; the console's "notification n" activates it.</summary>
+		public void ScheduleNotification (NSUserNotification n) => DeliverNotification (n);
+
+		public void DeliverNotification (NSUserNotification n)
+		{
+			int index;
+			lock (_delivered) {
+				_delivered.Add (n);
+				index = _delivered.Count;
+			}
+			n.Presented = true;
+			Console.WriteLine ($"[notification] {index}: {n.Title}: {n.InformativeText}" + (n.HasActionButton ? $" [{n.ActionButtonTitle}]" : ""));
+			DidDeliverNotification?.Invoke (this, new UNCDidDeliverNotificationEventArgs (n));
+		}
+
+		public void RemoveDeliveredNotification (NSUserNotification n) { lock (_delivered) _delivered.Remove (n); }
+		public void RemoveAllDeliveredNotifications () { lock (_delivered) _delivered.Clear (); }
+
+		internal void Activate (NSUserNotification n) => DidActivateNotification?.Invoke (this, new UNCDidActivateNotificationEventArgs (n));
+	}
+
+	public enum NSUserDefaultsType { UserName, SuiteName }
+
+	public class NSUserDefaults : NSObject
+	{
+		static readonly Dictionary<string, Dictionary<string, NSObject>> _suites = new Dictionary<string, Dictionary<string, NSObject>> ();
+		readonly Dictionary<string, NSObject> _values;
+
+		public NSUserDefaults () : this ("", NSUserDefaultsType.SuiteName) { }
+		public NSUserDefaults (string name, NSUserDefaultsType type)
+		{
+			lock (_suites) {
+				if (!_suites.TryGetValue (name ?? "", out _values))
+					_suites [name ?? ""] = _values = new Dictionary<string, NSObject> ();
+			}
+		}
+
+		public static NSUserDefaults StandardUserDefaults { get; } = new NSUserDefaults ();
+
+		public NSObject this [string key] { get { lock (_values) return _values.TryGetValue (key, out var v) ? v : null; } set { SetValueForKey (value, new NSString (key)); } }
+		public override NSObject ValueForKey (NSString key) => this [key];
+		public override void SetValueForKey (NSObject value, NSString key) { lock (_values) _values [key] = value; }
+		public void SetBool (bool value, string key) => SetValueForKey (new NSNumber (value), new NSString (key));
+		public void SetInt (nint value, string key) => SetValueForKey (new NSNumber (value), new NSString (key));
+		public void SetString (string value, string key) => SetValueForKey (new NSString (value), new NSString (key));
+		public bool BoolForKey (string key) => (this [key] as NSNumber)?.BoolValue ?? false;
+		public nint IntForKey (string key) => (this [key] as NSNumber)?.NIntValue ?? 0;
+		public string StringForKey (string key) => this [key]?.ToString ();
+		public void RemoveObject (string key) { lock (_values) _values.Remove (key); }
+		public bool Synchronize () => true;
+	}
+
+	public struct NSOperatingSystemVersion
+	{
+		public nint Major, Minor, PatchVersion;
+		public NSOperatingSystemVersion (nint major, nint minor, nint patch) { Major = major; Minor = minor; PatchVersion = patch; }
+	}
+
+	public class NSProcessInfo : NSObject
+	{
+		public static NSProcessInfo ProcessInfo { get; } = new NSProcessInfo ();
+		/// <summary>Claims macOS 10.15, a version the app supports.</summary>
+		public NSOperatingSystemVersion OperatingSystemVersion => new NSOperatingSystemVersion (10, 15, 0);
+		public string ProcessName => System.Diagnostics.Process.GetCurrentProcess ().ProcessName;
+		public int ProcessIdentifier => System.Diagnostics.Process.GetCurrentProcess ().Id;
+		public string[] Arguments => Environment.GetCommandLineArgs ();
+	}
+
+	public class NSHttpCookie : NSObject
+	{
+		public string Name { get; set; }
+		public string Value { get; set; }
+		public string Domain { get; set; }
+	}
+
+	public class NSHttpCookieStorage : NSObject
+	{
+		readonly List<NSHttpCookie> _cookies = new List<NSHttpCookie> ();
+		public static NSHttpCookieStorage SharedStorage { get; } = new NSHttpCookieStorage ();
+		public NSHttpCookie[] Cookies => _cookies.ToArray ();
+		public void DeleteCookie (NSHttpCookie cookie) => _cookies.Remove (cookie);
+		public void SetCookie (NSHttpCookie cookie) => _cookies.Add (cookie);
+	}
+
+	public class NSUrlCache : NSObject
+	{
+		public static NSUrlCache SharedCache { get; } = new NSUrlCache ();
+		public void RemoveAllCachedResponses () { }
+	}
+}
