@@ -61,10 +61,10 @@ namespace FastFotoMac
                     CheckInstalledByQuery(_bundleIdDCP, _pathDCP, PushButtonProgram.MivolixDocumentCapturePro);
                     CheckInstalledByQuery(_bundleIdScanSmart, _pathScanSmart, PushButtonProgram.MivolixScanSmart);
                     CheckInstalledByQuery(_bundleIdABBYY, _pathABBYY, PushButtonProgram.MivolixAbbyy);
-                    // A button binding to a program that is no longer present is cleared. This
-                    // runs after the checks above, so it sees this pass's results.
+                    // A button binding to another program that is no longer present is cleared.
+                    // This runs after the checks above, so it sees this pass's results.
                     PushButtonProgram oldProgram = ConfigManager.bindedPushButtonProgram;
-                    if (oldProgram != PushButtonProgram.none && !DoIsProgramInstalled(oldProgram))
+                    if (oldProgram != PushButtonProgram.none && oldProgram != PushButtonProgram.MivolixFastFoto && !DoIsProgramInstalled(oldProgram))
                     {
                         ConfigManager.bindedPushButtonProgram = PushButtonProgram.none;
                     }
