@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using FastFotoCore.ScanJob.MetaData;
+using Xunit;
+
+namespace FastFoto.Tests
+{
+	/// <summary>
+	/// Runs the built app (out/FastFotoMac/FastFotoMac.exe) with a config of its own, feeds the
+	/// stand-in console the given commands and returns what it printed.
+	/// </summary>
+	public class App
+	{
+		public static readonly string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
+
+		public readonly string home = Path.Combine(Path.GetTempPath(), "fastfoto-app-" + Guid.NewGuid().ToString("N"));
+		public readonly string photos;
+		public readonly string feeder;
+
+		public App(string config = "{}", params string[] feederPhotos)
+		{
+			photos = Path.Combine(home, "photos");
+			feeder = Path.Combine(home, "feeder");
+			Directory.CreateDirectory(Path.Combine(home, "Mivolix", "FastFoto"));
+			Directory.CreateDirectory(feeder);
+			File.WriteAllText(Path.Combine(home, "Mivolix", "FastFoto", "config.json"),
+				config.Replace("PHOTOS", photos.Replace("\\", "\\\\")));
+			var random = new Random(feederPhotos.Length);
+			foreach (var name in feederPhotos)
+				using (var bitmap = new Bitmap(60, 40))
+				{
+					using (var graphics = Graphics.FromImage(bitmap))
+					{
+						graphics.Clear(Color.FromArgb(random.Next(256), random.Next(256), random.Next(256)));
+						graphics.FillEllipse(Brushes.Yellow, 10, 5, 30, 20);
+					}
+					bitmap.Save(Path.Combine(feeder, name), ImageFormat.Jpeg);
+				}
+		}
+
+		public string Run(params string[] commands)
+		{
+			var start = new ProcessStartInfo("mono", Path.Combine(root, "out", "FastFotoMac", "FastFotoMac.exe")) {
+				UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
+			};
+			start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
+			start.EnvironmentVariables["FASTFOTO_FEEDER"] = feeder;
+			start.EnvironmentVariables["PATH"] = Path.Combine(root, "stubs", "macos") + ":" + Environment.GetEnvironmentVariable("PATH");
+			using (var process = Process.Start(start))
+			{
+				var error = process.StandardError.ReadToEndAsync();
+				process.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+				process.StandardInput.Close();
+				var output = process.StandardOutput.ReadToEndAsync();
+				Assert.True(process.WaitForExit(120000), "the app did not quit");
+				return output.Result + error.Result;
+			}
+		}
+
+		public const string completed = "{\"is_configuration_completed\": true, \"path_to_save_photo\": \"PHOTOS\", \"should_scan_photo_back\": true}";
+	}
+
+	public class AppStartTests
+	{
+		[Fact]
+		public void NewConfigShowsTheSetupWindow()
+		{
+			var output = new App().Run("wait detect_scanner", "windows");
+			Assert.Contains("WindowSetupController window_setup showing ViewSetupDetectScannerController", output);
+			Assert.DoesNotContain("window_main", output);
+			Assert.Contains("[app] terminated", output);
+		}
+
+		[Fact]
+		public void CompletedConfigShowsTheMainWindowAndTrayIcon()
+		{
+			var output = new App(App.completed).Run("wait window_main", "windows", "show window_main");
+			Assert.Contains("status-item", output);
+			Assert.Contains("WindowMainController window_main", output);
+			Assert.Contains("labelButtonScan = NSTextField text \"Scan\"", output);
+			Assert.DoesNotContain("[alert]", output);
+		}
+
+		[Fact]
+		public void ErrorDialogFromAScanThreadWaitsForTheAnswer()
+		{
+			// An empty feeder fails in the scan helper; its error reaches the app on the
+			// transport's thread, which waits on the dialog before it ends the scan.
+			var output = new App(App.completed).Run("wait window_main", "press window_main OnClickScan:",
+				"wait scan_name_file", "press window_scan OnClickBeginScanning:", "wait alert", "sleep 1",
+				"windows", "answer 1", "wait !window_scan");
+			var alert = output.IndexOf("[alert]");
+			Assert.Contains("NOMEDIA", output.Substring(alert));
+			Assert.True(output.IndexOf("WindowScanController window_scan", alert) > alert);
+			Assert.Contains("wait: gone: window_scan", output);
+		}
+	}
+
+	public class ScanTests
+	{
+		[Fact]
+		public void BatchSavesNumberedPhotosWithMetadataAndOpensTheViewer()
+		{
+			var app = new App(App.completed, "1.jpg", "2.jpg", "2_b.jpg", "3.jpg");
+			var output = app.Run("wait window_main", "press window_main OnClickScan:", "wait scan_name_file",
+				"set window_scan textFieldSubject Beach", "set window_scan comboBoxYears 1987",
+				"press window_scan OnClickBeginScanning:", "wait scan_repeat", "show window_scan",
+				"press window_scan OnDoneScanClick:", "wait !window_scan");
+			Assert.Contains("label_foto_count = NSTextField text \"3 photos scanned\"", output);
+			var folder = Path.Combine(app.photos, "1987_Beach");
+			Assert.Contains("[open] -b com.apple.Finder " + folder, output);
+			var names = Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+			Assert.Equal(new[] { "1987_Beach_0001.jpg", "1987_Beach_0001_a.jpg", "1987_Beach_0002.jpg", "1987_Beach_0002_a.jpg",
+				"1987_Beach_0002_a_b.jpg", "1987_Beach_0002_b.jpg", "1987_Beach_0003.jpg", "1987_Beach_0003_a.jpg" }, names);
+			using (var stream = File.OpenRead(Path.Combine(folder, "1987_Beach_0002_a_b.jpg")))
+			{
+				var meta = MetaDataEditor.GetCustomMetadata(stream);
+				Assert.True(meta.isScanned && meta.isBack && meta.isAutoEnh);
+				Assert.Contains("Beach", MetaDataEditor.GetTags(stream));
+			}
+		}
+	}
+}
