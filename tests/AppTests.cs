@@ -123,5 +123,25 @@ namespace FastFoto.Tests
 				Assert.Contains("Beach", MetaDataEditor.GetTags(stream));
 			}
 		}
+			[Fact]
+		public void NumberingContinuesAfterPhotosAlreadyInTheFolder()
+		{
+			var app = new App(App.completed, "1.jpg");
+			Directory.CreateDirectory(app.photos);
+			File.WriteAllText(Path.Combine(app.photos, "FastFoto_0007.jpg"), "");
+			app.Run("wait window_main", "press window_main OnClickScan:", "wait scan_name_file",
+				"press window_scan OnClickBeginScanning:", "wait scan_repeat", "press window_scan OnDoneScanClick:", "wait !window_scan");
+			Assert.True(File.Exists(Path.Combine(app.photos, "FastFoto_0008_a.jpg")));
+		}
+
+		[Fact]
+		public void ClosingTheScanWindowWhileScanningCancelsTheJob()
+		{
+			var app = new App(App.completed, Enumerable.Range(10, 40).Select(n => n + ".jpg").ToArray());
+			var output = app.Run("wait window_main", "press window_main OnClickScan:", "wait scan_name_file",
+				"press window_scan OnClickBeginScanning:", "wait scan_progress", "sleep 1", "close window_scan", "wait !window_scan");
+			Assert.Contains("wait: gone: window_scan", output);
+			Assert.InRange(Directory.GetFiles(app.photos, "*_a.jpg").Length, 1, 39);
+		}
 	}
 }
