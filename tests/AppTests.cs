@@ -49,6 +49,7 @@ namespace FastFoto.Tests
 			};
 			start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
 			start.EnvironmentVariables["FASTFOTO_FEEDER"] = feeder;
+			start.EnvironmentVariables["HOME"] = home;
 			start.EnvironmentVariables["PATH"] = Path.Combine(root, "stubs", "macos") + ":" + Environment.GetEnvironmentVariable("PATH");
 			using (var process = Process.Start(start))
 			{

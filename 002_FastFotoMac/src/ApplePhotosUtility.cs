@@ -64,9 +64,7 @@ namespace FastFotoMac
 			else
 				destinationType = "album";
 
-			// Aggregate without a seed throws on an empty list, so callers must pass at least one
-			// path.
-			string pathsStr = pathsToPhotos.Select(it => "\"" + EscapeAppleScriptString(it.Replace("/", "//")) + "\"").Aggregate((seed, itPath) => seed = seed + "," + itPath);
+			string pathsStr = string.Join(",", pathsToPhotos.Select(it => "\"" + EscapeAppleScriptString(it.Replace("/", "//")) + "\""));
 
 			// The script is assembled as begin, one app-specific block, then end; the handler
 			// defined in the end block is called from the middle block.

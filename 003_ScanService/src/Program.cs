@@ -291,6 +291,8 @@ namespace ScanService
 
         void NegotiateCapabilities()
         {
+            // This helper outlives a scan, so the app's config file is read again here.
+            ConfigManager.Init();
             TwainRequest protocol = new TwainRequest();
 
             protocol.dat = TWAIN.DAT.CAPABILITY;

@@ -262,9 +262,9 @@ namespace FastFotoCore.ScanJob.MetaData
 					}
 				}
 				foreach (XmlNode node in doc.GetElementsByTagName("dc:description")) {
-					// InnerXml is used, so escaped characters stay in entity form, matching how
-					// AddMetaInfo escapes the caption.
-					string caption = node.InnerXml;
+					// InnerText undoes the escaping done by AddMetaInfo, so a caption written back
+					// with new tags is not escaped twice.
+					string caption = node.InnerText;
 					if (!string.IsNullOrEmpty(caption))
 						textCaption.text = caption;
 				}
