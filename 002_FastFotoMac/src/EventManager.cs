@@ -50,13 +50,14 @@ namespace FastFotoMac
         }
 
         /// <summary>
-        /// Any call after the startup wait has ended dispatches a press to the main thread.
+        /// A call from the supported scanner after the startup wait has ended dispatches a press
+        /// to the main thread.
         /// </summary>
         public static void HandleCallback(bool isButtonPushed)
         {
             Log.Debug("push_button", "push button press isButtonPushed {0} isWaitingForCallback: {1}", isButtonPushed, _isWaitingForCallback);
 
-            if (!_isWaitingForCallback)
+            if (!_isWaitingForCallback && isButtonPushed)
             {
                 NSApplication.SharedApplication.BeginInvokeOnMainThread(MacLaunchUtility.OnPushButtonPress);
             }

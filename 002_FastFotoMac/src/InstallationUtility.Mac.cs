@@ -103,8 +103,8 @@ namespace FastFotoMac
         }
 
         /// <summary>
-        /// Throws if the program was not found on the last poll. Otherwise it starts the stored
-        /// path with Process.
+        /// Throws if the program was not found on the last poll. Otherwise it opens the stored
+        /// path with "open".
         /// </summary>
         protected override void DoLaunchProgram(PushButtonProgram program)
         {
@@ -114,7 +114,8 @@ namespace FastFotoMac
             }
 
             Process process = new Process();
-            process.StartInfo.FileName = installationPaths[program];
+            process.StartInfo.FileName = "open";
+            process.StartInfo.Arguments = "\"" + installationPaths[program] + "\"";
             process.Start();
         }
 

@@ -60,9 +60,9 @@ namespace FastFotoMac
 		[Action ("buttonNext:")]
 		void buttonNext (NSObject sender)
 		{
-			// Process.Start hands the URL to the system, which opens it in the default browser;
-			// the window then closes.
-			using (Process proc = Process.Start("https://support.vendor.example/software-updater"))
+			// "open" hands the URL to the system, which opens it in the default browser; the
+			// window then closes.
+			using (Process proc = Process.Start("open", "https://support.vendor.example/software-updater"))
 			{
 			}
 			Close();

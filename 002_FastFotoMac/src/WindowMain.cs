@@ -439,13 +439,13 @@ namespace FastFotoMac
         [Action ("OnClickGetStartedReceiptOrganizer:")]
         void OnClickGetStartedReceiptOrganizer (NSObject sender)
         {
-            Process.Start ("https://receipts.example/#/");
+            Process.Start ("open", "https://receipts.example/#/");
         }
 
         [Action ("OnClickHyperlinkFFWebsite:")]
         void OnClickHyperlinkFFWebsite (NSObject sender)
         {
-            Process.Start ("http://photos.example/getstarted");
+            Process.Start ("open", "http://photos.example/getstarted");
         }
 
         [Action ("OnClickDropbox:")]
@@ -492,7 +492,7 @@ namespace FastFotoMac
         [Action ("OnClickHelp:")]
         void OnClickHelp (NSObject sender)
         {
-            Process.Start (ConfigConstant.urlHelp);
+            Process.Start ("open", ConfigConstant.urlHelp);
         }
 
         /// <summary>

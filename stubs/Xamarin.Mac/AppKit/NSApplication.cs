@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Mac's AppKit.NSApplication and NSApplicationDelegate. Main creates the
-// entry assembly's NSApplicationDelegate subclass, calls WillFinishLaunching and
-// DidFinishLaunching, starts the text console (StandInConsole) and runs the main loop on the
-// calling thread until Terminate. Modal sessions are nested loops.
+// entry assembly's NSApplicationDelegate subclass, starts the text console (StandInConsole), calls
+// WillFinishLaunching and DidFinishLaunching and runs the main loop on the calling thread until
+// Terminate. Modal sessions are nested loops.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,9 +65,9 @@ namespace AppKit
 			var type = entry?.GetTypes ().FirstOrDefault (t => typeof (NSApplicationDelegate).IsAssignableFrom (t) && !t.IsAbstract);
 			if (app.Delegate == null && type != null)
 				app.Delegate = (NSApplicationDelegate) Activator.CreateInstance (type, true);
+			StandInConsole.Start ();
 			app.Delegate?.WillFinishLaunching (new NSNotification ("NSApplicationWillFinishLaunchingNotification", app));
 			app.Delegate?.DidFinishLaunching (new NSNotification ("NSApplicationDidFinishLaunchingNotification", app));
-			StandInConsole.Start ();
 			app.Run ();
 		}
 

@@ -31,7 +31,9 @@
 //                                    {"key": value} -> NSDictionary, null
 //   event <class> <id> [<key>=<value> ...]  send an Apple event to the handler registered with
 //                                    NSAppleEventManager.SetEventHandler; class, id and keys are
-//                                    numbers or four-character codes, values are strings
+//                                    numbers or four-character codes, values are strings; one sent
+//                                    before the handler exists (first line: a launch by the event)
+//                                    is held and delivered when the handler is registered
 //   wait <win|ViewClass|view name|alert|panel> [seconds]   block until it shows (default 30 s);
 //                                    "wait !<...>" blocks until it is gone
 //   sleep <seconds>                  pause the script
@@ -76,6 +78,8 @@ namespace AppKit
 				try {
 					if (verb == "wait")
 						Wait (words);
+					else if (verb == "event")
+						AppleEvent (words);
 					else if (verb == "sleep")
 						Thread.Sleep (TimeSpan.FromSeconds (double.Parse (words [1], CultureInfo.InvariantCulture)));
 					else
@@ -177,9 +181,6 @@ namespace AppKit
 				break;
 			case "call":
 				Call (Arg (w, 1), Arg (w, 2), Rest (line, 3));
-				break;
-			case "event":
-				AppleEvent (w);
 				break;
 			case "quit":
 			case "q":
@@ -706,15 +707,14 @@ namespace AppKit
 			throw new Exception ("'" + s + "' is neither a number nor a four-character code");
 		}
 
+		/// <summary>
+		/// An event sent before the app has registered its handler (e.g. the first input line: the
+		/// app launched by the event) is held and delivered when SetEventHandler registers it.
+		/// </summary>
 		static void AppleEvent (List<string> w)
 		{
 			uint cls = Code (Arg (w, 1)), id = Code (Arg (w, 2));
 			Tuple<NSObject, ObjCRuntime.Selector> handler;
-			var manager = NSAppleEventManager.SharedAppleEventManager;
-			lock (manager.Handlers)
-				manager.Handlers.TryGetValue (Tuple.Create (cls, id), out handler);
-			if (handler == null)
-				throw new Exception ($"no handler registered for Apple event {cls}/{id}");
 			var ev = new NSAppleEventDescriptor (cls, id);
 			foreach (var kv in w.Skip (3)) {
 				int eq = kv.IndexOf ('=');
@@ -722,6 +722,19 @@ namespace AppKit
 					throw new Exception ("keyword parameters are written key=value");
 				ev.SetParamDescriptorforKeyword (new NSAppleEventDescriptor (kv.Substring (eq + 1)), Code (kv.Substring (0, eq)));
 			}
+			var manager = NSAppleEventManager.SharedAppleEventManager;
+			lock (manager.Handlers) {
+				if (!manager.Handlers.TryGetValue (Tuple.Create (cls, id), out handler)) {
+					manager.Held.Add (ev);
+					Say ($"Apple event {cls}/{id} held until a handler is registered");
+					return;
+				}
+			}
+			RunOnMain (() => DeliverAppleEvent (handler, ev));
+		}
+
+		internal static void DeliverAppleEvent (Tuple<NSObject, ObjCRuntime.Selector> handler, NSAppleEventDescriptor ev)
+		{
 			var action = Actions (handler.Item1.GetType ()).FirstOrDefault (a => a.Item1 == handler.Item2.Name);
 			if (action == null)
 				throw new Exception ("the handler has no method exported as " + handler.Item2.Name);

@@ -116,10 +116,19 @@ namespace Foundation
 
 		public static NSAppleEventManager SharedAppleEventManager { get; } = new NSAppleEventManager ();
 
+		internal readonly List<NSAppleEventDescriptor> Held = new List<NSAppleEventDescriptor> ();
+
+		/// <summary>Registers the handler, then delivers to it the events held for it (sent before it existed).</summary>
 		public void SetEventHandler (NSObject handler, ObjCRuntime.Selector handleEventSelector, AEEventClass eventClass, AEEventID eventID)
 		{
-			lock (Handlers)
+			List<NSAppleEventDescriptor> held;
+			lock (Handlers) {
 				Handlers [Tuple.Create ((uint) eventClass, (uint) eventID)] = Tuple.Create (handler, handleEventSelector);
+				held = Held.FindAll (e => e.EventClass == (uint) eventClass && e.EventID == (uint) eventID);
+				Held.RemoveAll (held.Contains);
+			}
+			foreach (var e in held)
+				AppKit.StandInConsole.DeliverAppleEvent (Tuple.Create (handler, handleEventSelector), e);
 		}
 
 		public void RemoveEventHandler (AEEventClass eventClass, AEEventID eventID)
