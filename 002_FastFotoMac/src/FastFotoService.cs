@@ -556,14 +556,14 @@ namespace FastFotoMac
 			try
 			{
 				using (WebClient client = new WebClient())
-				using (client.OpenRead("http://www.google.com"))
+				using (client.OpenRead(ConfigManager.internetCheckUrl))
 				{
 					return true;
 				}
 			}
 			catch (Exception ex)
 			{
-				Log.Debug("internet_check", "Couls not connect to the http://www.google.com \n Exception: " + ex);
+				Log.Debug("internet_check", "Couls not connect to the " + ConfigManager.internetCheckUrl + " \n Exception: " + ex);
 				return false;
 			}
 		}

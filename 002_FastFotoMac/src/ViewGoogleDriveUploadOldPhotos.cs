@@ -183,10 +183,8 @@ namespace FastFotoMac
             GoogleDriveUtility.eventOnPhotoUploaded -= OnPhotoUploaded;
             GoogleDriveUtility.eventOnPhotoUploadingCompleted -= OnUploadingPhotosCompleted;
 
-            // Shows the done view inside the Google Drive window and then hides that same window.
+            // Shows the done view inside the Google Drive window; its OK hides the window.
             Ui.UiManager.instance.ShowView("cloud_service_sync_done", "window_google_drive", "google_drive");
-
-            Ui.UiManager.instance.HideWindow("window_google_drive");
         }
 
         /// <summary>

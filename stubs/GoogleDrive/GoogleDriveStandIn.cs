@@ -2,13 +2,15 @@
 // GoogleDriveUtility makes: an HTTP server on 127.0.0.1. It issues tokens for any authorization
 // code and fresh access tokens for a refresh token it issued, finds and creates folders, and keeps
 // uploaded files in a folder on disk (a Drive folder is a subfolder there). Drive calls need a
-// valid bearer token; an unknown or expired one gets 401, as Drive answers.
+// valid bearer token; an unknown or expired one gets 401, as Drive answers. "GET /" stands in for
+// Google's home page, the program's internet check ("internet_check_url").
 //
 // Usage: mono GoogleDriveStandIn.exe <port> <storage folder> [expires_in seconds, default 3600]
 // Point the program's config.json at it:
 //   "google_drive_token_url":  "http://127.0.0.1:<port>/token"
 //   "google_drive_api_url":    "http://127.0.0.1:<port>/drive/v3"
 //   "google_drive_upload_url": "http://127.0.0.1:<port>/upload/drive/v3"
+//   "internet_check_url":      "http://127.0.0.1:<port>/"
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -104,6 +106,13 @@ namespace GoogleDriveStandIn
 			if (method == "POST" && path == "/token")
 			{
 				HandleToken(context);
+				return;
+			}
+
+			// Google's home page, which the program fetches to tell whether it is online.
+			if (method == "GET" && path == "/")
+			{
+				Answer(context, 200, new JObject());
 				return;
 			}
 

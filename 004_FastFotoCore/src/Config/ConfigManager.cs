@@ -1321,6 +1321,14 @@ namespace FastFotoCore.Config
 			get { return TryGetValue("google_drive_upload_url", "https://www.googleapis.com/upload/drive/v3"); }
 		}
 
+		/// <summary>
+		/// The address fetched to tell whether the internet can be reached.
+		/// </summary>
+		public static string internetCheckUrl
+		{
+			get { return TryGetValue("internet_check_url", "http://www.google.com"); }
+		}
+
 		//
 		// Facebook Services
 		//

@@ -62,7 +62,8 @@ namespace FastFotoCore {
 		/// <summary>
 		/// Shows the google_login page and completes when its window is hidden. The page hands the
 		/// authorization code to ExchangeAuthorizationCode before hiding the window; without a code
-		/// nothing is configured.
+		/// nothing is configured. A new account then goes through the setup views, as Dropbox's
+		/// configurator does, and this completes when their window is hidden.
 		/// </summary>
 		public static async Task Login () {
 			Log.Debug ("google_drive", "Login");
@@ -74,6 +75,11 @@ namespace FastFotoCore {
 			}
 
 			Log.Debug ("google_drive", "Login finished. isGoogleDriveConfigured : {0}", ConfigManager.isGoogleDriveConfigured);
+
+			if (ConfigManager.isGoogleDriveConfigured) {
+				UiManager.instance.ShowView ("google_drive_what_photo_copy", "window_google_drive", true);
+				UiManager.instance.ShowWindow ("window_google_drive");
+			}
 		}
 
 		/// <summary>
