@@ -144,9 +144,9 @@ namespace FastFotoMac
 					
 					string url = String.Format ("https://www.facebook.com/photo.php?fbid={0}&makeprofile=1",result.id);
 					Log.Debug ("FacebookParams", "uploaded photo url" + url);	
-					// Reports total and completed counts, for example 5 photos after the second
-					// upload gives (5, 2).
-					onUploadProgressUpdate (photosPaths.Count, i + 1);
+					// Reports completed and total counts, for example 5 photos after the second
+					// upload gives (2, 5).
+					onUploadProgressUpdate (i + 1, photosPaths.Count);
 				}
 			}
 			catch (FacebookOAuthException _)
@@ -178,7 +178,7 @@ namespace FastFotoMac
 
 		public void ShowUserTimeline()
 		{
-			System.Diagnostics.Process.Start("https://www.facebook.com/" + _userId);
+			System.Diagnostics.Process.Start("open", "https://www.facebook.com/" + _userId);
 		}
 
 		/// <summary>

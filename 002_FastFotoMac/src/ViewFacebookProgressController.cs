@@ -89,6 +89,8 @@ namespace FastFotoMac
 			// Unsubscribes so the model no longer refers to this controller.
 			_model.onUploadCompleted -= OnUploadCompleted;
 			_model.onUploadProgressUpdate -= OnUploadProgressUpdate;
+
+			UiManager.instance.ShowView("facebook_done", "window_facebook_share", _model);
 		}
 
 		void UpdateProgressText()

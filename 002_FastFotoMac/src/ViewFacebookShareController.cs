@@ -9,6 +9,7 @@ using AppKit;
 using FastFotoCore.Ui.UiInterface;
 using FastFotoCore.Ui;
 using FastFotoCore.Config;
+using FastFotoCore.Localization;
 
 namespace FastFotoMac
 {

@@ -19,7 +19,8 @@ namespace FastFotoMac
 	{
 		Dictionary<string, Func<WindowModelBrowserBase>> _dictPageModels = new Dictionary<string, Func<WindowModelBrowserBase>>
 		{
-			{ BrowserPageName.googleLogin, () => new WindowModalGoogleLogin() }
+			{ BrowserPageName.googleLogin, () => new WindowModalGoogleLogin() },
+			{ BrowserPageName.facebookLogin, () => new WindowModalFacebookLogin() }
 		};
 
 		WindowModelBrowserBase _pageModel;

@@ -94,8 +94,8 @@ namespace FastFotoMac
 			if (uri != null && uri.AbsoluteUri.StartsWith(_redirectUri))
 			{
 				Log.Debug("facebook", "1");
-				// After the prefix is removed the query still starts with "?#", so the first key
-				// is read as "?#access_token", as below.
+				// After the prefix is removed the fragment still starts with "#", so the first key
+				// is read as "#access_token", as below.
 				var parameters = ParseQueryString(uri.AbsoluteUri.Remove(0, _redirectUri.Length));
 				Log.Debug("facebook", "2");
 
@@ -104,7 +104,7 @@ namespace FastFotoMac
 				if (parameters["error"] == null)
 				{
 					var seconds = int.Parse(parameters.GetValues("expires_in").First());
-					var accessToken = parameters.GetValues(@"?#access_token").First();
+					var accessToken = parameters.GetValues(@"#access_token").First();
 
 					Log.Debug("facebook", "3");
 

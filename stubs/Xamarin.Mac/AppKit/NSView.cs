@@ -747,7 +747,8 @@ namespace AppKit
 		public nint IndexOfItem (string title) => _menu.IndexOf (title);
 		public nint IndexOfItem (NSMenuItem item) => _menu.IndexOf (item);
 		public nint IndexOfItemWithTag (nint tag) => _menu.ItemArray ().ToList ().FindIndex (i => i.Tag == tag);
-		public void AddItem (string title) => _menu.AddItem (new NSMenuItem (title));
+		/// <summary>As AppKit does: an item of the same title is replaced, and the first item added is selected.</summary>
+		public void AddItem (string title) { RemoveItem (title); _menu.AddItem (new NSMenuItem (title)); if (_selected < 0) _selected = 0; }
 		public void AddItems (string[] titles) { foreach (var t in titles) AddItem (t); }
 		public void InsertItem (string title, nint index) => _menu.InsertItem (new NSMenuItem (title), index);
 		public void RemoveItem (string title) { var i = _menu.ItemWithTitle (title); if (i != null) _menu.RemoveItem (i); }
