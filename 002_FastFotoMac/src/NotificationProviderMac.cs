@@ -180,9 +180,8 @@ namespace FastFotoMac
             else if (e.Notification.UserInfo[_keyNotificationType].ToString() == _notificationTypeGoogleDrive)
 			{
 				string googleDriveFolderUrl = e.Notification.UserInfo[_keyParameter1].ToString();
-				// The Google Drive value is a web URL, handed to Process.Start so the system opens
-				// it.
-				System.Diagnostics.Process.Start(googleDriveFolderUrl);
+				// The Google Drive value is a web URL, handed to open so the system opens it.
+				System.Diagnostics.Process.Start("open", googleDriveFolderUrl);
 			}
 
 			else if (e.Notification.UserInfo[_keyNotificationType].ToString() == _notificationTypeOpenURL)
