@@ -48,6 +48,7 @@ namespace FastFoto.Tests
 				UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
 			};
 			start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
+			start.EnvironmentVariables["HOME"] = home;
 			start.EnvironmentVariables["FASTFOTO_FEEDER"] = feeder;
 			start.EnvironmentVariables["PATH"] = Path.Combine(root, "stubs", "macos") + ":" + Environment.GetEnvironmentVariable("PATH");
 			using (var process = Process.Start(start))

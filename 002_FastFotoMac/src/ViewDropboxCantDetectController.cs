@@ -78,7 +78,7 @@ namespace FastFotoMac
         private void OnClickGotoDropbox(NSObject sender)
         {
             // Opens the Dropbox install page in the default browser, then closes the setup window.
-            Process.Start("https://www.dropbox.com/install");
+            Process.Start("open", "https://www.dropbox.com/install");
             DropboxManager.dropboxConfigurator.HideDropboxWindow();
         }
 

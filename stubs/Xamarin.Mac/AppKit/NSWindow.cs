@@ -397,7 +397,8 @@ namespace AppKit
 	/// made this way become subviews of the view or window content they belong to. Then AwakeFromNib
 	/// runs on every object made, the root and the controller. A view controller whose own outlets
 	/// include the nib's class (a second, mirrored layout) gets a plain container view holding one
-	/// instance of that class as its first subview.
+	/// instance of that class as its first subview. A window nib that no class is registered under
+	/// gets the class of the controller's strongly typed Window property.
 	/// </summary>
 	public static class NibLoader
 	{
@@ -424,7 +425,9 @@ namespace AppKit
 
 		internal static void LoadWindow (NSWindowController owner, Action<NSWindow> setWindow)
 		{
-			var type = FindRegistered (owner.WindowNibName);
+			// A nib whose name no class is registered under (a mirrored layout) holds a window of
+			// the class the controller's strongly typed Window property names.
+			var type = FindRegistered (owner.WindowNibName) ?? owner.GetType ().GetProperty ("Window", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)?.PropertyType;
 			var window = (type != null && typeof (NSWindow).IsAssignableFrom (type) ? Create (type) as NSWindow : null) ?? new NSWindow ();
 			setWindow (window);
 			var made = new List<NSObject> ();
