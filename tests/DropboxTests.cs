@@ -11,37 +11,61 @@ namespace FastFoto.Tests
 	/// </summary>
 	public class DropboxTests
 	{
-		const string client = "/Applications/Dropbox.app";
+		internal const string client = "/Applications/Dropbox.app";
 		const string configured = "{\"is_configuration_completed\": true, \"path_to_save_photo\": \"PHOTOS\", \"should_scan_photo_back\": true, " +
 			"\"is_dropbox_configured\": true, \"should_dropbox_synchronize_original\": false, \"should_dropbox_synchronize_backsides\": true";
 
-		static string Run(App app, bool installed, bool linked, params string[] commands)
+		internal static string Run(App app, bool installed, bool linked, params string[] commands)
 		{
-			bool wasInstalled = File.Exists(client);
 			string dropbox = Path.Combine(app.home, "Dropbox");
 			if (linked)
 			{
 				Directory.CreateDirectory(Path.Combine(app.home, ".dropbox"));
 				File.WriteAllText(Path.Combine(app.home, ".dropbox", "info.json"), "{\"personal\": {\"path\": \"" + dropbox + "\"}}");
 			}
-			try
-			{
-				if (installed && !wasInstalled)
+			return WithPrograms(installed ? new[] { client } : new string[0], installed ? new string[0] : new[] { client }, () => app.Run(commands));
+		}
+
+		/// <summary>
+		/// Installs for one run the host programs that are missing (the Dropbox client stand-in, or
+		/// an empty .app folder), moves aside those that must be absent, and puts all back after.
+		/// </summary>
+		internal static string WithPrograms(string[] present, string[] absent, Func<string> run)
+		{
+			var made = present.Where(p => !File.Exists(p) && !Directory.Exists(p)).ToArray();
+			var moved = absent.Where(p => File.Exists(p) || Directory.Exists(p)).ToArray();
+			foreach (var path in made)
+				if (path == client)
 				{
 					Directory.CreateDirectory(Path.GetDirectoryName(client));
 					File.Copy(Path.Combine(App.root, "stubs", "Dropbox", "Dropbox.app"), client);
 				}
-				else if (!installed && wasInstalled)
-					File.Move(client, client + ".off");
-				return app.Run(commands);
+				else
+					Directory.CreateDirectory(path);
+			foreach (var path in moved)
+				Move(path, path + ".off");
+			try
+			{
+				return run();
 			}
 			finally
 			{
-				if (installed && !wasInstalled)
-					File.Delete(client);
-				else if (!installed && wasInstalled)
-					File.Move(client + ".off", client);
+				foreach (var path in made)
+					if (path == client)
+						File.Delete(path);
+					else
+						Directory.Delete(path, true);
+				foreach (var path in moved)
+					Move(path + ".off", path);
 			}
+		}
+
+		static void Move(string from, string to)
+		{
+			if (File.Exists(from))
+				File.Move(from, to);
+			else
+				Directory.Move(from, to);
 		}
 
 		static string[] Copied(App app)

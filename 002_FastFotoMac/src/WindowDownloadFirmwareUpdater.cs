@@ -66,7 +66,7 @@ namespace FastFotoMac
 		{
 			// The system opens the download link; the using block only disposes the returned
 			// Process handle.
-			using (Process proc = Process.Start(urlFirmwareUpdater))
+			using (Process proc = Process.Start("open", urlFirmwareUpdater))
 			{
 			}
 			Close();

@@ -62,7 +62,7 @@ namespace FastFotoMac
 		{
 			// Process.Start hands the URL to the system, which opens it in the default browser;
 			// the window then closes.
-			using (Process proc = Process.Start("https://support.vendor.example/software-updater"))
+			using (Process proc = Process.Start("open", "https://support.vendor.example/software-updater"))
 			{
 			}
 			Close();

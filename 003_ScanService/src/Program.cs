@@ -291,6 +291,8 @@ namespace ScanService
 
         void NegotiateCapabilities()
         {
+            // The config is read again, so the settings changed since this helper started apply.
+            ConfigManager.Init();
             TwainRequest protocol = new TwainRequest();
 
             protocol.dat = TWAIN.DAT.CAPABILITY;

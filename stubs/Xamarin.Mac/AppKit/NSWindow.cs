@@ -403,6 +403,13 @@ namespace AppKit
 	public static class NibLoader
 	{
 		static Dictionary<string, Type> _registered;
+		/// <summary>
+		/// Menu items that a nib holds, by "class.outlet", for code that goes through a menu's items
+		/// before it asks for any of them by title.
+		/// </summary>
+		static readonly Dictionary<string, string[]> MenuItems = new Dictionary<string, string[]> {
+			["WindowSettings.menuPhotoViewers"] = new [] { "Finder", "Preview", "Photos", "iPhoto" },
+		};
 		const int MaxDepth = 4;
 
 		public static Type FindRegistered (string name)
@@ -483,6 +490,9 @@ namespace AppKit
 				var value = Create (p.PropertyType);
 				if (value == null)
 					continue;
+				if (value is NSMenu menu && MenuItems.TryGetValue (obj.GetType ().Name + "." + p.Name, out var titles))
+					foreach (var title in titles)
+						menu.AddItem (new NSMenuItem (title));
 				p.SetValue (obj, value);
 				made.Add (value);
 				if (value is NSView view && container != null && view != container && p.PropertyType != skipAsSubview && view.Superview == null)

@@ -11,7 +11,8 @@
 //                                    and the action selectors they offer
 //   set <win> <outlet> <value>       type text into a field (Changed fires), set a checkbox
 //                                    (on/off/1/0), a radio group's selected tag, a slider's value,
-//                                    a popup/combo item (title or #index), a date picker (yyyy-mm-dd);
+//                                    a popup/combo item (title or #index), a date picker (yyyy-mm-dd),
+//                                    a menu's item (title, its action goes);
 //                                    the control's Activated event fires as a click would
 //   press <win> <selector> [<outlet>] call the [Action]/[Export] method with that selector on the
 //                                    window's controller, the window, or a shown view or its
@@ -398,6 +399,9 @@ namespace AppKit
 			switch (target) {
 			case NSPopUpButton p:
 				p.Choose (value.StartsWith ("#", StringComparison.Ordinal) ? int.Parse (value.Substring (1)) : p.IndexOfItem (value));
+				break;
+			case NSMenu menu:
+				(menu.ItemArray ().FirstOrDefault (i => i.Title == value && !i.Hidden) ?? throw new Exception ("no item " + value)).OnActivated ();
 				break;
 			case NSButton b:
 				b.State = OnOff (value);
