@@ -291,7 +291,7 @@ namespace ScanService
 
         void NegotiateCapabilities()
         {
-            // This helper outlives a scan, so the app's config file is read again here.
+            // The config is read again, so the settings changed since this helper started apply.
             ConfigManager.Init();
             TwainRequest protocol = new TwainRequest();
 

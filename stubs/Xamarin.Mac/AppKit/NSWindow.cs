@@ -397,11 +397,19 @@ namespace AppKit
 	/// made this way become subviews of the view or window content they belong to. Then AwakeFromNib
 	/// runs on every object made, the root and the controller. A view controller whose own outlets
 	/// include the nib's class (a second, mirrored layout) gets a plain container view holding one
-	/// instance of that class as its first subview.
+	/// instance of that class as its first subview. A window nib that no class is registered under
+	/// gets the class of the controller's strongly typed Window property.
 	/// </summary>
 	public static class NibLoader
 	{
 		static Dictionary<string, Type> _registered;
+		/// <summary>
+		/// Menu items that a nib holds, by "class.outlet", for code that goes through a menu's items
+		/// before it asks for any of them by title.
+		/// </summary>
+		static readonly Dictionary<string, string[]> MenuItems = new Dictionary<string, string[]> {
+			["WindowSettings.menuPhotoViewers"] = new [] { "Finder", "Preview", "Photos", "iPhoto" },
+		};
 		const int MaxDepth = 4;
 
 		public static Type FindRegistered (string name)
@@ -424,7 +432,9 @@ namespace AppKit
 
 		internal static void LoadWindow (NSWindowController owner, Action<NSWindow> setWindow)
 		{
-			var type = FindRegistered (owner.WindowNibName);
+			// A nib whose name no class is registered under (a mirrored layout) holds a window of
+			// the class the controller's strongly typed Window property names.
+			var type = FindRegistered (owner.WindowNibName) ?? owner.GetType ().GetProperty ("Window", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)?.PropertyType;
 			var window = (type != null && typeof (NSWindow).IsAssignableFrom (type) ? Create (type) as NSWindow : null) ?? new NSWindow ();
 			setWindow (window);
 			var made = new List<NSObject> ();
@@ -480,6 +490,9 @@ namespace AppKit
 				var value = Create (p.PropertyType);
 				if (value == null)
 					continue;
+				if (value is NSMenu menu && MenuItems.TryGetValue (obj.GetType ().Name + "." + p.Name, out var titles))
+					foreach (var title in titles)
+						menu.AddItem (new NSMenuItem (title));
 				p.SetValue (obj, value);
 				made.Add (value);
 				if (value is NSView view && container != null && view != container && p.PropertyType != skipAsSubview && view.Superview == null)
