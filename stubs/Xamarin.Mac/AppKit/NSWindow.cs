@@ -391,7 +391,8 @@ namespace AppKit
 
 	/// <summary>
 	/// The nib stand-in. A controller with a nib name gets, on first use of View or Window, an
-	/// instance of the class registered ([Register]) under that nib name, or else the base class.
+	/// instance of the class registered ([Register]) under that nib name, else (for a window) the
+	/// class the controller's Window property is typed as, or else the base class.
 	/// Each [Outlet] property of the controller and of that view or window (and, a few levels deep,
 	/// of the objects made for them) that is null gets a new instance of its declared type; views
 	/// made this way become subviews of the view or window content they belong to. Then AwakeFromNib
@@ -425,6 +426,9 @@ namespace AppKit
 		internal static void LoadWindow (NSWindowController owner, Action<NSWindow> setWindow)
 		{
 			var type = FindRegistered (owner.WindowNibName);
+			// A nib no class is registered under (a mirrored layout) holds the class the controller's Window is typed as.
+			for (var t = owner.GetType (); (type == null || !typeof (NSWindow).IsAssignableFrom (type)) && t != typeof (NSWindowController); t = t.BaseType)
+				type = t.GetProperty ("Window", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)?.PropertyType;
 			var window = (type != null && typeof (NSWindow).IsAssignableFrom (type) ? Create (type) as NSWindow : null) ?? new NSWindow ();
 			setWindow (window);
 			var made = new List<NSObject> ();
