@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Text;
 using FastFotoCore.ScanJob.MetaData;
 using Xunit;
 
@@ -20,6 +21,7 @@ namespace FastFoto.Tests
 		public readonly string home = Path.Combine(Path.GetTempPath(), "fastfoto-app-" + Guid.NewGuid().ToString("N"));
 		public readonly string photos;
 		public readonly string feeder;
+		public string lang;
 
 		public App(string config = "{}", params string[] feederPhotos)
 		{
@@ -47,6 +49,9 @@ namespace FastFoto.Tests
 			var start = new ProcessStartInfo("mono", Path.Combine(root, "out", "FastFotoMac", "FastFotoMac.exe")) {
 				UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
 			};
+			start.StandardOutputEncoding = start.StandardErrorEncoding = Encoding.UTF8;
+			if (lang != null)
+				start.EnvironmentVariables["LANG"] = lang;
 			start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
 			start.EnvironmentVariables["FASTFOTO_FEEDER"] = feeder;
 			start.EnvironmentVariables["PATH"] = Path.Combine(root, "stubs", "macos") + ":" + Environment.GetEnvironmentVariable("PATH");

@@ -60,6 +60,8 @@ namespace AppKit
 
 		public static void Main (string[] args)
 		{
+			// The console is the screen: it shows and reads every script, whatever locales the machine has.
+			Console.InputEncoding = Console.OutputEncoding = new System.Text.UTF8Encoding (false);
 			var app = SharedApplication;
 			var entry = Assembly.GetEntryAssembly ();
 			var type = entry?.GetTypes ().FirstOrDefault (t => typeof (NSApplicationDelegate).IsAssignableFrom (t) && !t.IsAbstract);
