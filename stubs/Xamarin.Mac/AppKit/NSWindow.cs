@@ -391,7 +391,8 @@ namespace AppKit
 
 	/// <summary>
 	/// The nib stand-in. A controller with a nib name gets, on first use of View or Window, an
-	/// instance of the class registered ([Register]) under that nib name, or else the base class.
+	/// instance of the class registered ([Register]) under that nib name, else (for a window) the
+	/// class the controller's Window property is typed as, or else the base class.
 	/// Each [Outlet] property of the controller and of that view or window (and, a few levels deep,
 	/// of the objects made for them) that is null gets a new instance of its declared type; views
 	/// made this way become subviews of the view or window content they belong to. Then AwakeFromNib
