@@ -113,10 +113,11 @@ namespace FastFoto.Tests
 		{
 			var app = new App(App.completed, "1.jpg", "2.jpg", "2_b.jpg", "3.jpg");
 			var output = app.Run("wait window_main", "press window_main OnClickScan:", "wait scan_name_file",
-				"set window_scan textFieldSubject Beach", "set window_scan comboBoxYears 1987",
+				"set window_scan textFieldSubject Beach", "set window_scan comboBoxYears 1987", "sleep 0.5", "show window_scan",
 				"press window_scan OnClickBeginScanning:", "wait scan_repeat", "show window_scan",
 				"press window_scan OnDoneScanClick:", "wait !window_scan");
 			Assert.Contains("label_foto_count = NSTextField text \"3 photos scanned\"", output);
+			Assert.Contains("labelFilenamePreview = NSTextField text \"File name preview: 1987_Beach_0001_a.jpg\"", output);
 			var folder = Path.Combine(app.photos, "1987_Beach");
 			Assert.Contains("[open] -b com.apple.Finder " + folder, output);
 			var names = Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n).ToArray();

@@ -42,7 +42,7 @@ namespace FastFoto.Tests
 				+ "textCaptionText = Tom & Ann, textCaptionFontSize = 18, textCaptionFontFamily = Helvetica}", output);
 			Assert.Contains("getFFMetaData: returned nil", output);
 			Assert.Contains("getFFMetaData: returned {isAutoEnh = 0, isRedEyes = 1, isColorRestorated = 0, isScanned = 1, dateTag = , tags = (), ", output);
-			Assert.Contains("error: System.IO.FileNotFoundException", output);
+			Assert.Contains("getFFMetaData: raised System.IO.FileNotFoundException", output);
 			var exif = Encoding.ASCII.GetString(File.ReadAllBytes(photo));
 			Assert.Contains("\x12\x01\x03\x00\x01\x00\x00\x00\x06", exif);
 			Assert.Contains(new DateTime(2020, 5, 1, 10, 0, 0, DateTimeKind.Local).ToUniversalTime().ToString("yyyy:MM:dd HH:mm:ss"), exif);

@@ -86,6 +86,20 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
+		public void AnUploadEndedByAnExpiredTokenDoesNotShowTheDonePage()
+		{
+			WriteAlbum("1", "Holidays", true);
+			File.WriteAllText(Path.Combine(_graph, "tokens.json"), new JObject { ["standin-short"] = DateTime.UtcNow.AddSeconds(6) }.ToString());
+			var app = NewApp("standin-short");
+			var output = app.Run("wait window_main", "call FastFotoService transferPhotosToFacebook: [" + Path.Combine(app.feeder, "p1.jpg") + "]",
+				"wait facebook_share", "sleep 7", "press window_facebook_share onPushShareButton:", "sleep 1", "windows");
+
+			Assert.Contains("window_facebook_share (modal) showing ViewFacebookProgressController", output);
+			Assert.Empty(Album("Holidays")["photos"]);
+			Assert.Equal("", (string)JObject.Parse(File.ReadAllText(Path.Combine(app.home, "Mivolix", "FastFoto", "config.json")))["facebook_access_token"]);
+		}
+
+		[Fact]
 		public void ExpiredTokenSignsInAgainAndEmptyListIsRefused()
 		{
 			Directory.CreateDirectory(_graph);

@@ -64,6 +64,25 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
+		public void SignInFromSettingsUploadsEarlierPhotosAndOutlivesTheSettingsCancel()
+		{
+			var app = NewApp("p.jpg");
+			string config = Path.Combine(app.home, "Mivolix", "FastFoto", "config.json");
+			File.WriteAllText(config, File.ReadAllText(config).Replace("\"should_import_automatically_google_drive\": false", "\"should_import_automatically_google_drive\": true"));
+			Directory.CreateDirectory(app.photos);
+			foreach (var name in new[] { "FastFoto_0001.jpg", "FastFoto_0001_a.jpg", "FastFoto_0002.jpg", "FastFoto_0002_a.jpg", "FastFoto_0003_a.jpg" })
+				File.Copy(Path.Combine(app.feeder, "p.jpg"), Path.Combine(app.photos, name));
+			var output = app.Run("wait window_main", "press window_main OnClickSettings:", "wait window_settings", "press window_settings OnClickSendUpload:",
+				"press window_settings OnClickSettingsGoogleDrive:", "wait google_drive_what_photo_copy", "press window_google_drive OnClickOk:",
+				"wait google_drive_is_setup", "press window_google_drive OnClickOk:", "wait google_drive_upload_photos", "press window_google_drive OnClickYes:",
+				"wait !window_google_drive", "sleep 0.5", "press window_settings OnCancelButtonClick:", "wait !window_settings",
+				"call FastFotoService transferPhotosToGoogleDrive: [" + Path.Combine(app.feeder, "p.jpg") + "]", "wait alert", "answer 1", "wait cloud_service_sync_done");
+
+			Assert.Contains("[notification] 1: FastFoto: 5 photos were uploaded to Google Drive.", output);
+			Assert.Equal(6, Directory.GetFiles(Path.Combine(_drive, "FastFoto")).Length);
+		}
+
+		[Fact]
 		public void NoInternetGivesItsMessageWithoutSignIn()
 		{
 			_server.Stop();

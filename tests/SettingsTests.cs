@@ -120,7 +120,7 @@ namespace FastFoto.Tests
 			var app = new App(App.completed);
 			var output = app.Run("wait window_main", open, "wait window_settings", "press window_settings OnClickScanSoftware:",
 				"press window_settings OnClickDocumentScanning:", "show window_settings",
-				"press window_settings OnClickReceiptScanning:", "press window_settings OnClickPhotoScanning:", "show window_settings",
+				"press window_settings OnClickPhotoScanning:", "show window_settings", "press window_settings OnClickReceiptScanning:",
 				"press window_settings OnClickChooseAndDownload:", "wait window_download_software_updater",
 				"press window_download_software_updater buttonNext:", "wait !window_download_software_updater",
 				"press window_settings OnClickEnhancement:", "set window_settings buttonRemoveRedEye on",
@@ -137,6 +137,8 @@ namespace FastFoto.Tests
 			var config = Config(app);
 			Assert.Contains("\"should_remove_red_eyes\": false", config);
 			Assert.Contains("\"should_restore_faded_color\": true", config);
+			output = app.Run("wait window_main", open, "wait window_settings", "press window_settings OnClickScanSoftware:", "show window_settings");
+			Assert.Contains("buttonReceiptScanning = NSButton title \" Receipt Scanning\" state On", output);
 		}
 
 		[Fact]

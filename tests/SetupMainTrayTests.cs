@@ -136,8 +136,9 @@ namespace FastFoto.Tests
 			Assert.Single(Regex.Matches(output, @"\[open\] /Applications/Mivolix Software/Document Capture\.app").Cast<Match>());
 			Assert.DoesNotContain("window_scan", output);
 			var gone = new App("{\"is_configuration_completed\": true, \"binded_push_button_program\": \"MivolixScan\"}");
-			gone.Run("wait window_main", "wait alert", "answer 1", "sleep 0.5");
+			output = gone.Run("wait window_main", "wait alert", "answer 1", "sleep 0.5", "event FFap StJb JbSc=\"MIVOLIX FF-640\" JbBt=1", "wait scan_name_file");
 			Assert.Contains("\"binded_push_button_program\": \"none\"", File.ReadAllText(Path.Combine(gone.home, "Mivolix", "FastFoto", "config.json")));
+			Assert.Contains("wait: shown: scan_name_file", output);
 		}
 
 		[Fact]
@@ -145,7 +146,7 @@ namespace FastFoto.Tests
 		{
 			CompanionApps.Set("Document Capture.app", false);
 			var output = new App("{\"is_configuration_completed\": true, \"path_to_save_photo\": \"PHOTOS\", \"scanned_photos_count\": 300, \"installation_time\": \"" + DaysAgo(15) + "\"}")
-				.Run("wait window_main", "sleep 11", "notifications", "notification 2");
+				.Run("wait window_main", "sleep 11", "notifications", "notification 1", "notification 2");
 			Assert.Contains("[notification] 1: FastFoto: Scan your documents with Document Capture", output);
 			Assert.Contains("[notification] 2: FastFoto: It's time to clean the scanner's rollers", output);
 			Assert.Contains("[open] https://vendor.example/support/ff640videolink", output);

@@ -13,7 +13,7 @@ namespace FastFotoMac
 		public static void OnPushButtonPress()
 		{
 			Log.Debug("push_button", "OnPushButtonPress: bound to {0}", ConfigManager.bindedPushButtonProgram);
-			if (ConfigManager.bindedPushButtonProgram == PushButtonProgram.MivolixFastFoto)
+			if (ConfigManager.bindedPushButtonProgram == PushButtonProgram.MivolixFastFoto || ConfigManager.bindedPushButtonProgram == PushButtonProgram.none)
 			{
 				LaunchUtility.StartScan();
 			}

@@ -36,6 +36,8 @@ namespace FastFotoMac
 			notification.HasActionButton = false;
 		    // Any title passed in is overwritten with "FastFoto" by the shared ShowNotification.
 		    notification.OtherButtonTitle = "button_close".ToLocalize();
+			// A plain message: its type matches no branch in OnNotificationActivated.
+			notification.UserInfo = new NSDictionary(new NSString(_keyNotificationType), new NSString(_notificationTypeMessage));
 
 			ShowNotification(notification);
 		}
@@ -213,6 +215,7 @@ namespace FastFotoMac
 		const string _notificationTypeDropbox = "dropbox";
 		const string _notificationTypeGoogleDrive = "google_drive";
 		const string _notificationTypeIPhoto = "iphoto";
+		const string _notificationTypeMessage = "message";
 
 		#endregion
 	}

@@ -67,6 +67,7 @@ namespace FastFotoMac
 			if (parameters != null && parameters.Count() > 0)
 			{
 				_model = (FacebookShareModel)parameters[0];
+				_uploaded = _total = 0;
 				// Subscribes on every call that receives a model.
 				_model.onUploadCompleted += OnUploadCompleted;
 				_model.onUploadProgressUpdate += OnUploadProgressUpdate;
@@ -90,7 +91,9 @@ namespace FastFotoMac
 			_model.onUploadCompleted -= OnUploadCompleted;
 			_model.onUploadProgressUpdate -= OnUploadProgressUpdate;
 
-			UiManager.instance.ShowView("facebook_done", "window_facebook_share", _model);
+			// Only an upload of every photo ends on the done page; an error ends it where it is.
+			if (_total > 0 && _uploaded == _total)
+				UiManager.instance.ShowView("facebook_done", "window_facebook_share", _model);
 		}
 
 		void UpdateProgressText()

@@ -174,7 +174,8 @@ namespace FastFotoMac
             GoogleDriveUtility.eventOnExistingPhotoUploaded -= OnExistingPhotoUploaded;
 
             Ui.UiManager.instance.HideWindow("window_google_drive");
-            GoogleDriveUtility.ShowNotificationIfNeeded(_uploadedPhotosCount > 0, _uploadedPhotosCount);
+            // Queued behind the count updates, so the notification counts the last photo too.
+            BeginInvokeOnMainThread(() => GoogleDriveUtility.ShowNotificationIfNeeded(_uploadedPhotosCount > 0, _uploadedPhotosCount));
         }
 
 

@@ -1222,7 +1222,7 @@ namespace FastFotoCore.Config
 		public static string googleDriveFastFotoFolderId
 		{
 			get { return TryGetValue("google_drive_fast_foto_folder_id", string.Empty); }
-			set { SetValue("google_drive_fast_foto_folder_id", value, shouldNotifyConfigObservers: false); }
+			set { SetValue("google_drive_fast_foto_folder_id", value, shouldNotifyConfigObservers: false, shouldSaveToRestorationPoint: true); }
 		}
 
 		public static string googleDriveAccessToken

@@ -629,12 +629,13 @@ namespace AppKit
 		public void DeselectItem (nint index) { if (_selected == index) _selected = -1; }
 		public void SelectItem (NSObject item) => SelectItem (IndexOf (item));
 
-		/// <summary>Picks the item with this text, as choosing it from the list would.</summary>
+		/// <summary>Picks the item with this text, as choosing it from the list would; the list then closes (WillDismiss).</summary>
 		internal void ChooseText (string text)
 		{
 			for (int i = 0; i < Count; i++)
 				if (GetItemObject (i)?.ToString () == text) {
 					SelectItem (i);
+					WillDismiss?.Invoke (this, EventArgs.Empty);
 					return;
 				}
 			TypeText (text);

@@ -101,9 +101,7 @@ namespace AppKit
 			MainLoop.Post (() => {
 				try {
 					action ();
-				} catch (TargetInvocationException e) {
-					Say ("error: " + (e.InnerException ?? e));
-				} catch (Exception e) {
+				} catch (UsageError e) {
 					Say ("error: " + e.Message);
 				} finally {
 					done.Set ();
@@ -152,9 +150,9 @@ namespace AppKit
 				lock (NSAlert.Waiting)
 					alert = NSAlert.Waiting.Count > 0 ? NSAlert.Waiting.Peek () : null;
 				if (alert == null)
-					throw new Exception ("no alert waits for an answer");
+					throw new UsageError ("no alert waits for an answer");
 				if (!alert.Answer (int.Parse (Arg (w, 1))))
-					throw new Exception ("the alert has no button " + w [1]);
+					throw new UsageError ("the alert has no button " + w [1]);
 				break;
 			case "choose":
 			case "cancel":
@@ -162,7 +160,7 @@ namespace AppKit
 				lock (NSSavePanel.Waiting)
 					panel = NSSavePanel.Waiting.Count > 0 ? NSSavePanel.Waiting.Peek () : null;
 				if (panel == null)
-					throw new Exception ("no open panel waits");
+					throw new UsageError ("no open panel waits");
 				if (verb == "cancel")
 					panel.Cancel ();
 				else
@@ -177,7 +175,7 @@ namespace AppKit
 				var list = NSUserNotificationCenter.DefaultUserNotificationCenter.DeliveredNotifications;
 				int n = int.Parse (Arg (w, 1));
 				if (n < 1 || n > list.Length)
-					throw new Exception ("no notification " + n);
+					throw new UsageError ("no notification " + n);
 				NSUserNotificationCenter.DefaultUserNotificationCenter.Activate (list [n - 1]);
 				break;
 			case "call":
@@ -222,7 +220,7 @@ namespace AppKit
 		static string Arg (List<string> w, int i)
 		{
 			if (i >= w.Count)
-				throw new Exception ("missing argument " + i + " for '" + w [0] + "'");
+				throw new UsageError ("missing argument " + i + " for '" + w [0] + "'");
 			return w [i];
 		}
 
@@ -282,13 +280,13 @@ namespace AppKit
 			if (int.TryParse (name, out int n)) {
 				if (n >= 1 && n <= visible.Length)
 					return visible [n - 1];
-				throw new Exception ("no visible window " + n);
+				throw new UsageError ("no visible window " + n);
 			}
 			var w = visible.FirstOrDefault (x => Matches (x, name));
 			if (w == null && !mustBeVisible)
 				w = NSApplication.SharedApplication.Windows.LastOrDefault (x => Matches (x, name));
 			if (w == null)
-				throw new Exception ("no " + (mustBeVisible ? "visible " : "") + "window '" + name + "'");
+				throw new UsageError ("no " + (mustBeVisible ? "visible " : "") + "window '" + name + "'");
 			return w;
 		}
 
@@ -345,7 +343,7 @@ namespace AppKit
 							owner = o;
 							return p.GetValue (o);
 						}
-			throw new Exception ("no outlet '" + name + "' on " + NSApplication.Describe (w));
+			throw new UsageError ("no outlet '" + name + "' on " + NSApplication.Describe (w));
 		}
 
 		static void Show (NSWindow w)
@@ -394,15 +392,15 @@ namespace AppKit
 		{
 			var target = FindOutlet (w, outlet, out _);
 			if (target is NSControl control && !control.Enabled)
-				throw new Exception (outlet + " is disabled");
+				throw new UsageError (outlet + " is disabled");
 			if (target is NSView view && view.IsHiddenOrHasHiddenAncestor)
-				throw new Exception (outlet + " is hidden");
+				throw new UsageError (outlet + " is hidden");
 			switch (target) {
 			case NSPopUpButton p:
 				p.Choose (value.StartsWith ("#", StringComparison.Ordinal) ? int.Parse (value.Substring (1)) : p.IndexOfItem (value));
 				break;
 			case NSMenu menu:
-				(menu.ItemArray ().FirstOrDefault (i => i.Title == value && !i.Hidden) ?? throw new Exception ("no item " + value)).OnActivated ();
+				(menu.ItemArray ().FirstOrDefault (i => i.Title == value && !i.Hidden) ?? throw new UsageError ("no item " + value)).OnActivated ();
 				break;
 			case NSButton b:
 				b.State = OnOff (value);
@@ -422,7 +420,7 @@ namespace AppKit
 				break;
 			case NSMatrix m:
 				if (!m.SelectCellWithTag (int.Parse (value)))
-					throw new Exception ("no cell with tag " + value);
+					throw new UsageError ("no cell with tag " + value);
 				m.OnActivated ();
 				break;
 			case NSSlider s:
@@ -437,7 +435,7 @@ namespace AppKit
 				c.OnActivated ();
 				break;
 			default:
-				throw new Exception ("cannot set " + outlet + " (" + (target?.GetType ().Name ?? "null") + ")");
+				throw new UsageError ("cannot set " + outlet + " (" + (target?.GetType ().Name ?? "null") + ")");
 			}
 			Say (outlet + " = " + Value (target));
 		}
@@ -465,7 +463,7 @@ namespace AppKit
 						a.Item2.Invoke (o, args);
 						return;
 					}
-			throw new Exception ("no action '" + selector + "' on " + NSApplication.Describe (w));
+			throw new UsageError ("no action '" + selector + "' on " + NSApplication.Describe (w));
 		}
 
 		static void Click (NSWindow w, string name)
@@ -477,7 +475,7 @@ namespace AppKit
 			}
 			view = view ?? Views (w).FirstOrDefault (v => string.Equals (v.GetType ().Name, name, StringComparison.OrdinalIgnoreCase));
 			if (view == null)
-				throw new Exception ("no view '" + name + "' in " + NSApplication.Describe (w));
+				throw new UsageError ("no view '" + name + "' in " + NSApplication.Describe (w));
 			var ev = new NSEvent { Type = NSEventType.LeftMouseDown, Window = w };
 			view.MouseDown (ev);
 			view.MouseUp (ev);
@@ -560,17 +558,24 @@ namespace AppKit
 			lock (NSConnection.Services)
 				NSConnection.Services.TryGetValue (service, out target);
 			if (target == null)
-				throw new Exception ("no service vended as '" + service + "'");
+				throw new UsageError ("no service vended as '" + service + "'");
 			var action = Actions (target.GetType ()).FirstOrDefault (a => a.Item1 == selector)
 				?? Actions (target.GetType ()).FirstOrDefault (a => a.Item1 == selector + ":");
 			if (action == null)
-				throw new Exception ("'" + service + "' has no selector " + selector);
+				throw new UsageError ("'" + service + "' has no selector " + selector);
 			var values = new ValueParser (args).All ();
 			var ps = action.Item2.GetParameters ();
 			if (values.Count != ps.Length)
-				throw new Exception ($"{action.Item1} takes {ps.Length} argument(s), {values.Count} given");
+				throw new UsageError ($"{action.Item1} takes {ps.Length} argument(s), {values.Count} given");
 			var converted = ps.Select ((p, i) => Convert (values [i], p.ParameterType)).ToArray ();
-			var result = action.Item2.Invoke (target, converted);
+			object result;
+			try {
+				result = action.Item2.Invoke (target, converted);
+			} catch (TargetInvocationException e) {
+				// As with distributed objects, the exception goes back to the caller and the app goes on.
+				Say (action.Item1 + " raised " + e.InnerException);
+				return;
+			}
 			Say (action.Item1 + " returned " + (action.Item2.ReturnType == typeof (void) ? "(void)" : result == null ? "nil" : result.ToString ()));
 		}
 
@@ -708,7 +713,7 @@ namespace AppKit
 				return n;
 			if (s.Length == 4)
 				return (uint) (s [0] << 24 | s [1] << 16 | s [2] << 8 | s [3]);
-			throw new Exception ("'" + s + "' is neither a number nor a four-character code");
+			throw new UsageError ("'" + s + "' is neither a number nor a four-character code");
 		}
 
 		/// <summary>
@@ -723,7 +728,7 @@ namespace AppKit
 			foreach (var kv in w.Skip (3)) {
 				int eq = kv.IndexOf ('=');
 				if (eq <= 0)
-					throw new Exception ("keyword parameters are written key=value");
+					throw new UsageError ("keyword parameters are written key=value");
 				ev.SetParamDescriptorforKeyword (new NSAppleEventDescriptor (kv.Substring (eq + 1)), Code (kv.Substring (0, eq)));
 			}
 			var manager = NSAppleEventManager.SharedAppleEventManager;
@@ -741,11 +746,17 @@ namespace AppKit
 		{
 			var action = Actions (handler.Item1.GetType ()).FirstOrDefault (a => a.Item1 == handler.Item2.Name);
 			if (action == null)
-				throw new Exception ("the handler has no method exported as " + handler.Item2.Name);
+				throw new UsageError ("the handler has no method exported as " + handler.Item2.Name);
 			action.Item2.Invoke (handler.Item1, new object[] { ev, new NSAppleEventDescriptor () });
 			Say ("Apple event delivered to " + handler.Item1.GetType ().Name + "." + action.Item2.Name);
 		}
 
 		#endregion
+	}
+
+	/// <summary>A console command that cannot be carried out: reported, and the app goes on.</summary>
+	class UsageError : Exception
+	{
+		public UsageError (string message) : base (message) { }
 	}
 }

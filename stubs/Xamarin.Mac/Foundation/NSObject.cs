@@ -159,15 +159,12 @@ namespace Foundation
 				action ();
 				return;
 			}
-			Exception error = null;
 			using (var done = new ManualResetEventSlim ()) {
 				Post (() => {
-					try { action (); } catch (Exception e) { error = e; } finally { done.Set (); }
+					try { action (); } finally { done.Set (); }
 				});
 				done.Wait ();
 			}
-			if (error != null)
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture (error).Throw ();
 		}
 
 		/// <summary>Runs queued work on the calling (main) thread until stop returns true.</summary>
@@ -191,7 +188,9 @@ namespace Foundation
 					try {
 						next ();
 					} catch (Exception e) {
+						// As on the Mac, an exception that escapes work on the main loop ends the app.
 						Console.Error.WriteLine ("[main-loop] unhandled exception: " + e);
+						Environment.Exit (1);
 					}
 				}
 			} finally {

@@ -2,10 +2,12 @@
 // NSConnection (vended objects, called from the console), NSDistributedNotificationCenter
 // (posts are printed), NSAppleScript (printed, not run), NSAppleEventManager and
 // NSAppleEventDescriptor (events come from the console), NSUserNotification(Center) (printed),
-// NSUserDefaults (in memory), NSProcessInfo, NSHttpCookieStorage and NSUrlCache.
+// NSUserDefaults (a named suite kept in its preferences file), NSProcessInfo, NSHttpCookieStorage and NSUrlCache.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace Foundation
 {
@@ -207,13 +209,20 @@ namespace Foundation
 	{
 		static readonly Dictionary<string, Dictionary<string, NSObject>> _suites = new Dictionary<string, Dictionary<string, NSObject>> ();
 		readonly Dictionary<string, NSObject> _values;
+		readonly string _file;
 
 		public NSUserDefaults () : this ("", NSUserDefaultsType.SuiteName) { }
+		/// <summary>A named suite is its preferences file, $HOME/Library/Preferences/name.plist: read at first use, written by Synchronize.</summary>
 		public NSUserDefaults (string name, NSUserDefaultsType type)
 		{
+			if (!string.IsNullOrEmpty (name))
+				_file = Path.Combine (Environment.GetEnvironmentVariable ("HOME") ?? "", "Library", "Preferences", name + ".plist");
 			lock (_suites) {
-				if (!_suites.TryGetValue (name ?? "", out _values))
+				if (!_suites.TryGetValue (name ?? "", out _values)) {
 					_suites [name ?? ""] = _values = new Dictionary<string, NSObject> ();
+					foreach (var p in (_file == null ? null : NSDictionary.FromFile (_file)) ?? new NSDictionary ())
+						_values [p.Key.ToString ()] = p.Value;
+				}
 			}
 		}
 
@@ -229,7 +238,22 @@ namespace Foundation
 		public nint IntForKey (string key) => (this [key] as NSNumber)?.NIntValue ?? 0;
 		public string StringForKey (string key) => this [key]?.ToString ();
 		public void RemoveObject (string key) { lock (_values) _values.Remove (key); }
-		public bool Synchronize () => true;
+		public bool Synchronize ()
+		{
+			if (_file == null)
+				return true;
+			Directory.CreateDirectory (Path.GetDirectoryName (_file));
+			lock (_values)
+				new XDocument (new XElement ("plist", new XAttribute ("version", "1.0"), Plist (_values))).Save (_file);
+			return true;
+		}
+
+		static XElement Plist (object value)
+		{
+			var pairs = value as IEnumerable<KeyValuePair<string, NSObject>> ?? (value as NSDictionary)?.Select (p => new KeyValuePair<string, NSObject> (p.Key.ToString (), p.Value));
+			return pairs == null ? new XElement ("string", value.ToString ())
+				: new XElement ("dict", pairs.SelectMany (p => new[] { new XElement ("key", p.Key), Plist (p.Value) }));
+		}
 	}
 
 	public struct NSOperatingSystemVersion
