@@ -10,24 +10,17 @@ using Foundation;
 
 namespace AppKit
 {
-	public enum NSApplicationActivationPolicy : long { Regular = 0, Accessory = 1, Prohibited = 2 }
-	public enum NSApplicationTerminateReply : ulong { Cancel = 0, Now = 1, Later = 2 }
+	public enum NSApplicationTerminateReply : ulong { Cancel = 0, Now = 1 }
 
-	public enum NSModalResponse : long { OK = 1, Cancel = 0, Stop = -1000, Abort = -1001, Continue = -1002 }
+	public enum NSModalResponse : long { Stop = -1000 }
 
 	public class NSApplicationDelegate : NSObject
 	{
 		public NSApplicationDelegate () { }
-		public NSApplicationDelegate (IntPtr handle) : base (handle) { }
 		public virtual void WillFinishLaunching (NSNotification notification) { }
 		public virtual void DidFinishLaunching (NSNotification notification) { }
 		public virtual void WillTerminate (NSNotification notification) { }
-		public virtual void DidBecomeActive (NSNotification notification) { }
-		public virtual void DidResignActive (NSNotification notification) { }
 		public virtual NSApplicationTerminateReply ApplicationShouldTerminate (NSApplication sender) => NSApplicationTerminateReply.Now;
-		public virtual bool ApplicationShouldTerminateAfterLastWindowClosed (NSApplication sender) => false;
-		public virtual bool ApplicationShouldHandleReopen (NSApplication sender, bool hasVisibleWindows) => true;
-		public virtual void OpenUrls (NSApplication application, NSUrl[] urls) { }
 	}
 
 	public class NSApplication : NSResponder
@@ -52,9 +45,6 @@ namespace AppKit
 			}
 		}
 
-		public static bool CheckForIllegalCrossThreadCalls { get; set; }
-		public static bool CheckForEventAndDelegateMismatches { get; set; }
-
 		/// <summary>Makes the calling thread the main thread.</summary>
 		public static void Init () => MainLoop.SetMainThread ();
 
@@ -74,20 +64,14 @@ namespace AppKit
 		}
 
 		public NSApplicationDelegate Delegate { get; set; }
-		public NSApplicationActivationPolicy ActivationPolicy { get; set; }
-		public NSMenu MainMenu { get; set; }
-		public NSImage ApplicationIconImage { get; set; }
 		public bool Active { get; private set; } = true;
 		public NSWindow KeyWindow { get; internal set; }
-		public NSWindow MainWindow => KeyWindow;
 		public NSWindow[] Windows { get { lock (_windows) return _windows.ToArray (); } }
 		public NSWindow ModalWindow { get { lock (_modal) return _modal.Count > 0 ? _modal.Peek ().Window : null; } }
 
 		internal void AddWindow (NSWindow w) { lock (_windows) _windows.Add (w); }
 
 		public void Run () => MainLoop.Run (() => _terminated);
-
-		public void Stop (NSObject sender) { _terminated = true; MainLoop.Wake (); }
 
 		/// <summary>Calls the delegate's WillTerminate, then ends the process.</summary>
 		public void Terminate (NSObject sender)
@@ -123,8 +107,6 @@ namespace AppKit
 			return session.Code;
 		}
 
-		public nint RunModalSession (IntPtr session) => (nint) (long) NSModalResponse.Continue;
-
 		public void StopModal () => StopModalWithCode ((nint) (long) NSModalResponse.Stop);
 
 		public void StopModalWithCode (nint code)
@@ -139,22 +121,11 @@ namespace AppKit
 			MainLoop.Wake ();
 		}
 
-		public void AbortModal () => StopModalWithCode ((nint) (long) NSModalResponse.Abort);
-
 		/// <summary>Runs nested main loops until the condition holds (alerts, panels).</summary>
 		internal void RunNested (Func<bool> done) => MainLoop.Run (() => done () || _terminated);
 
 		public void ActivateIgnoringOtherApps (bool flag) => Active = true;
 		public void Deactivate () => Active = false;
-		public void Hide (NSObject sender) { }
-		public void Unhide (NSObject sender) { }
-		public void ArrangeInFront (NSObject sender) { }
-		public void RequestUserAttention (long type) { }
-		public void OrderFrontStandardAboutPanel (NSObject sender) { }
-
-		public void BeginSheet (NSWindow sheet, NSWindow docWindow) => sheet.MakeKeyAndOrderFront (this);
-		public void EndSheet (NSWindow sheet) => sheet.OrderOut (this);
-		public void EndSheet (NSWindow sheet, nint returnCode) => sheet.OrderOut (this);
 
 		/// <summary>How a window is named on the console: title, controller class and UiManager name.</summary>
 		internal static string Describe (NSWindow w)

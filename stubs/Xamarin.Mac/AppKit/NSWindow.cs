@@ -10,25 +10,15 @@ using Foundation;
 
 namespace AppKit
 {
-	[Flags]
-	public enum NSWindowStyle : ulong { Borderless = 0, Titled = 1, Closable = 2, Miniaturizable = 4, Resizable = 8, Utility = 16, FullSizeContentView = 1 << 15 }
-	public enum NSBackingStore : ulong { Retained = 0, Nonretained = 1, Buffered = 2 }
-	public enum NSWindowLevel : long { Normal = 0, Floating = 3, ModalPanel = 8, MainMenu = 24, Status = 25, PopUpMenu = 101, ScreenSaver = 1000 }
-	public enum NSWindowButton : ulong { CloseButton = 0, MiniaturizeButton = 1, ZoomButton = 2 }
-	public enum NSRectEdge : ulong { MinXEdge = 0, MinYEdge = 1, MaxXEdge = 2, MaxYEdge = 3 }
-	public enum NSPopoverBehavior : long { ApplicationDefined = 0, Transient = 1, Semitransient = 2 }
+	public enum NSRectEdge : ulong { MinYEdge = 1 }
 
 	public class NSWindowDelegate : NSObject
 	{
 		public NSWindowDelegate () { }
-		public NSWindowDelegate (IntPtr handle) : base (handle) { }
 		public virtual bool WindowShouldClose (NSObject sender) => true;
 		public virtual void WillClose (NSNotification notification) { }
 		public virtual void DidResize (NSNotification notification) { }
 		public virtual void DidBecomeKey (NSNotification notification) { }
-		public virtual void DidResignKey (NSNotification notification) { }
-		public virtual void DidMove (NSNotification notification) { }
-		public virtual void DidMiniaturize (NSNotification notification) { }
 	}
 
 	public class NSWindow : NSResponder
@@ -40,36 +30,12 @@ namespace AppKit
 		public NSWindow () { Register (); }
 		public NSWindow (IntPtr handle) : base (handle) { Register (); }
 		public NSWindow (NSCoder coder) : base (coder) { Register (); }
-		protected NSWindow (NSObjectFlag t) : base (t) { Register (); }
-		public NSWindow (CGRect contentRect, NSWindowStyle aStyle, NSBackingStore bufferingType, bool deferCreation)
-		{
-			_frame = contentRect;
-			StyleMask = aStyle;
-			Register ();
-		}
 
 		void Register () => NSApplication.SharedApplication.AddWindow (this);
 
 		public string Title { get; set; } = "";
-		public NSWindowStyle StyleMask { get; set; } = NSWindowStyle.Titled | NSWindowStyle.Closable;
-		public NSWindowLevel Level { get; set; }
-		public NSColor BackgroundColor { get; set; }
-		public bool ReleasedWhenClosed { get; set; }
-		public bool IsReleasedWhenClosed { get => ReleasedWhenClosed; set => ReleasedWhenClosed = value; }
-		public bool HasShadow { get; set; } = true;
-		public bool Opaque { get; set; } = true;
-		public bool MovableByWindowBackground { get; set; }
-		public bool TitlebarAppearsTransparent { get; set; }
-		public nfloat AlphaValue { get; set; } = 1;
-		public bool HidesOnDeactivate { get; set; }
-		public NSAppearance Appearance { get; set; }
 		public NSWindowController WindowController { get; set; }
 		public NSWindowDelegate Delegate { get; set; }
-		public NSObject WeakDelegate { get => Delegate; set => Delegate = value as NSWindowDelegate; }
-		public bool IsKeyWindow => _visible && NSApplication.SharedApplication.KeyWindow == this;
-		public bool IsMainWindow => IsKeyWindow;
-		public bool IsMiniaturized { get; private set; }
-		public NSScreen Screen => NSScreen.MainScreen;
 
 		/// <summary>Name used by the console when this window has no title (status item, popover).</summary>
 		internal string StandInName { get; set; }
@@ -94,12 +60,6 @@ namespace AppKit
 			}
 		}
 
-		public NSViewController ContentViewController {
-			get => ContentView?.ViewController;
-			set => ContentView = value?.View;
-		}
-
-		public CGRect Frame => _frame;
 		public bool IsVisible { get => _visible; set => SetVisible (value); }
 
 		public void SetFrame (CGRect frame, bool display)
@@ -109,22 +69,13 @@ namespace AppKit
 			if (resized)
 				OnResize ();
 		}
-		public void SetFrame (CGRect frame, bool display, bool animate) => SetFrame (frame, display);
 		public void SetContentSize (CGSize size)
 		{
 			ContentView.SetFrameSize (size);
 			SetFrame (new CGRect (_frame.Location, size), true);
 		}
-		public void SetFrameOrigin (CGPoint origin) => _frame = new CGRect (origin, _frame.Size);
 		public void SetFrameTopLeftPoint (CGPoint point) => _frame = new CGRect (new CGPoint (point.X, point.Y - _frame.Height), _frame.Size);
-		public CGRect ContentRectFor (CGRect frame) => frame;
-		public CGRect FrameRectFor (CGRect content) => content;
-		public void Center () { }
-		public void Display () { }
 		public void DisplayIfNeeded () { }
-		public void Update () { }
-		public NSButton StandardWindowButton (NSWindowButton b) => new NSButton ();
-		public bool MakeFirstResponder (NSResponder responder) => true;
 
 		void OnResize ()
 		{
@@ -151,13 +102,7 @@ namespace AppKit
 
 		public virtual void MakeKeyAndOrderFront (NSObject sender) => SetVisible (true);
 		public virtual void OrderFront (NSObject sender) => SetVisible (true);
-		public virtual void OrderFrontRegardless () => SetVisible (true);
-		public virtual void MakeKeyWindow () => SetVisible (true);
-		public virtual void MakeMainWindow () => SetVisible (true);
 		public virtual void OrderOut (NSObject sender) => SetVisible (false);
-		public void OrderBack (NSObject sender) { }
-		public void Miniaturize (NSObject sender) { IsMiniaturized = true; }
-		public void Deminiaturize (NSObject sender) { IsMiniaturized = false; }
 
 		/// <summary>Closes: WillClose goes to the delegate and the event, then the window hides.</summary>
 		public virtual void Close ()
@@ -176,23 +121,7 @@ namespace AppKit
 			Close ();
 		}
 
-		public void BeginSheet (NSWindow sheet, Action<nint> completionHandler)
-		{
-			var code = NSApplication.SharedApplication.RunModalForWindow (sheet);
-			completionHandler?.Invoke (code);
-		}
-		public void EndSheet (NSWindow sheet) => sheet.Close ();
-		public void EndSheet (NSWindow sheet, nint returnCode) { NSApplication.SharedApplication.StopModalWithCode (returnCode); sheet.Close (); }
-
 		public override string ToString () => NSApplication.Describe (this);
-	}
-
-	public class NSPanel : NSWindow
-	{
-		public NSPanel () { }
-		public NSPanel (IntPtr handle) : base (handle) { }
-		public NSPanel (NSCoder coder) : base (coder) { }
-		public bool FloatingPanel { get; set; }
 	}
 
 	public class NSWindowController : NSResponder
@@ -204,13 +133,8 @@ namespace AppKit
 		public NSWindowController (IntPtr handle) : base (handle) { }
 		public NSWindowController (NSCoder coder) : base (coder) { }
 		public NSWindowController (string windowNibName) { WindowNibName = windowNibName; }
-		public NSWindowController (string windowNibName, NSObject owner) { WindowNibName = windowNibName; }
-		public NSWindowController (NSWindow window) { Window = window; }
 
 		public string WindowNibName { get; }
-		public bool IsWindowLoaded => _window != null;
-		public NSObject Document { get; set; }
-		public bool ShouldCascadeWindows { get; set; }
 
 		/// <summary>With a nib name, the first read loads the nib stand-in (see NibLoader).</summary>
 		public virtual NSWindow Window {
@@ -236,8 +160,6 @@ namespace AppKit
 
 		public virtual void WindowWillLoad () { }
 		public virtual void WindowDidLoad () { }
-		public virtual void LoadWindow () { var w = Window; }
-		public virtual void ShowWindow (NSObject sender) => Window?.MakeKeyAndOrderFront (sender);
 		public virtual void Close () => Window?.Close ();
 	}
 
@@ -253,13 +175,6 @@ namespace AppKit
 
 		public string NibName { get; }
 		public NSBundle NibBundle { get; }
-		public virtual string Title { get; set; }
-		public NSObject RepresentedObject { get; set; }
-		public bool IsViewLoaded => _view != null;
-		public NSViewController ParentViewController { get; private set; }
-		public NSViewController[] ChildViewControllers => _children.ToArray ();
-		readonly List<NSViewController> _children = new List<NSViewController> ();
-		public CGSize PreferredContentSize { get; set; }
 
 		/// <summary>With a nib name, the first read loads the nib stand-in (see NibLoader).</summary>
 		public virtual NSView View {
@@ -294,13 +209,6 @@ namespace AppKit
 				SetView (new NSView ());
 		}
 		public virtual void ViewDidLoad () { }
-		public virtual void ViewWillAppear () { }
-		public virtual void ViewDidAppear () { }
-		public virtual void ViewWillDisappear () { }
-		public virtual void ViewDidDisappear () { }
-		public void AddChildViewController (NSViewController child) { _children.Add (child); child.ParentViewController = this; }
-		public void RemoveFromParentViewController () { ParentViewController?._children.Remove (this); ParentViewController = null; }
-		public void DismissViewController (NSViewController vc) { }
 	}
 
 	public class NSPopover : NSResponder
@@ -308,13 +216,9 @@ namespace AppKit
 		NSWindow _window;
 
 		public NSPopover () { }
-		public NSPopover (IntPtr handle) : base (handle) { }
-		public NSPopover (NSCoder coder) : base (coder) { }
 
 		public NSViewController ContentViewController { get; set; }
 		public bool Animates { get; set; }
-		public NSPopoverBehavior Behavior { get; set; }
-		public CGSize ContentSize { get; set; }
 		public bool Shown => _window != null && _window.IsVisible;
 		public event EventHandler DidClose;
 		public event EventHandler WillShow;
@@ -351,12 +255,6 @@ namespace AppKit
 		internal void Remove () => _window.OrderOut (this);
 
 		public nfloat Length { get; set; }
-		public string Title { get; set; }
-		public NSImage Image { get; set; }
-		public NSMenu Menu { get; set; }
-		public bool HighlightMode { get; set; }
-		public string ToolTip { get; set; }
-		public NSButton Button { get; } = new NSButton ();
 
 		/// <summary>The item's custom view lives in a window named "status-item", shown while the item exists.</summary>
 		public NSView View {
@@ -375,7 +273,6 @@ namespace AppKit
 	public class NSStatusBar : NSObject
 	{
 		public static NSStatusBar SystemStatusBar { get; } = new NSStatusBar ();
-		public nfloat Thickness => 22;
 		public NSStatusItem CreateStatusItem (nfloat length) => new NSStatusItem (length);
 		public void RemoveStatusItem (NSStatusItem item) => item?.Remove ();
 	}
@@ -383,10 +280,7 @@ namespace AppKit
 	public class NSScreen : NSObject
 	{
 		public static NSScreen MainScreen { get; } = new NSScreen ();
-		public static NSScreen[] Screens => new [] { MainScreen };
 		public CGRect Frame => new CGRect (0, 0, 1440, 900);
-		public CGRect VisibleFrame => new CGRect (0, 0, 1440, 877);
-		public nfloat BackingScaleFactor => 1;
 	}
 
 	/// <summary>

@@ -8,8 +8,8 @@ using Foundation;
 
 namespace AppKit
 {
-	public enum NSAlertStyle : ulong { Warning = 0, Informational = 1, Critical = 2 }
-	public enum NSAlertButtonReturn : long { First = 1000, Second = 1001, Third = 1002 }
+	public enum NSAlertStyle : ulong { Warning = 0 }
+	public enum NSAlertButtonReturn : long { First = 1000 }
 
 	public class NSAlert : NSObject
 	{
@@ -22,22 +22,7 @@ namespace AppKit
 		public string MessageText { get; set; } = "";
 		public string InformativeText { get; set; } = "";
 		public NSAlertStyle AlertStyle { get; set; }
-		public NSImage Icon { get; set; }
-		public bool ShowsSuppressionButton { get; set; }
-		public NSButton SuppressionButton { get; } = new NSButton { Title = "Do not show this message again" };
-		public NSView AccessoryView { get; set; }
-		NSWindow _window;
-		public NSWindow Window => _window ?? (_window = new NSWindow { StandInName = "alert" });
 		public NSButton[] Buttons => _buttons.ToArray ();
-
-		public static NSAlert WithMessage (string message, string defaultButton, string alternateButton, string otherButton, string informativeText)
-		{
-			var a = new NSAlert { MessageText = message, InformativeText = informativeText ?? "" };
-			a.AddButton (defaultButton ?? "OK");
-			if (alternateButton != null) a.AddButton (alternateButton);
-			if (otherButton != null) a.AddButton (otherButton);
-			return a;
-		}
 
 		public NSButton AddButton (string title)
 		{
@@ -65,10 +50,6 @@ namespace AppKit
 			return _answer ?? (nint) (long) NSAlertButtonReturn.First;
 		}
 
-		public void BeginSheet (NSWindow window) => RunModal ();
-		public void BeginSheetForResponse (NSWindow window, Action<nint> onEnded) { var r = RunModal (); onEnded?.Invoke (r); }
-		public nint RunSheetModal (NSWindow window) => RunModal ();
-
 		/// <summary>Answers with button n (1-based).</summary>
 		internal bool Answer (int n)
 		{
@@ -88,17 +69,11 @@ namespace AppKit
 		internal static readonly Stack<NSSavePanel> Waiting = new Stack<NSSavePanel> ();
 
 		public NSSavePanel () { StandInName = "panel"; }
-		public static NSSavePanel SavePanel => new NSSavePanel ();
 
 		public string Message { get; set; }
-		public string Prompt { get; set; }
-		public string NameFieldStringValue { get; set; }
 		public bool CanCreateDirectories { get; set; }
-		public string[] AllowedFileTypes { get; set; }
-		public bool ShowsHiddenFiles { get; set; }
 		public NSUrl DirectoryUrl { get; set; }
 		public NSUrl Url { get; protected set; }
-		public string Filename => Url?.Path;
 		/// <summary>The chosen path once the panel answered OK (else the start directory).</summary>
 		public string Directory => Url?.Path ?? DirectoryUrl?.Path;
 
@@ -122,9 +97,6 @@ namespace AppKit
 			return _result ?? 0;
 		}
 
-		public nint RunModal (string directory, string file) { if (directory != null) DirectoryUrl = NSUrl.FromFilename (directory); return RunModal (); }
-		public void BeginSheet (NSWindow window, Action<nint> onComplete) => onComplete?.Invoke (RunModal ());
-
 		internal virtual void Choose (string path)
 		{
 			Url = NSUrl.FromFilename (path);
@@ -142,30 +114,12 @@ namespace AppKit
 	public class NSOpenPanel : NSSavePanel
 	{
 		public NSOpenPanel () { StandInName = "open-panel"; }
-		public static NSOpenPanel OpenPanel => new NSOpenPanel ();
 
 		public bool CanChooseDirectories { get; set; }
 		public bool CanChooseFiles { get; set; } = true;
-		public bool AllowsMultipleSelection { get; set; }
-		public bool ResolvesAliases { get; set; } = true;
-		public NSUrl[] Urls => Url == null ? new NSUrl[0] : new [] { Url };
-		public string[] Filenames => Urls.Select (u => u.Path).ToArray ();
 
 		protected override string Kind => "open-panel";
 		protected override string What => CanChooseDirectories ? (CanChooseFiles ? "choose a file or folder" : "choose a folder") : "choose a file";
-	}
-
-	public enum NSWorkspaceLaunchOptions : ulong { Default = 0x00010000 }
-
-	public class NSRunningApplication : NSObject
-	{
-		public string LocalizedName { get; set; }
-		public string BundleIdentifier { get; set; }
-		public int ProcessIdentifier { get; set; }
-		public static NSRunningApplication CurrentApplication { get; } = new NSRunningApplication { LocalizedName = "FastFoto" };
-		public static NSRunningApplication[] GetRunningApplications (string bundleIdentifier) => new NSRunningApplication[0];
-		public bool Activate (ulong options) => true;
-		public bool Terminate () => true;
 	}
 
 	public class NSWorkspace : NSObject
@@ -173,12 +127,5 @@ namespace AppKit
 		public static NSWorkspace SharedWorkspace { get; } = new NSWorkspace ();
 
 		public bool OpenUrl (NSUrl url) { Console.WriteLine ("[open] " + url); return true; }
-		public bool OpenFile (string path) { Console.WriteLine ("[open] " + path); return true; }
-		public bool OpenFile (string path, string application) { Console.WriteLine ("[open] " + path + " with " + application); return true; }
-		public bool LaunchApplication (string name) { Console.WriteLine ("[open] application " + name); return true; }
-		public bool SelectFile (string path, string rootPath) { Console.WriteLine ("[open] reveal " + path); return true; }
-		public string FullPathForApplication (string name) => null;
-		public NSRunningApplication[] RunningApplications => new NSRunningApplication[0];
-		public NSImage IconForFile (string path) => new NSImage ();
 	}
 }

@@ -11,8 +11,8 @@
 //                                    and the action selectors they offer
 //   set <win> <outlet> <value>       type text into a field (Changed fires), set a checkbox
 //                                    (on/off/1/0), a radio group's selected tag, a slider's value,
-//                                    a popup/combo item (title or #index), a date picker (yyyy-mm-dd),
-//                                    a menu's item (title, its action goes);
+//                                    a popup/combo item (title or #index), a menu's item (title,
+//                                    its action goes);
 //                                    the control's Activated event fires as a click would
 //   press <win> <selector> [<outlet>] call the [Action]/[Export] method with that selector on the
 //                                    window's controller, the window, or a shown view or its
@@ -375,7 +375,6 @@ namespace AppKit
 			case NSPopUpButton p: return $"{o.GetType ().Name} selected {Quote (p.TitleOfSelectedItem)} items [{string.Join (", ", p.ItemTitles ().Select (Quote))}]" + flags;
 			case NSButton b: return $"{o.GetType ().Name} title {Quote (b.Title)} state {b.State}" + flags;
 			case NSComboBox cb: return $"{o.GetType ().Name} text {Quote (cb.StringValue)} items [{string.Join (", ", cb.Values.Select (x => Quote (x?.ToString ())))}]" + flags;
-			case NSDatePicker d: return $"{o.GetType ().Name} date {d.StringValue}" + flags;
 			case NSTextField t: return $"{o.GetType ().Name} text {Quote (t.StringValue)}" + flags;
 			case NSMatrix m: return $"{o.GetType ().Name} selected tag {m.SelectedTag}" + flags;
 			case NSSlider s: return $"{o.GetType ().Name} value {s.DoubleValue}" + flags;
@@ -413,9 +412,6 @@ namespace AppKit
 					cb.SelectItem (int.Parse (value.Substring (1)));
 				else
 					cb.ChooseText (value);
-				break;
-			case NSDatePicker d:
-				d.Pick ((NSDate) DateTime.Parse (value, CultureInfo.InvariantCulture));
 				break;
 			case NSTextField t:
 				t.TypeText (value);

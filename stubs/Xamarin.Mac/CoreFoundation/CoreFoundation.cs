@@ -11,14 +11,12 @@ namespace CoreFoundation
 		public CFString (string value) { _value = value; Handle = Marshal.StringToHGlobalAnsi (value ?? ""); }
 		public IntPtr Handle { get; private set; }
 		public override string ToString () => _value;
-		public static implicit operator string (CFString s) => s?._value;
 		public void Dispose () { if (Handle != IntPtr.Zero) Marshal.FreeHGlobal (Handle); Handle = IntPtr.Zero; }
 	}
 
 	public class CFAllocator
 	{
 		public static CFAllocator Default { get; } = new CFAllocator ();
-		public static CFAllocator SystemDefault => Default;
 		public IntPtr Handle => IntPtr.Zero;
 	}
 }

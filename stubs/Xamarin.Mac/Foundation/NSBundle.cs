@@ -18,10 +18,6 @@ namespace Foundation
 		public static NSBundle MainBundle => _main ?? (_main = new NSBundle (AppDomain.CurrentDomain.BaseDirectory));
 
 		public string BundlePath { get; }
-		public string ResourcePath => BundlePath;
-		public string ExecutablePath => (Assembly.GetEntryAssembly () ?? Assembly.GetExecutingAssembly ()).Location;
-		public NSUrl BundleUrl => NSUrl.FromFilename (BundlePath);
-		public string BundleIdentifier => ObjectForInfoDictionary ("CFBundleIdentifier")?.ToString ();
 
 		public NSDictionary InfoDictionary {
 			get {
@@ -34,14 +30,6 @@ namespace Foundation
 		}
 
 		public NSObject ObjectForInfoDictionary (string key) => InfoDictionary [key];
-
-		public string PathForResource (string name, string ofType)
-		{
-			var file = Path.Combine (ResourcePath, string.IsNullOrEmpty (ofType) ? name : name + "." + ofType);
-			return File.Exists (file) ? file : null;
-		}
-
-		public string LocalizedString (string key, string value, string table = null) => string.IsNullOrEmpty (value) ? key : value;
 
 		/// <summary>Reads an XML plist: dict, array, string, integer, real, true/false, date.</summary>
 		public static NSObject ReadPlist (string file)

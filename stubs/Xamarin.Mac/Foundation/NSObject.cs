@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Mac's Foundation: NSObject, the binding attributes and NSThread.
-// NSObject holds no native object; its Handle is a made-up number. Main-thread work goes
-// through MainLoop (the queue that NSApplication.Main runs).
+// NSObject holds no native object. Main-thread work goes through MainLoop (the queue that
+// NSApplication.Main runs).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -12,9 +12,7 @@ namespace Foundation
 	{
 		public RegisterAttribute () { }
 		public RegisterAttribute (string name) { Name = name; }
-		public RegisterAttribute (string name, bool isWrapper) { Name = name; IsWrapper = isWrapper; }
 		public string Name { get; set; }
-		public bool IsWrapper { get; set; }
 	}
 
 	[AttributeUsage (AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property)]
@@ -29,7 +27,6 @@ namespace Foundation
 	public class OutletAttribute : ExportAttribute
 	{
 		public OutletAttribute () { }
-		public OutletAttribute (string name) : base (name) { }
 	}
 
 	[AttributeUsage (AttributeTargets.Method)]
@@ -39,49 +36,26 @@ namespace Foundation
 		public ActionAttribute (string selector) : base (selector) { }
 	}
 
-	[AttributeUsage (AttributeTargets.Property)]
-	public class ConnectAttribute : Attribute
-	{
-		public ConnectAttribute () { }
-		public ConnectAttribute (string name) { Name = name; }
-		public string Name { get; set; }
-	}
-
-	public class NSObjectFlag
-	{
-		public static readonly NSObjectFlag Empty = null;
-	}
-
 	public class NSCoder : NSObject { }
 
 	public class NSObject : IDisposable, IEquatable<NSObject>
 	{
-		static long _lastHandle = 0x1000;
-		readonly IntPtr _handle;
-
-		public NSObject () { _handle = new IntPtr (Interlocked.Add (ref _lastHandle, 16)); }
+		public NSObject () { }
 		public NSObject (IntPtr handle) : this () { }
 		public NSObject (NSCoder coder) : this () { }
-		protected NSObject (NSObjectFlag flag) : this () { }
 
-		public IntPtr Handle => _handle;
 		public virtual string Description => ToString ();
-		public virtual string DebugDescription => Description;
-		public virtual Type Class => GetType ();
 
 		public virtual void AwakeFromNib () { }
 
 		public void BeginInvokeOnMainThread (Action action) => MainLoop.Post (action);
 		public void InvokeOnMainThread (Action action) => MainLoop.Invoke (action);
-		public static void InvokeInBackground (Action action) => ThreadPool.QueueUserWorkItem (_ => action ());
 
 		public virtual NSObject MutableCopy () => this;
-		public virtual NSObject Copy () => this;
 
 		public virtual NSObject ValueForKey (NSString key) => null;
 		public virtual void SetValueForKey (NSObject value, NSString key) { }
 
-		public virtual bool IsEqual (NSObject other) => Equals (other);
 		public bool Equals (NSObject other) => ReferenceEquals (this, other) || (other != null && IsEqualTo (other));
 		protected virtual bool IsEqualTo (NSObject other) => false;
 		public override bool Equals (object obj) => obj is NSObject o && Equals (o);
@@ -112,10 +86,8 @@ namespace Foundation
 		readonly Thread _thread;
 		NSThread (Thread thread) { _thread = thread; }
 		public static NSThread Current => new NSThread (Thread.CurrentThread);
-		public static NSThread MainThread => new NSThread (MainLoop.MainThread);
 		public bool IsMainThread => _thread == MainLoop.MainThread;
 		public static bool IsMain => Thread.CurrentThread == MainLoop.MainThread;
-		public static void SleepFor (double seconds) => Thread.Sleep (TimeSpan.FromSeconds (seconds));
 	}
 
 	/// <summary>

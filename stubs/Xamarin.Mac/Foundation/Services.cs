@@ -13,57 +13,21 @@ namespace Foundation
 	{
 		internal static readonly Dictionary<string, NSObject> Services = new Dictionary<string, NSObject> ();
 
-		public string Name { get; private set; }
-		public NSObject RootObject { get; private set; }
-
 		/// <summary>Vends obj under name; the console's "call" command reaches it.</summary>
 		public static NSConnection CreateService (string name, NSObject root)
 		{
 			lock (Services)
 				Services [name] = root;
-			return new NSConnection { Name = name, RootObject = root };
-		}
-
-		public void Invalidate ()
-		{
-			lock (Services)
-				Services.Remove (Name);
+			return new NSConnection ();
 		}
 	}
 
-	public class NSNotificationCenter : NSObject
+	public class NSDistributedNotificationCenter : NSObject
 	{
-		public static NSNotificationCenter DefaultCenter { get; } = new NSNotificationCenter ();
-		readonly List<Tuple<string, Action<NSNotification>>> _observers = new List<Tuple<string, Action<NSNotification>>> ();
-
-		public NSObject AddObserver (NSString name, Action<NSNotification> handler, NSObject fromObject = null)
-		{
-			_observers.Add (Tuple.Create ((string) name, handler));
-			return new NSObject ();
-		}
-
-		public virtual void PostNotificationName (string name, NSObject obj)
-		{
-			foreach (var o in _observers.Where (o => o.Item1 == name).ToList ())
-				o.Item2 (new NSNotification (name, obj));
-		}
-
-		public void RemoveObserver (NSObject observer) { }
-	}
-
-	public class NSDistributedNotificationCenter : NSNotificationCenter
-	{
-		public static NSDistributedNotificationCenter DefaultCenter { get; } = new NSDistributedNotificationCenter ();
-
 		public void PostNotificationName (string name, string anObject, NSDictionary userInfo, bool deliverImmediately)
 		{
 			Console.WriteLine ("[distributed-notification] " + name + (anObject != null ? " object=" + anObject : "") + (userInfo != null ? " " + userInfo : ""));
 		}
-
-		public void PostNotificationName (string name, string anObject, NSDictionary userInfo)
-			=> PostNotificationName (name, anObject, userInfo, false);
-
-		public override void PostNotificationName (string name, NSObject obj) => PostNotificationName (name, obj?.ToString (), null, false);
 	}
 
 	public class NSAppleScript : NSObject
@@ -100,13 +64,9 @@ namespace Foundation
 				return v;
 			}
 		}
-		public bool BooleanValue => StringValue == "1" || string.Equals (StringValue, "true", StringComparison.OrdinalIgnoreCase);
 
-		public static NSAppleEventDescriptor DescriptorWithString (string s) => new NSAppleEventDescriptor (s);
 		public NSAppleEventDescriptor DescriptorForKeyword (uint keyword) => _params.TryGetValue (keyword, out var d) ? d : null;
-		public NSAppleEventDescriptor ParamDescriptorForKeyword (uint keyword) => DescriptorForKeyword (keyword);
 		public void SetParamDescriptorforKeyword (NSAppleEventDescriptor d, uint keyword) => _params [keyword] = d;
-		public void SetDescriptorforKeyword (NSAppleEventDescriptor d, uint keyword) => _params [keyword] = d;
 		public override string ToString () => StringValue ?? $"event {EventClass}/{EventID}";
 	}
 
@@ -130,19 +90,12 @@ namespace Foundation
 			foreach (var e in held)
 				AppKit.StandInConsole.DeliverAppleEvent (Tuple.Create (handler, handleEventSelector), e);
 		}
-
-		public void RemoveEventHandler (AEEventClass eventClass, AEEventID eventID)
-		{
-			lock (Handlers)
-				Handlers.Remove (Tuple.Create ((uint) eventClass, (uint) eventID));
-		}
 	}
 
 	public class NSUserNotification : NSObject
 	{
 		public static readonly NSString NSUserNotificationDefaultSoundName = new NSString ("DefaultSoundName");
 		public string Title { get; set; }
-		public string Subtitle { get; set; }
 		public string InformativeText { get; set; }
 		public bool HasActionButton { get; set; }
 		public string ActionButtonTitle { get; set; } = "Show";
@@ -150,7 +103,6 @@ namespace Foundation
 		public string SoundName { get; set; }
 		public NSDate DeliveryDate { get; set; }
 		public NSDictionary UserInfo { get; set; }
-		public string Identifier { get; set; }
 		public bool Presented { get; internal set; }
 	}
 
@@ -195,7 +147,6 @@ namespace Foundation
 			DidDeliverNotification?.Invoke (this, new UNCDidDeliverNotificationEventArgs (n));
 		}
 
-		public void RemoveDeliveredNotification (NSUserNotification n) { lock (_delivered) _delivered.Remove (n); }
 		public void RemoveAllDeliveredNotifications () { lock (_delivered) _delivered.Clear (); }
 
 		internal void Activate (NSUserNotification n) => DidActivateNotification?.Invoke (this, new UNCDidActivateNotificationEventArgs (n));
@@ -243,16 +194,10 @@ namespace Foundation
 		public static NSProcessInfo ProcessInfo { get; } = new NSProcessInfo ();
 		/// <summary>Claims macOS 10.15, a version the app supports.</summary>
 		public NSOperatingSystemVersion OperatingSystemVersion => new NSOperatingSystemVersion (10, 15, 0);
-		public string ProcessName => System.Diagnostics.Process.GetCurrentProcess ().ProcessName;
-		public int ProcessIdentifier => System.Diagnostics.Process.GetCurrentProcess ().Id;
-		public string[] Arguments => Environment.GetCommandLineArgs ();
 	}
 
 	public class NSHttpCookie : NSObject
 	{
-		public string Name { get; set; }
-		public string Value { get; set; }
-		public string Domain { get; set; }
 	}
 
 	public class NSHttpCookieStorage : NSObject
@@ -261,7 +206,6 @@ namespace Foundation
 		public static NSHttpCookieStorage SharedStorage { get; } = new NSHttpCookieStorage ();
 		public NSHttpCookie[] Cookies => _cookies.ToArray ();
 		public void DeleteCookie (NSHttpCookie cookie) => _cookies.Remove (cookie);
-		public void SetCookie (NSHttpCookie cookie) => _cookies.Add (cookie);
 	}
 
 	public class NSUrlCache : NSObject

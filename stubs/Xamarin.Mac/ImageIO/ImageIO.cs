@@ -8,7 +8,6 @@ namespace ImageIO
 {
 	public class CGImageOptions
 	{
-		public bool ShouldCache { get; set; }
 	}
 
 	public class CGImageProperties
@@ -28,8 +27,6 @@ namespace ImageIO
 			var path = url?.Path;
 			return path != null && System.IO.File.Exists (path) ? new CGImageSource (path) : null;
 		}
-
-		public CGImageProperties GetProperties (int index, CGImageOptions options = null) => GetProperties (options);
 
 		public CGImageProperties GetProperties (CGImageOptions options)
 		{

@@ -9,20 +9,11 @@ namespace ObjCRuntime
 	{
 		public Selector (string name) { Name = name; }
 		public string Name { get; }
-		public IntPtr Handle => IntPtr.Zero;
-		public static Selector FromHandle (IntPtr handle) => null;
 		public override string ToString () => Name;
 	}
 
 	public static class Runtime
 	{
 		public static T GetNSObject<T> (IntPtr handle) where T : NSObject => null;
-		public static NSObject GetNSObject (IntPtr handle) => null;
-	}
-
-	public class Class
-	{
-		public Class (Type type) { Type = type; }
-		public Type Type { get; }
 	}
 }

@@ -10,40 +10,22 @@ namespace System
 		public double Value => v;
 		public nfloat (double v) { this.v = v; }
 		public nfloat (float v) { this.v = v; }
-		public static readonly nfloat MaxValue = new nfloat (double.MaxValue);
-		public static readonly nfloat MinValue = new nfloat (double.MinValue);
-		public static readonly nfloat Epsilon = new nfloat (double.Epsilon);
 
 		public static implicit operator nfloat (float v) => new nfloat (v);
 		public static implicit operator nfloat (int v) => new nfloat (v);
-		public static implicit operator nfloat (long v) => new nfloat (v);
-		public static implicit operator nfloat (uint v) => new nfloat (v);
-		public static implicit operator nfloat (nint v) => new nfloat (v.Value);
 		public static explicit operator nfloat (double v) => new nfloat (v);
-		public static explicit operator nfloat (decimal v) => new nfloat ((double) v);
 		public static implicit operator double (nfloat v) => v.Value;
-		public static explicit operator float (nfloat v) => (float) v.Value;
-		public static explicit operator int (nfloat v) => (int) v.Value;
 		public static explicit operator long (nfloat v) => (long) v.Value;
-		public static explicit operator nint (nfloat v) => new nint ((long) v.Value);
 
 		public static nfloat operator + (nfloat a, nfloat b) => new nfloat (a.Value + b.Value);
 		public static nfloat operator - (nfloat a, nfloat b) => new nfloat (a.Value - b.Value);
 		public static nfloat operator * (nfloat a, nfloat b) => new nfloat (a.Value * b.Value);
 		public static nfloat operator / (nfloat a, nfloat b) => new nfloat (a.Value / b.Value);
-		public static nfloat operator % (nfloat a, nfloat b) => new nfloat (a.Value % b.Value);
-		public static nfloat operator - (nfloat a) => new nfloat (-a.Value);
-		public static nfloat operator + (nfloat a) => a;
-		public static nfloat operator ++ (nfloat a) => new nfloat (a.Value + 1);
-		public static nfloat operator -- (nfloat a) => new nfloat (a.Value - 1);
 		public static bool operator == (nfloat a, nfloat b) => a.Value == b.Value;
 		public static bool operator != (nfloat a, nfloat b) => a.Value != b.Value;
 		public static bool operator < (nfloat a, nfloat b) => a.Value < b.Value;
 		public static bool operator > (nfloat a, nfloat b) => a.Value > b.Value;
-		public static bool operator <= (nfloat a, nfloat b) => a.Value <= b.Value;
-		public static bool operator >= (nfloat a, nfloat b) => a.Value >= b.Value;
 
-		public static bool IsNaN (nfloat v) => double.IsNaN (v.Value);
 		public int CompareTo (object o) => o is nfloat n ? Value.CompareTo (n.Value) : 1;
 		public int CompareTo (nfloat o) => Value.CompareTo (o.Value);
 		public bool Equals (nfloat o) => Value == o.Value;
@@ -59,26 +41,13 @@ namespace System
 		public long Value => v;
 		public nint (long v) { this.v = v; }
 		public nint (int v) { this.v = v; }
-		public static readonly nint MaxValue = new nint (long.MaxValue);
-		public static readonly nint MinValue = new nint (long.MinValue);
 
 		public static implicit operator nint (int v) => new nint (v);
 		public static implicit operator nint (long v) => new nint (v);
 		public static implicit operator long (nint v) => v.Value;
-		public static implicit operator double (nint v) => v.Value;
 		public static explicit operator int (nint v) => (int) v.Value;
-		public static explicit operator uint (nint v) => (uint) v.Value;
-		public static explicit operator ulong (nint v) => (ulong) v.Value;
-		public static explicit operator nuint (nint v) => new nuint ((ulong) v.Value);
 
 		public static nint operator + (nint a, nint b) => new nint (a.Value + b.Value);
-		public static nint operator - (nint a, nint b) => new nint (a.Value - b.Value);
-		public static nint operator * (nint a, nint b) => new nint (a.Value * b.Value);
-		public static nint operator / (nint a, nint b) => new nint (a.Value / b.Value);
-		public static nint operator % (nint a, nint b) => new nint (a.Value % b.Value);
-		public static nint operator - (nint a) => new nint (-a.Value);
-		public static nint operator ++ (nint a) => new nint (a.Value + 1);
-		public static nint operator -- (nint a) => new nint (a.Value - 1);
 		public static bool operator == (nint a, nint b) => a.Value == b.Value;
 		public static bool operator != (nint a, nint b) => a.Value != b.Value;
 		public static bool operator < (nint a, nint b) => a.Value < b.Value;
@@ -104,27 +73,12 @@ namespace System
 
 		public static implicit operator nuint (uint v) => new nuint (v);
 		public static implicit operator nuint (ulong v) => new nuint (v);
-		public static explicit operator nuint (int v) => new nuint ((ulong) v);
-		public static explicit operator nuint (long v) => new nuint ((ulong) v);
-		public static implicit operator ulong (nuint v) => v.Value;
-		public static implicit operator double (nuint v) => v.Value;
-		public static explicit operator int (nuint v) => (int) v.Value;
-		public static explicit operator uint (nuint v) => (uint) v.Value;
-		public static explicit operator long (nuint v) => (long) v.Value;
-		public static explicit operator nint (nuint v) => new nint ((long) v.Value);
 
-		public static nuint operator + (nuint a, nuint b) => new nuint (a.Value + b.Value);
-		public static nuint operator - (nuint a, nuint b) => new nuint (a.Value - b.Value);
-		public static nuint operator * (nuint a, nuint b) => new nuint (a.Value * b.Value);
-		public static nuint operator / (nuint a, nuint b) => new nuint (a.Value / b.Value);
 		public static nuint operator ++ (nuint a) => new nuint (a.Value + 1);
-		public static nuint operator -- (nuint a) => new nuint (a.Value - 1);
 		public static bool operator == (nuint a, nuint b) => a.Value == b.Value;
 		public static bool operator != (nuint a, nuint b) => a.Value != b.Value;
 		public static bool operator < (nuint a, nuint b) => a.Value < b.Value;
 		public static bool operator > (nuint a, nuint b) => a.Value > b.Value;
-		public static bool operator <= (nuint a, nuint b) => a.Value <= b.Value;
-		public static bool operator >= (nuint a, nuint b) => a.Value >= b.Value;
 
 		public int CompareTo (object o) => o is nuint n ? Value.CompareTo (n.Value) : 1;
 		public int CompareTo (nuint o) => Value.CompareTo (o.Value);

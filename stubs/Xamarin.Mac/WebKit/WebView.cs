@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Mac's WebKit: WebView (and a small WKWebView) that load nothing. Each page
+// Stand-in for Xamarin.Mac's WebKit: WebView that loads nothing. Each page
 // asked for is printed as "[web] <url>". An OAuth authorize URL (with redirect_uri and
 // response_type) goes on to redirect_uri with a fresh token, as a signed-in user's browser would:
 // "#access_token=...&token_type=bearer&expires_in=3600" for response_type=token, "?code=..." for
@@ -47,40 +47,19 @@ namespace WebKit
 		public WebFrame ForFrame { get; }
 	}
 
-	public class WebFrameErrorEventArgs : EventArgs
-	{
-		public WebFrameErrorEventArgs (NSObject error, WebFrame frame) { Error = error; ForFrame = frame; }
-		public NSObject Error { get; }
-		public WebFrame ForFrame { get; }
-	}
-
 	public class WebFrame : NSObject
 	{
-		readonly WebView _view;
-		internal WebFrame (WebView view) { _view = view; }
-		public WebView WebView => _view;
-		public void LoadRequest (NSUrlRequest request) => _view.Navigate (request?.Url?.AbsoluteString);
-		public void LoadHtmlString (string html, NSUrl baseUrl) => _view.Navigate (baseUrl?.AbsoluteString ?? "about:blank");
-		public void Reload () => _view.Navigate (_view.MainFrameUrl);
-		public void StopLoading () { }
+		internal WebFrame () { }
 	}
 
 	public class WebView : NSView
 	{
 		string _url = "";
 
-		public WebView () { MainFrame = new WebFrame (this); }
-		public WebView (IntPtr handle) : base (handle) { MainFrame = new WebFrame (this); }
-		public WebView (NSCoder coder) : base (coder) { MainFrame = new WebFrame (this); }
-		public WebView (CGRect frame, string frameName, string groupName) : base (frame) { MainFrame = new WebFrame (this); }
+		public WebView () { MainFrame = new WebFrame (); }
 
 		public WebFrame MainFrame { get; }
-		public string MainFrameTitle { get; private set; } = "";
 		public bool IsLoading { get; private set; }
-		public NSObject FrameLoadDelegate { get; set; }
-		public NSObject PolicyDelegate { get; set; }
-		public NSObject ResourceLoadDelegate { get; set; }
-		public string CustomUserAgent { get; set; }
 
 		/// <summary>The page shown; setting it loads that page.</summary>
 		public string MainFrameUrl { get => _url; set => Navigate (value); }
@@ -89,8 +68,6 @@ namespace WebKit
 		public event EventHandler<WebFrameEventArgs> ReceivedServerRedirectForProvisionalLoad;
 		public event EventHandler<WebFrameEventArgs> CommitedLoad;
 		public event EventHandler<WebFrameEventArgs> FinishedLoad;
-		public event EventHandler<WebFrameErrorEventArgs> FailedLoadWithError;
-		public event EventHandler<WebFrameErrorEventArgs> FailedProvisionalLoad;
 
 		internal void Navigate (string url)
 		{
@@ -110,58 +87,5 @@ namespace WebKit
 				FinishedLoad?.Invoke (this, new WebFrameEventArgs (MainFrame));
 			});
 		}
-
-		public void GoBack () { }
-		public void StopLoading (NSObject sender) { }
-		public void Reload (NSObject sender) => Navigate (_url);
-	}
-
-	public class WKNavigation : NSObject { }
-
-	public class WKNavigationDelegate : NSObject
-	{
-		public virtual void DidStartProvisionalNavigation (WKWebView webView, WKNavigation navigation) { }
-		public virtual void DidReceiveServerRedirectForProvisionalNavigation (WKWebView webView, WKNavigation navigation) { }
-		public virtual void DidFinishNavigation (WKWebView webView, WKNavigation navigation) { }
-		public virtual void DidFailNavigation (WKWebView webView, WKNavigation navigation, NSObject error) { }
-	}
-
-	public class WKWebViewConfiguration : NSObject { }
-
-	public class WKWebView : NSView
-	{
-		public WKWebView () { }
-		public WKWebView (IntPtr handle) : base (handle) { }
-		public WKWebView (NSCoder coder) : base (coder) { }
-		public WKWebView (CGRect frame, WKWebViewConfiguration configuration) : base (frame) { }
-
-		public NSUrl Url { get; private set; }
-		public bool IsLoading { get; private set; }
-		public string Title { get; private set; } = "";
-		public WKNavigationDelegate NavigationDelegate { get; set; }
-
-		public WKNavigation LoadRequest (NSUrlRequest request)
-		{
-			var nav = new WKNavigation ();
-			var url = request?.Url?.AbsoluteString ?? "";
-			Url = new NSUrl (url);
-			IsLoading = true;
-			Console.WriteLine ("[web] " + url);
-			NavigationDelegate?.DidStartProvisionalNavigation (this, nav);
-			var target = StandInBrowser.Follow (url);
-			MainLoop.Post (() => {
-				if (target != url) {
-					Url = new NSUrl (target);
-					Console.WriteLine ("[web] redirected to " + target);
-					NavigationDelegate?.DidReceiveServerRedirectForProvisionalNavigation (this, nav);
-				}
-				IsLoading = false;
-				NavigationDelegate?.DidFinishNavigation (this, nav);
-			});
-			return nav;
-		}
-
-		public WKNavigation LoadHtmlString (string html, NSUrl baseUrl) => LoadRequest (new NSUrlRequest (baseUrl ?? new NSUrl ("about:blank")));
-		public void StopLoading () { }
 	}
 }
