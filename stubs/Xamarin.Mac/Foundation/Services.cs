@@ -154,7 +154,7 @@ namespace Foundation
 		internal void Activate (NSUserNotification n) => DidActivateNotification?.Invoke (this, new UNCDidActivateNotificationEventArgs (n));
 	}
 
-	public enum NSUserDefaultsType { UserName, SuiteName }
+	public enum NSUserDefaultsType { SuiteName = 1 }
 
 	public class NSUserDefaults : NSObject
 	{
@@ -162,37 +162,23 @@ namespace Foundation
 		readonly Dictionary<string, NSObject> _values;
 		readonly string _file;
 
-		public NSUserDefaults () : this ("", NSUserDefaultsType.SuiteName) { }
-		/// <summary>A named suite is its preferences file, $HOME/Library/Preferences/name.plist: read at first use, written by Synchronize.</summary>
+		/// <summary>A suite is its preferences file, $HOME/Library/Preferences/name.plist: read at first use, written by Synchronize.</summary>
 		public NSUserDefaults (string name, NSUserDefaultsType type)
 		{
-			if (!string.IsNullOrEmpty (name))
-				_file = Path.Combine (Environment.GetEnvironmentVariable ("HOME") ?? "", "Library", "Preferences", name + ".plist");
+			_file = Path.Combine (Environment.GetEnvironmentVariable ("HOME") ?? "", "Library", "Preferences", name + ".plist");
 			lock (_suites) {
-				if (!_suites.TryGetValue (name ?? "", out _values)) {
-					_suites [name ?? ""] = _values = new Dictionary<string, NSObject> ();
-					foreach (var p in (_file == null ? null : NSDictionary.FromFile (_file)) ?? new NSDictionary ())
+				if (!_suites.TryGetValue (name, out _values)) {
+					_suites [name] = _values = new Dictionary<string, NSObject> ();
+					foreach (var p in NSDictionary.FromFile (_file) ?? new NSDictionary ())
 						_values [p.Key.ToString ()] = p.Value;
 				}
 			}
 		}
 
-		public static NSUserDefaults StandardUserDefaults { get; } = new NSUserDefaults ();
-
-		public NSObject this [string key] { get { lock (_values) return _values.TryGetValue (key, out var v) ? v : null; } set { SetValueForKey (value, new NSString (key)); } }
-		public override NSObject ValueForKey (NSString key) => this [key];
+		public override NSObject ValueForKey (NSString key) { lock (_values) return _values.TryGetValue (key, out var v) ? v : null; }
 		public override void SetValueForKey (NSObject value, NSString key) { lock (_values) _values [key] = value; }
-		public void SetBool (bool value, string key) => SetValueForKey (new NSNumber (value), new NSString (key));
-		public void SetInt (nint value, string key) => SetValueForKey (new NSNumber (value), new NSString (key));
-		public void SetString (string value, string key) => SetValueForKey (new NSString (value), new NSString (key));
-		public bool BoolForKey (string key) => (this [key] as NSNumber)?.BoolValue ?? false;
-		public nint IntForKey (string key) => (this [key] as NSNumber)?.NIntValue ?? 0;
-		public string StringForKey (string key) => this [key]?.ToString ();
-		public void RemoveObject (string key) { lock (_values) _values.Remove (key); }
 		public bool Synchronize ()
 		{
-			if (_file == null)
-				return true;
 			Directory.CreateDirectory (Path.GetDirectoryName (_file));
 			lock (_values)
 				new XDocument (new XElement ("plist", new XAttribute ("version", "1.0"), Plist (_values))).Save (_file);
