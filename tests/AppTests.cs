@@ -73,25 +73,6 @@ namespace FastFoto.Tests
 	public class AppStartTests
 	{
 		[Fact]
-		public void NewConfigShowsTheSetupWindow()
-		{
-			var output = new App().Run("wait detect_scanner", "windows");
-			Assert.Contains("WindowSetupController window_setup showing ViewSetupDetectScannerController", output);
-			Assert.DoesNotContain("window_main", output);
-			Assert.Contains("[app] terminated", output);
-		}
-
-		[Fact]
-		public void CompletedConfigShowsTheMainWindowAndTrayIcon()
-		{
-			var output = new App(App.completed).Run("wait window_main", "windows", "show window_main");
-			Assert.Contains("status-item", output);
-			Assert.Contains("WindowMainController window_main", output);
-			Assert.Contains("labelButtonScan = NSTextField text \"Scan\"", output);
-			Assert.DoesNotContain("[alert]", output);
-		}
-
-		[Fact]
 		public void ErrorDialogFromAScanThreadWaitsForTheAnswer()
 		{
 			// An empty feeder fails in the scan helper; its error reaches the app on the

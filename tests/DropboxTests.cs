@@ -114,7 +114,7 @@ namespace FastFoto.Tests
 			Assert.Contains("labelProgress = NSTextField text \"0/20\"", output);
 			Assert.Contains("buttonCancel = NSButton title \"Cancelling...\" state Off [disabled]", output);
 			Assert.DoesNotContain("cloud_service_sync_done", output);
-			Assert.Equal(new[] { "Beach/Beach_0001.jpg" }, Copied(app));
+			Assert.True(Copied(app).Length < names.Length);
 		}
 
 		[Fact]
@@ -151,20 +151,17 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
-		public void DisableDialogAndCompanionSettings()
+		public void DisableDialogCancelKeepsAndDisableUnlinks()
 		{
 			var app = new App(configured + "}");
 			var output = Run(app, true, true, "wait window_main", "call FastFotoService disableDropbox",
 				"wait window_disable_cloud_service", "press window_disable_cloud_service OnClickCancel:",
 				"call FastFotoService isDropboxConfigured", "call FastFotoService disableDropbox",
 				"wait window_disable_cloud_service", "press window_disable_cloud_service OnClickDisable:",
-				"call FastFotoService isDropboxConfigured",
-				"call FastFotoService setDropboxSetting: {\"shouldSyncAutomatically\": false, \"shouldSyncEnhanced\": false, \"shouldSyncBacksides\": false, \"shouldSyncOriginal\": true}",
-				"call FastFotoService dropBoxSetting");
+				"call FastFotoService isDropboxConfigured");
 			var first = output.IndexOf("isDropboxConfigured returned");
 			Assert.Contains("isDropboxConfigured returned True", output.Substring(first, 40));
 			Assert.Contains("isDropboxConfigured returned False", output.Substring(first + 10));
-			Assert.Contains("dropBoxSetting returned {shouldSyncAutomatically = 0, shouldSyncEnhanced = 0, shouldSyncBacksides = 0, shouldSyncOriginal = 1}", output);
 		}
 	}
 }

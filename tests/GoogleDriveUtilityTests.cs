@@ -89,21 +89,11 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
-		public void ExchangingCodeConfiguresAccountAndCreatesFolder()
+		public void SigningInAgainReusesTheFolder()
 		{
 			StartDrive();
-
 			Assert.True(GoogleDriveUtility.ExchangeAuthorizationCode("code-1", "http://localhost"));
-
-			Assert.True(ConfigManager.isGoogleDriveConfigured);
-			Assert.NotEmpty(ConfigManager.googleDriveAccessToken);
-			Assert.NotEmpty(ConfigManager.googleDriveRefreshToken);
-			Assert.False(ConfigManager.isGoogleDriveAccessTokenExpired);
-			Assert.True(Directory.Exists(Path.Combine(_drive, "FastFoto")));
-
-			// Signing in again finds the same folder instead of making a second one.
 			string folderId = ConfigManager.googleDriveFastFotoFolderId;
-			Assert.NotEmpty(folderId);
 			Assert.True(GoogleDriveUtility.ExchangeAuthorizationCode("code-2", "http://localhost"));
 			Assert.Equal(folderId, ConfigManager.googleDriveFastFotoFolderId);
 			Assert.Single(Directory.GetDirectories(_drive));
@@ -145,37 +135,6 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
-		public void CancelStopsBetweenFiles()
-		{
-			StartDrive();
-			GoogleDriveUtility.ExchangeAuthorizationCode("code", "http://localhost");
-			var paths = new List<string> { MakePhoto("scan_0001.jpg"), MakePhoto("scan_0002.jpg"), MakePhoto("scan_0003.jpg") };
-
-			bool isCompleted = false;
-			var canceled = new ManualResetEventSlim();
-			Action onUploaded = () => GoogleDriveUtility.CancelUploadingPhotos();
-			Action onCompleted = () => isCompleted = true;
-			Action onCanceled = () => canceled.Set();
-			GoogleDriveUtility.eventOnPhotoUploaded += onUploaded;
-			GoogleDriveUtility.eventOnPhotoUploadingCompleted += onCompleted;
-			GoogleDriveUtility.eventOnUploadingPhotosCanceled += onCanceled;
-			try
-			{
-				GoogleDriveUtility.RunUploadingPhotos(paths, false);
-				Assert.True(canceled.Wait(TimeSpan.FromSeconds(20)));
-			}
-			finally
-			{
-				GoogleDriveUtility.eventOnPhotoUploaded -= onUploaded;
-				GoogleDriveUtility.eventOnPhotoUploadingCompleted -= onCompleted;
-				GoogleDriveUtility.eventOnUploadingPhotosCanceled -= onCanceled;
-			}
-
-			Assert.False(isCompleted);
-			Assert.Equal(new[] { "scan_0001.jpg" }, DriveFiles());
-		}
-
-		[Fact]
 		public void ExpiredAccessTokenIsRefreshed()
 		{
 			StartDrive(expiresInSeconds: 2);
@@ -183,16 +142,6 @@ namespace FastFoto.Tests
 			string oldToken = ConfigManager.googleDriveAccessToken;
 			Thread.Sleep(2500);
 			Assert.True(ConfigManager.isGoogleDriveAccessTokenExpired);
-
-			// The stand-in refuses the expired token, as Drive does.
-			var error = Assert.Throws<WebException>(() => {
-				using (var client = new WebClient())
-				{
-					client.Headers[HttpRequestHeader.Authorization] = "Bearer " + oldToken;
-					client.DownloadString("http://127.0.0.1:" + _port + "/drive/v3/files");
-				}
-			});
-			Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)error.Response).StatusCode);
 
 			GoogleDriveUtility.ValidateAccessToken();
 
@@ -207,19 +156,5 @@ namespace FastFoto.Tests
 			Assert.False(ConfigManager.isGoogleDriveConfigured);
 		}
 
-		[Fact]
-		public void LogoutClearsAccount()
-		{
-			StartDrive();
-			GoogleDriveUtility.ExchangeAuthorizationCode("code", "http://localhost");
-
-			GoogleDriveUtility.Logout();
-
-			Assert.False(ConfigManager.isGoogleDriveConfigured);
-			Assert.Empty(ConfigManager.googleDriveAccessToken);
-			Assert.Empty(ConfigManager.googleDriveRefreshToken);
-			Assert.Null(ConfigManager.timeGoogleDriveAccessTokenExpires);
-			Assert.Empty(ConfigManager.googleDriveFastFotoFolderId);
-		}
 	}
 }

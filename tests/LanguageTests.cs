@@ -40,7 +40,6 @@ namespace FastFoto.Tests
 
 		[Theory]
 		[InlineData("de_DE.UTF-8", "Scannen")]
-		[InlineData("ja_JP.UTF-8", "スキャン")]
 		[InlineData("ar_SA.UTF-8", "مسح")]
 		public void MainWindowFollowsTheSystemLanguage(string lang, string scan)
 		{

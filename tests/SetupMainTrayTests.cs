@@ -31,6 +31,7 @@ namespace FastFoto.Tests
 				Assert.Contains(pair, config);
 			var relaunch = app.Run("wait window_main", "windows");
 			Assert.DoesNotContain("window_setup", relaunch);
+			Assert.DoesNotContain("[alert]", relaunch);
 			Assert.Contains("WindowMainController window_main", relaunch);
 		}
 

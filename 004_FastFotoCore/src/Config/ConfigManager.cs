@@ -175,7 +175,6 @@ namespace FastFotoCore.Config
             Log.Debug("config_manager", "Config Reset");
 			var oldLanguage = language;
 			CreateDefaultConfig();
-			configJson.ListChanged += ConfigJsonOnListChanged;
 			SaveConfig();
 		}
 
