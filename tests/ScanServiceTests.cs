@@ -123,7 +123,7 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
-		public void EmptyFeederReportsNoMediaAndNoFeederNoScanner()
+		public void EmptyFeederReportsNoMediaThenTheNextBatchEndsAndNoFeederNoScanner()
 		{
 			var home = TestHome.Init();
 			var feeder = Directory.CreateDirectory(Path.Combine(home, "feeder")).FullName;
@@ -132,6 +132,12 @@ namespace FastFoto.Tests
 				Open(helper);
 				helper.Enable();
 				Assert.Equal(TWAIN.STS.NOMEDIA, helper.Next<ErrorMessage>().errorCode);
+				// The failed enable closed the source; a batch after it, as the app starts one, ends with ScanDone.
+				Photo(feeder, "1.jpg", false);
+				Open(helper);
+				helper.Enable();
+				helper.Next<ScanUpdate>();
+				Assert.Equal(1, helper.Next<ScanDone>().scannedCount);
 			}
 			using (var helper = new Helper(null, home))
 				Assert.Equal(TWAINCSToolkit.STS.ENDOFLIST, helper.Send(TWAIN.DAT.IDENTITY, TWAIN.MSG.GETFIRST).sts);

@@ -159,6 +159,13 @@ namespace ScanService
                 return result;
             }
 
+            // A batch starts clean even when the one before failed to enable, where no end-of-batch
+            // callback came to clear the error flag.
+            if (protocol.msg == TWAIN.MSG.ENABLEDS)
+            {
+                _isError = false;
+            }
+
             // The memory reference and status strings are passed by ref and copied back into the
             // response further down, so the client sees whatever the driver wrote.
             result.sts = _toolkit.Send(protocol.dg, protocol.dat, protocol.msg, ref protocol.sz_memRef,

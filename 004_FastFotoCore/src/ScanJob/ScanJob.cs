@@ -169,6 +169,11 @@ namespace FastFotoCore.ScanJob
 
             ConfigManager.timeStartScanning = DateTime.Now;
 
+            // Each session gets a new job, and with it a new helper, so nothing carries over from
+            // the session before; "Scan Next Batch" goes on in the same job.
+            FinScanJob();
+            InitScanJob();
+
             // Returns null when the photo processor cannot be set up, and callers then skip
             // showing scan progress.
             bool isSetupSuccess = currentScanJob.TrySetup();
