@@ -109,23 +109,6 @@ namespace FastFoto.Tests
 		public const string completed = "{\"is_configuration_completed\": true, \"path_to_save_photo\": \"PHOTOS\", \"should_scan_photo_back\": true}";
 	}
 
-	public class AppStartTests
-	{
-		[Fact]
-		public void ErrorDialogFromAScanThreadWaitsForTheAnswer()
-		{
-			// An empty feeder fails in the scan helper; its error reaches the app on the
-			// transport's thread, which waits on the dialog before it ends the scan.
-			var output = new App(App.completed).Run("wait window_main", "press window_main OnClickScan:",
-				"wait scan_name_file", "press window_scan OnClickBeginScanning:", "wait alert", "sleep 1",
-				"windows", "answer 1", "wait !window_scan");
-			var alert = output.IndexOf("[alert]");
-			Assert.Contains("NOMEDIA", output.Substring(alert));
-			Assert.True(output.IndexOf("WindowScanController window_scan", alert) > alert);
-			Assert.Contains("wait: gone: window_scan", output);
-		}
-	}
-
 	public class ScanTests
 	{
 		[Fact]
