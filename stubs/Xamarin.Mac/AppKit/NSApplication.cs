@@ -124,6 +124,27 @@ namespace AppKit
 		/// <summary>Runs nested main loops until the condition holds (alerts, panels).</summary>
 		internal void RunNested (Func<bool> done) => MainLoop.Run (() => done () || _terminated);
 
+		/// <summary>Runs nested loops until answered, with item on top of the stack that the console answers.</summary>
+		internal void RunNested<T> (Stack<T> waiting, T item, Func<bool> answered) where T : class
+		{
+			lock (waiting)
+				waiting.Push (item);
+			try {
+				RunNested (answered);
+			} finally {
+				lock (waiting)
+					if (waiting.Count > 0 && waiting.Peek () == item)
+						waiting.Pop ();
+			}
+		}
+
+		/// <summary>The innermost alert or panel that waits on this stack, or null.</summary>
+		internal static T Waiting<T> (Stack<T> waiting) where T : class
+		{
+			lock (waiting)
+				return waiting.Count > 0 ? waiting.Peek () : null;
+		}
+
 		public void ActivateIgnoringOtherApps (bool flag) => Active = true;
 		public void Deactivate () => Active = false;
 

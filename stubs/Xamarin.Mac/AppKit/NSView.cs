@@ -311,9 +311,7 @@ namespace AppKit
 			}
 			set {
 				_contentView?.RemoveFromSuperview ();
-				_contentView = value;
-				if (value != null)
-					AddSubview (value);
+				AddSubview (_contentView = value);
 			}
 		}
 	}
@@ -330,9 +328,7 @@ namespace AppKit
 			}
 			set {
 				_documentView?.RemoveFromSuperview ();
-				_documentView = value;
-				if (value != null)
-					AddSubview (value);
+				AddSubview (_documentView = value);
 			}
 		}
 		public void ScrollPoint (CGPoint point) { }

@@ -22,7 +22,8 @@ namespace AppKit
 		public string MessageText { get; set; } = "";
 		public string InformativeText { get; set; } = "";
 		public NSAlertStyle AlertStyle { get; set; }
-		public NSButton[] Buttons => _buttons.ToArray ();
+		/// <summary>The buttons as the console shows them: "1) OK  2) Cancel".</summary>
+		internal string ButtonList => string.Join ("  ", _buttons.Select ((b, i) => $"{i + 1}) {b.Title}"));
 
 		public NSButton AddButton (string title)
 		{
@@ -36,17 +37,8 @@ namespace AppKit
 		{
 			if (_buttons.Count == 0)
 				AddButton ("OK");
-			var buttons = string.Join ("  ", _buttons.Select ((b, i) => $"{i + 1}) {b.Title}"));
-			Console.WriteLine ($"[alert] {AlertStyle}: {MessageText}" + (string.IsNullOrEmpty (InformativeText) ? "" : " | " + InformativeText) + " | buttons: " + buttons);
-			lock (Waiting)
-				Waiting.Push (this);
-			try {
-				NSApplication.SharedApplication.RunNested (() => _answer.HasValue);
-			} finally {
-				lock (Waiting)
-					if (Waiting.Count > 0 && Waiting.Peek () == this)
-						Waiting.Pop ();
-			}
+			Console.WriteLine ($"[alert] {AlertStyle}: {MessageText}" + (string.IsNullOrEmpty (InformativeText) ? "" : " | " + InformativeText) + " | buttons: " + ButtonList);
+			NSApplication.SharedApplication.RunNested (Waiting, this, () => _answer.HasValue);
 			return _answer ?? (nint) (long) NSAlertButtonReturn.First;
 		}
 
@@ -85,15 +77,7 @@ namespace AppKit
 		{
 			_result = null;
 			Console.WriteLine ($"[{Kind}] " + (!string.IsNullOrEmpty (Message) ? Message : !string.IsNullOrEmpty (Title) ? Title : What) + (DirectoryUrl != null ? " start: " + DirectoryUrl.Path : "") + " | answer with: choose <path> | cancel");
-			lock (Waiting)
-				Waiting.Push (this);
-			try {
-				NSApplication.SharedApplication.RunNested (() => _result.HasValue);
-			} finally {
-				lock (Waiting)
-					if (Waiting.Count > 0 && Waiting.Peek () == this)
-						Waiting.Pop ();
-			}
+			NSApplication.SharedApplication.RunNested (Waiting, this, () => _result.HasValue);
 			return _result ?? 0;
 		}
 

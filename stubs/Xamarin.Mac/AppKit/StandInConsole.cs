@@ -142,13 +142,11 @@ namespace AppKit
 					Say ("the window did not close");
 				break;
 			case "alert":
-				lock (NSAlert.Waiting)
-					Say (NSAlert.Waiting.Count == 0 ? "no alert waits" : "alert: " + NSAlert.Waiting.Peek ().MessageText + " | buttons: " + string.Join ("  ", NSAlert.Waiting.Peek ().Buttons.Select ((b, i) => $"{i + 1}) {b.Title}")));
+				var shown = NSApplication.Waiting (NSAlert.Waiting);
+				Say (shown == null ? "no alert waits" : "alert: " + shown.MessageText + " | buttons: " + shown.ButtonList);
 				break;
 			case "answer":
-				NSAlert alert;
-				lock (NSAlert.Waiting)
-					alert = NSAlert.Waiting.Count > 0 ? NSAlert.Waiting.Peek () : null;
+				var alert = NSApplication.Waiting (NSAlert.Waiting);
 				if (alert == null)
 					throw new UsageError ("no alert waits for an answer");
 				if (!alert.Answer (int.Parse (Arg (w, 1))))
@@ -156,9 +154,7 @@ namespace AppKit
 				break;
 			case "choose":
 			case "cancel":
-				NSSavePanel panel;
-				lock (NSSavePanel.Waiting)
-					panel = NSSavePanel.Waiting.Count > 0 ? NSSavePanel.Waiting.Peek () : null;
+				var panel = NSApplication.Waiting (NSSavePanel.Waiting);
 				if (panel == null)
 					throw new UsageError ("no open panel waits");
 				if (verb == "cancel")
@@ -512,10 +508,10 @@ namespace AppKit
 		{
 			switch (what.ToLowerInvariant ()) {
 			case "alert":
-				lock (NSAlert.Waiting) return NSAlert.Waiting.Count > 0;
+				return NSApplication.Waiting (NSAlert.Waiting) != null;
 			case "panel":
 			case "open-panel":
-				lock (NSSavePanel.Waiting) return NSSavePanel.Waiting.Count > 0;
+				return NSApplication.Waiting (NSSavePanel.Waiting) != null;
 			}
 			foreach (var win in Visible ()) {
 				if (Matches (win, what))
