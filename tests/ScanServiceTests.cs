@@ -52,6 +52,8 @@ namespace FastFoto.Tests
 				return Assert.IsType<TwainResponse>(response);
 			}
 
+			public void Cancel() => _server.SendMessageAsync(new CancelScan());
+
 			public void Enable() =>
 				_server.SendMessageAsync(new TwainRequest { dg = TWAIN.DG.CONTROL, dat = TWAIN.DAT.USERINTERFACE, msg = TWAIN.MSG.ENABLEDS, sz_memRef = "0,0" });
 
@@ -90,6 +92,27 @@ namespace FastFoto.Tests
 				// The failed enable closed the source; a batch after it, as the app starts one, ends with ScanDone.
 				using (var bitmap = new Bitmap(60, 40))
 					bitmap.Save(Path.Combine(feeder, "1.jpg"), ImageFormat.Jpeg);
+				Open(helper);
+				helper.Enable();
+				helper.Next<ScanUpdate>();
+				Assert.Equal(1, helper.Next<ScanDone>().scannedCount);
+			}
+		}
+
+		[Fact]
+		public void AfterACancelledBatchTheNextBatchScans()
+		{
+			var home = TestHome.Init();
+			var feeder = Directory.CreateDirectory(Path.Combine(home, "feeder")).FullName;
+			using (var bitmap = new Bitmap(60, 40))
+				bitmap.Save(Path.Combine(feeder, "1.jpg"), ImageFormat.Jpeg);
+			using (var helper = new Helper(feeder, home))
+			{
+				Open(helper);
+				helper.Cancel();
+				helper.Enable();
+				helper.Next<ScanDone>();
+				// The cancel ended that batch; the next one opens and scans.
 				Open(helper);
 				helper.Enable();
 				helper.Next<ScanUpdate>();

@@ -145,6 +145,7 @@ namespace ScanService
                 ScanDone resultMessage = new ScanDone();
                 resultMessage.scannedCount = _photosScanned;
                 _transportClient.SendMessageAsync(resultMessage, 0);
+                _cancelPending = false;
                 return new TwainResponse();
             }
 
@@ -156,6 +157,7 @@ namespace ScanService
             if (protocol.msg == TWAIN.MSG.OPENDS && _cancelPending)
             {
                 result.sts = TWAINCSToolkit.STS.CANCEL;
+                _cancelPending = false;
                 return result;
             }
 
@@ -175,6 +177,7 @@ namespace ScanService
             // source, so every scan uses the current configuration.
             if (protocol.msg == TWAIN.MSG.OPENDS && result.sts == TWAINCSToolkit.STS.SUCCESS)
             {
+                _photosScanned = 0;
                 NegotiateCapabilities();
             }
 
@@ -242,8 +245,8 @@ namespace ScanService
             // either way the driver is closed and the session ends.
             _toolkit.CloseDriver();
             // ScanDone is sent on a clean finish or on cancel; after an error only the
-            // ErrorMessage already sent reaches the client. The error flag is cleared next so the
-            // following scan starts clean.
+            // ErrorMessage already sent reaches the client. The error and cancel flags are cleared
+            // next so the following scan starts clean.
             if (!_isError || _cancelPending)
             {
                 ScanDone resultMessage = new ScanDone();
@@ -252,6 +255,7 @@ namespace ScanService
             }
 
             _isError = false;
+            _cancelPending = false;
             return TWAINCSToolkit.MSG.RESET;
         }
 
