@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using FastFotoCore.ScanJob.Protocols;
 using FastFotoCore.TransportClientServer;
@@ -95,6 +97,23 @@ namespace FastFoto.Tests
 				helper.Next<ScanUpdate>();
 				Assert.Equal(1, helper.Next<ScanDone>().scannedCount);
 			}
+		}
+
+		[Fact]
+		public void AConnectionClosedInTheMiddleOfAMessageDisconnects()
+		{
+			var server = new TransportServer();
+			var disconnected = new ManualResetEventSlim();
+			server.onDisconnectDelegate += disconnected.Set;
+			server.InitializeConnection();
+			using (var peer = new TcpClient(Transport.connectionIp, server.listenerPort.Value))
+			{
+				server.AcceptClient();
+				server.BeginReading("test");
+				// The length says 100 bytes; the peer goes away after 3.
+				peer.GetStream().Write(new byte[] { 100, 0, 0, 0, 1, 2, 3 }, 0, 7);
+			}
+			Assert.True(disconnected.Wait(10000), "the reader did not notice the closed connection");
 		}
 	}
 }

@@ -5,14 +5,19 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
+using TWAINWorkingGroup;
+using TWAINWorkingGroupToolkit;
 
 namespace FastFotoCore.TransportClientServer
 {
     public abstract class Transport
     {
         public const string connectionIp = "127.0.0.1";
+        // The protocol's messages are a few hundred bytes; a length field beyond this is not a frame.
+        private const int _maxMessageLength = 1024 * 1024;
         public delegate void HandleMessageDelegate(TransportMessage transportMessage);
         public event HandleMessageDelegate handleMessageDelegate;
         public TcpClient tcpClient { get; protected set; } = null;
@@ -96,7 +101,7 @@ namespace FastFotoCore.TransportClientServer
 
         private TransportMessage DeserializeMessage(byte[] bytes)
         {
-            var bf = new BinaryFormatter();
+            var bf = new BinaryFormatter { Binder = new MessageBinder() };
 
             TransportMessage transportMessage;
             using (var ms = new MemoryStream(bytes, 0, bytes.Length))
@@ -119,7 +124,7 @@ namespace FastFotoCore.TransportClientServer
                         byte[] bytes = new byte[4];
                         var readBytes = await stream.ReadAsync(bytes, 0, 4);
                         int length = DeserializeInt(bytes);
-                        if (length != 0)
+                        if (length > 0 && length <= _maxMessageLength)
                         {
                             int byteCount = length;
                             byte[] data = new byte[length];
@@ -127,6 +132,8 @@ namespace FastFotoCore.TransportClientServer
                             while (byteCount > 0)
                             {
                                 int read = stream.Read(data, i, byteCount);
+                                if (read == 0)
+                                    throw new EndOfStreamException("connection closed in the middle of a message");
                                 byteCount -= read;
                                 i += read;
                             }
@@ -136,7 +143,7 @@ namespace FastFotoCore.TransportClientServer
                         }
                         else
                         {
-                            Log.Debug(Log.Service.scanning, "ReadThread. length == 0. Disconnecting");
+                            Log.Debug(Log.Service.scanning, "ReadThread. length {0} is not a message length. Disconnecting", length);
                             Disconnect();
                         }
                     }
@@ -260,6 +267,30 @@ namespace FastFotoCore.TransportClientServer
             {
                 Log.Debug(Log.Service.scanning, "Conection lost: {0}", exc);
                 Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// Admits only the types the protocol sends: the envelope, the message structs and the TWAIN
+        /// enums they hold. Any other type named in a frame is refused before it is created.
+        /// </summary>
+        private sealed class MessageBinder : SerializationBinder
+        {
+            private static readonly Type[] _messageTypes =
+            {
+                typeof(TransportMessage), typeof(Ping), typeof(Pong), typeof(CancelScan), typeof(ErrorMessage),
+                typeof(ScanDone), typeof(ScanUpdate), typeof(TwainRequest), typeof(TwainResponse),
+                typeof(TWAIN.STS), typeof(TWAIN.DG), typeof(TWAIN.DAT), typeof(TWAIN.MSG), typeof(TWAINCSToolkit.STS)
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Array.Find(_messageTypes, it => it.FullName == typeName);
+                if (type == null)
+                {
+                    throw new SerializationException(string.Format("type \"{0}\" is not a transport message type", typeName));
+                }
+                return type;
             }
         }
     }
