@@ -1,7 +1,13 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Text;
+using System.Threading.Tasks;
 using FastFotoCore.Config;
 using FastFotoCore.Localization;
+using FastFotoCore.ScanJob.MetaData;
+using FastFotoCore.Utils;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -38,6 +44,73 @@ namespace FastFoto.Tests
 			ConfigManager.RestoreFromLastPoint();
 			Assert.Equal("Before", ConfigManager.defaultPhotoPrefixName);
 			Assert.Contains("Before", File.ReadAllText(ConfigManager.pathToConfig));
+		}
+
+		[Fact]
+		public void SettingsChangedAfterAResetAreSaved()
+		{
+			TestHome.Init();
+			ConfigManager.ResetConfig();
+			ConfigManager.defaultPhotoPrefixName = "AfterReset";
+			Assert.Contains("AfterReset", File.ReadAllText(ConfigManager.pathToConfig));
+		}
+
+		[Fact]
+		public void ResettingThePhotoFolderEndsWhenPicturesCannotBeWritten()
+		{
+			var home = TestHome.Init();
+			var pictures = Path.Combine(home, "Pictures");
+			File.WriteAllText(pictures, "");
+			Environment.SetEnvironmentVariable("XDG_PICTURES_DIR", pictures);
+			try
+			{
+				Assert.True(Task.Run(() => ConfigManager.ResetPathToSavePhoto()).Wait(10000), "ResetPathToSavePhoto did not return");
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("XDG_PICTURES_DIR", null);
+			}
+		}
+	}
+
+	public class FileUtilityTests
+	{
+		[Fact]
+		public void WritabilityProbeKeepsAnExistingTempFolder()
+		{
+			var home = TestHome.Init();
+			Directory.CreateDirectory(Path.Combine(home, "temp"));
+			File.WriteAllText(Path.Combine(home, "temp", "notes.txt"), "mine");
+			Assert.True(FileUtility.IsDirectoryWritable(home));
+			Assert.True(File.Exists(Path.Combine(home, "temp", "notes.txt")));
+		}
+	}
+
+	public class MetaDataEditorTests
+	{
+		[Fact]
+		public void TextAndEarlierSegmentsSurviveEdits()
+		{
+			using (var stream = new MemoryStream())
+			{
+				using (var bitmap = new Bitmap(40, 30))
+					bitmap.Save(stream, ImageFormat.Jpeg);
+				var meta = new FFMetaData { isScanned = true };
+				// A photo given metadata twice holds two packets with the date's Exif segment between them.
+				MetaDataEditor.AddMetaInfo(stream, new[] { "Beach" }, new DateTime(1987, 6, 5), meta,
+					new FFTextCaption { text = "Café & Zoë", fontSize = 18, fontFamily = "Hiragino 角ゴ" });
+				MetaDataEditor.AddMetaInfo(stream, new[] { "Sea" }, null, meta);
+				MetaDataEditor.ModifyTags(stream, new[] { "Zürich", "東京" });
+
+				Assert.Equal(new[] { "Zürich", "東京" }, MetaDataEditor.GetTags(stream));
+				var caption = MetaDataEditor.GetTextCaption(stream);
+				Assert.Equal("Café & Zoë", caption.text);
+				Assert.Equal("Hiragino 角ゴ", caption.fontFamily);
+				Assert.Contains("1987:06:05 00:00:00", Encoding.ASCII.GetString(stream.ToArray()));
+				stream.Position = 0;
+				using (var image = Image.FromStream(stream))
+					Assert.Equal(40, image.Width);
+			}
 		}
 	}
 

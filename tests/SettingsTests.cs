@@ -137,8 +137,14 @@ namespace FastFoto.Tests
 			var config = Config(app);
 			Assert.Contains("\"should_remove_red_eyes\": false", config);
 			Assert.Contains("\"should_restore_faded_color\": true", config);
-			output = app.Run("wait window_main", open, "wait window_settings", "press window_settings OnClickScanSoftware:", "show window_settings");
+			// Scan pressed with unsaved changes, and the question closed without an answer: the settings stay, no scan starts.
+			output = app.Run("wait window_main", open, "wait window_settings", "press window_settings OnClickScanSoftware:", "show window_settings",
+				"press window_settings OnClickEnhancement:", "set window_settings buttonRemoveRedEye on",
+				"press window_settings OnShouldRemoveRedEye: buttonRemoveRedEye", "press window_main OnClickScan:", "wait window_cancel",
+				"close window_cancel", "sleep 1", "windows");
 			Assert.Contains("buttonReceiptScanning = NSButton title \" Receipt Scanning\" state On", output);
+			Assert.DoesNotContain("window_scan", After(output, "close window_cancel"));
+			Assert.Contains("window_settings", After(output, "> windows"));
 		}
 
 		[Fact]

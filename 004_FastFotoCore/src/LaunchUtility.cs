@@ -50,10 +50,13 @@ namespace FastFotoCore
 				else if (ScanJob.ScanJob.currentScanJob != null)
 				{
 					// Unsaved settings changes ask for confirmation first; unchanged settings are
-					// just closed.
+					// just closed. Either answer closes the settings window; if the dialog is closed
+					// without an answer, the settings stay open and no scan starts.
 					if(UiManager.instance.GetIsWindowOpen("window_settings") && ConfigManager.isConfigChanged)
 					{	
 						UiManager.instance.ShowWindow("window_cancel", DialogCancelType.CancelSettingsChanges);
+						if (UiManager.instance.GetIsWindowOpen("window_settings"))
+							return;
 					}
 					else if(!ConfigManager.isConfigChanged)
 					{

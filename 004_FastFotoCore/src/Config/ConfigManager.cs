@@ -175,6 +175,8 @@ namespace FastFotoCore.Config
             Log.Debug("config_manager", "Config Reset");
 			var oldLanguage = language;
 			CreateDefaultConfig();
+			// CreateDefaultConfig skips the setter's subscription, as in Init.
+			configJson.ListChanged += ConfigJsonOnListChanged;
 			SaveConfig();
 		}
 
@@ -594,14 +596,15 @@ namespace FastFotoCore.Config
 
 		/// <summary>
 		/// Tries Pictures/FastFoto first, then FastFoto0, FastFoto1 and so on, and takes the first
-		/// writable one. The loop has no upper bound and keeps going until a candidate is writable.
+		/// writable one. It stops at the first candidate that does not exist yet: if that one cannot
+		/// be created, no later one can, and then no path is set.
 		/// </summary>
 		public static void ResetPathToSavePhoto() {
 			Log.Debug("config", "Resetting path save photos.");
 			var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), "FastFoto");
 			if (!FileUtility.IsDirectoryWritable(path)) {
 				var i = 0;
-				while (!FileUtility.IsDirectoryWritable(path + i)) {
+				while (Directory.Exists(path + i) && !FileUtility.IsDirectoryWritable(path + i)) {
 					i++;
 				}
 				path = path + i;

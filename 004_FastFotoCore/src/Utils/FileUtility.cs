@@ -15,13 +15,13 @@ namespace FastFotoCore.Utils
     {
         /// <summary>
         /// Serializes IsDirectoryWritable so concurrent probes of the same path do not create or
-        /// delete each other's "temp" folder.
+        /// delete each other's probe folder.
         /// </summary>
         private static object _lockedObjectForFolderAccessCheck = new object();
 
         /// <summary>
-        /// Probes writability by creating and then deleting a "temp" subfolder; returns false if
-        /// the drive root is missing or any step throws.
+        /// Probes writability by creating and then deleting a new uniquely named subfolder; returns
+        /// false if the drive root is missing or any step throws.
         /// </summary>
         public static bool IsDirectoryWritable(string path)
         {
@@ -33,7 +33,8 @@ namespace FastFotoCore.Utils
                     DirectoryInfo xDirInfo = new DirectoryInfo(path);
                     if (xDirInfo.Root.Exists)
                     {
-                        string tmp = Path.Combine(path, "temp");
+                        // A name no folder has yet, so the delete below never takes an existing one.
+                        string tmp = Path.Combine(path, "temp" + Guid.NewGuid().ToString("N"));
                         string lp = tmp;
                         // Walks up to the highest ancestor that does not exist yet, so the delete
                         // also removes every folder the probe had to create.
@@ -43,7 +44,7 @@ namespace FastFotoCore.Utils
                         }
                         Directory.CreateDirectory(tmp);
                         // Deletes recursively from that top-most new folder; if path already
-                        // existed, only "temp" itself is removed.
+                        // existed, only the probe folder itself is removed.
                         Directory.Delete(lp, true);
                         isDirWritable = true;
                     }

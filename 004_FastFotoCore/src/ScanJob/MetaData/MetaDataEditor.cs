@@ -103,8 +103,8 @@ namespace FastFotoCore.ScanJob.MetaData
 
 		/// <summary>
 		/// Walks the JPEG segments from the current position and returns each segment body decoded
-		/// as ASCII. It stops at the first byte that is not a marker, at a short read, or at a
-		/// length below 2.
+		/// as UTF-8, the encoding AddMetaInfo writes the XMP packet in. It stops at the first byte
+		/// that is not a marker, at a short read, or at a length below 2.
 		/// </summary>
 		static List<string> GetHeaders(Stream stream) {
 			var headerStrings = new List<string>();
@@ -133,7 +133,7 @@ namespace FastFotoCore.ScanJob.MetaData
 				var blockbytes = new byte[sectionLength];
 				if (stream.Read(blockbytes, 0, (int)sectionLength) != sectionLength)
 					break;
-				var s = System.Text.Encoding.ASCII.GetString(blockbytes);
+				var s = System.Text.Encoding.UTF8.GetString(blockbytes);
 				headerStrings.Add(s);
 			}
 			return headerStrings;
@@ -223,8 +223,8 @@ namespace FastFotoCore.ScanJob.MetaData
 					if (string.IsNullOrEmpty(tag)) {
 						return tags.ToArray();
 					}
-					// Undoes the manual escaping done by AddMetaInfo.
-					tags.Add (tag.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\""));
+					// InnerText has already undone the escaping done by AddMetaInfo.
+					tags.Add (tag);
 				}
 			}
 			return tags.ToArray();
@@ -329,13 +329,13 @@ namespace FastFotoCore.ScanJob.MetaData
 			byte[] part2Bytes = null;
 			if (ffTextCaption != null) {
 				string captionStr = ffTextCaption.text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
-				// The 2049 spaces go into {1} as XMP padding inside the packet. ASCII encoding
-				// turns any non-ASCII text into '?'.
-				part2Bytes = Encoding.ASCII.GetBytes(
+				// The 2049 spaces go into {1} as XMP padding inside the packet. The packet is UTF-8,
+				// as the marker written before it says.
+				part2Bytes = Encoding.UTF8.GetBytes(
 					string.Format(_xmpTemplatePart2, xmpTags, new string(Enumerable.Repeat(' ', 2049).ToArray()), ffMeta.GetSerializedValue(), captionStr, ffTextCaption.fontSize, ffTextCaption.fontFamily)
 					);
 			} else {
-				part2Bytes = Encoding.ASCII.GetBytes(
+				part2Bytes = Encoding.UTF8.GetBytes(
 					string.Format(_xmpTemplatePart2, xmpTags, new string(Enumerable.Repeat(' ', 2049).ToArray()), ffMeta.GetSerializedValue(), string.Empty, 0, string.Empty)
 					);
 			}
@@ -509,14 +509,11 @@ namespace FastFotoCore.ScanJob.MetaData
 							stream.Seek(position,SeekOrigin.Begin);
 							long len = stream.Position - 2;
 							long end = GetPositionToSections(stream);
-							// The prefix is captured only at the first deletion. Later deletions
-							// assume the removed segment starts at that same offset.
-							if (firstBytes == null)
-							{
-								firstBytes = new byte[len];
-								stream.Seek(0, SeekOrigin.Begin);
-								stream.Read(firstBytes, 0, firstBytes.Length);
-							}
+							// The prefix is read again at each deletion, since a later match may
+							// start at another offset.
+							firstBytes = new byte[len];
+							stream.Seek(0, SeekOrigin.Begin);
+							stream.Read(firstBytes, 0, firstBytes.Length);
 
 							secondBytes = new byte[stream.Length - end];
 							stream.Seek(end, SeekOrigin.Begin);
