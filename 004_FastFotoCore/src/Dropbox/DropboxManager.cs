@@ -165,9 +165,6 @@ namespace FastFotoCore.Dropbox {
 							File.Copy (sincFile, dest);
 
 							photoCopiedCount++;
-						} else {
-							if (photoCopiedCount > 0)
-								photoCopiedCount--;
 						}
 
 						if (eventOnCopyingProgress != null) {

@@ -38,6 +38,7 @@ namespace FastFotoCore.ScanJob
 
         private readonly Queue<PhotoScan> _photoQueue = new Queue<PhotoScan>();
 		private readonly object _folderLocked = new object();
+		private readonly object _destinationLocked = new object();
 		private readonly object _errorMessageLocked = new object();
 
 		/// <summary>
@@ -365,73 +366,78 @@ namespace FastFotoCore.ScanJob
 			string fileExtensionFF = (photoScan.Value.isBackScan) ? ConfigManager.postfixBacksideWithExtension : ConfigManager.fileExtension;
 
 			int nextNumber;
-			do {
-				string folderPath = EnsureFolderPath();
-				// E.g. offset 12 and photoNumber 3 give file number 15; the original and the "_a"
-				// enhanced file share it.
-				nextNumber = photoScan.Value.photoNumber + _firstPhotoNumber;
-				fileDstOrig = CombineFilePath(folderPath, ConfigManager.actualPhotoPrefixName, string.Empty, nextNumber) + fileExtensionFF;
-				fileDstEnhc = CombineFilePath(folderPath, ConfigManager.actualPhotoPrefixName, "_a", nextNumber) + fileExtensionFF;
+			// The name is chosen and the files moved under one lock, so no other worker can take
+			// the same free number between the check and the move.
+			lock (_destinationLocked)
+			{
+				do {
+					string folderPath = EnsureFolderPath();
+					// E.g. offset 12 and photoNumber 3 give file number 15; the original and the "_a"
+					// enhanced file share it.
+					nextNumber = photoScan.Value.photoNumber + _firstPhotoNumber;
+					fileDstOrig = CombineFilePath(folderPath, ConfigManager.actualPhotoPrefixName, string.Empty, nextNumber) + fileExtensionFF;
+					fileDstEnhc = CombineFilePath(folderPath, ConfigManager.actualPhotoPrefixName, "_a", nextNumber) + fileExtensionFF;
 
-				hasVariantRepeated = File.Exists(fileDstOrig) || File.Exists(fileDstEnhc);
-				if (hasVariantRepeated) {
-					Log.Debug("photo_processor", "Name to save photo is occupied {0}, {1}", fileDstOrig, fileDstEnhc);
+					hasVariantRepeated = File.Exists(fileDstOrig) || File.Exists(fileDstEnhc);
+					if (hasVariantRepeated) {
+						Log.Debug("photo_processor", "Name to save photo is occupied {0}, {1}", fileDstOrig, fileDstEnhc);
 
-					int count;
-					if (cntRepeat < maxCntRepeat && TryRecalculateLastPhotoIndex(out count)) {
-						// Rebases the shared offset so this photo lands just above the highest
-						// number found: highest 20, photoNumber 3 -> offset 18 -> 21.
-						_firstPhotoNumber = (count - photoScan.Value.photoNumber) + 1;
-					} else {
-						Log.Debug("photo_processor", "Could not calculate destination path to save photos. Retry count: {0}. Can't continue...", cntRepeat);
-						// Null destinations tell the event handler that nothing was saved.
-						fileDstOrig = null;
-						fileDstEnhc = null;
-						BaseScanJob.currentScanJob.CancelScanning();
-                        BaseScanJob.currentScanJob.CancelEnhancement();
-                        break;
+						int count;
+						if (cntRepeat < maxCntRepeat && TryRecalculateLastPhotoIndex(out count)) {
+							// Rebases the shared offset so this photo lands just above the highest
+							// number found: highest 20, photoNumber 3 -> offset 18 -> 21.
+							_firstPhotoNumber = (count - photoScan.Value.photoNumber) + 1;
+						} else {
+							Log.Debug("photo_processor", "Could not calculate destination path to save photos. Retry count: {0}. Can't continue...", cntRepeat);
+							// Null destinations tell the event handler that nothing was saved.
+							fileDstOrig = null;
+							fileDstEnhc = null;
+							BaseScanJob.currentScanJob.CancelScanning();
+                            BaseScanJob.currentScanJob.CancelEnhancement();
+                            break;
+						}
+						cntRepeat++;
 					}
-					cntRepeat++;
+				} while(hasVariantRepeated);
+
+				// Stored even when no destination was chosen, so the next TryRecalculateLastPhotoIndex
+				// starts at least from here.
+				ConfigManager.SetFilePrefixLastNumber(ConfigManager.actualPhotoPrefixName, nextNumber);
+				
+				try
+				{
+					if (!string.IsNullOrEmpty(fileDstOrig) &&  File.Exists(pathOrig))
+						File.Move(pathOrig, fileDstOrig);
+
+					if (!string.IsNullOrEmpty(fileDstEnhc) && File.Exists(pathEnhc))
+						File.Move(pathEnhc, fileDstEnhc);
 				}
-			} while(hasVariantRepeated);
-
-			// Stored even when no destination was chosen, so the next TryRecalculateLastPhotoIndex
-			// starts at least from here.
-			ConfigManager.SetFilePrefixLastNumber(ConfigManager.actualPhotoPrefixName, nextNumber);
-			
-			try
-			{
-				if (!string.IsNullOrEmpty(fileDstOrig) &&  File.Exists(pathOrig))
-					File.Move(pathOrig, fileDstOrig);
-
-				if (!string.IsNullOrEmpty(fileDstEnhc) && File.Exists(pathEnhc))
-					File.Move(pathEnhc, fileDstEnhc);
-			}
-			catch(Exception ex)
-			{
-                // A disk-full error shows the dialog once for the lifetime of this processor. The
-                // check is repeated inside the lock so concurrent workers don't open it twice.
-                if (ErrorMessageDialog.ErrorMessageDialog.notEnoughSpaceExceptionHResults.Contains(ex.HResult))
-                {
-                    if (!_isNotEnoughSpaceAlreadyShown)
+				catch(Exception ex)
+				{
+                    // A disk-full error shows the dialog once for the lifetime of this processor. The
+                    // check is repeated inside the lock so concurrent workers don't open it twice.
+                    if (ErrorMessageDialog.ErrorMessageDialog.notEnoughSpaceExceptionHResults.Contains(ex.HResult))
                     {
-                        lock (_errorMessageLocked)
+                        if (!_isNotEnoughSpaceAlreadyShown)
                         {
-                            if (!_isNotEnoughSpaceAlreadyShown)
+                            lock (_errorMessageLocked)
                             {
-                                _isNotEnoughSpaceAlreadyShown = true;
-                                ErrorMessageDialog.ErrorMessageDialog.Show(LocalizationManager.GetLocalizedString("not_enough_space_to_save_foto"), ErrorMessageButton.Ok);
+                                if (!_isNotEnoughSpaceAlreadyShown)
+                                {
+                                    _isNotEnoughSpaceAlreadyShown = true;
+                                    ErrorMessageDialog.ErrorMessageDialog.Show(LocalizationManager.GetLocalizedString("not_enough_space_to_save_foto"), ErrorMessageButton.Ok);
+                                }
                             }
                         }
                     }
-                }
 
-                Log.Debug("photo_processor", "Exception. Could not save to destination folder: {0} HResult : {1}", ex.Message, ex.HResult);
-				fileDstOrig = null;
-				fileDstEnhc = null;
-				BaseScanJob.currentScanJob.CancelScanning();
-                BaseScanJob.currentScanJob.CancelEnhancement();
-            }
+                    Log.Debug("photo_processor", "Exception. Could not save to destination folder: {0} HResult : {1}", ex.Message, ex.HResult);
+					fileDstOrig = null;
+					fileDstEnhc = null;
+					BaseScanJob.currentScanJob.CancelScanning();
+                    BaseScanJob.currentScanJob.CancelEnhancement();
+                }
+			}
 		}
 
         /// <summary>

@@ -263,29 +263,34 @@ namespace FastFotoCore.ScanJob
 
         public void FinishScanning()
         {
-			// All scanned pages are accounted for, either processed or cancelled, so nothing is
-			// left to wait for.
-			if (_processPagesCount + _processedCancelCount == _scannedPagesCount)
+			// Under the lock HandlePhotoProcessed counts pages with, so a page returning between
+			// the count check and the view flag is still seen by one of the two.
+			lock (_dictPhotoIdToFramesCount)
 			{
-				End();
-				return;
-			}
-			// Pages are still being enhanced: show enhancement progress, and HandlePhotoProcessed
-			// calls End when the last page returns.
-			if (_processPagesCount + _processedCancelCount < _scannedPagesCount) //
-			{
-				_viewEnhancementProgress = UiManager.instance.GetView("enhancement_progress") as IProgressable;
+				// All scanned pages are accounted for, either processed or cancelled, so nothing is
+				// left to wait for.
+				if (_processPagesCount + _processedCancelCount == _scannedPagesCount)
+				{
+					End();
+					return;
+				}
+				// Pages are still being enhanced: show enhancement progress, and HandlePhotoProcessed
+				// calls End when the last page returns.
+				if (_processPagesCount + _processedCancelCount < _scannedPagesCount) //
+				{
+					_viewEnhancementProgress = UiManager.instance.GetView("enhancement_progress") as IProgressable;
 
-				UiManager.instance.ShowView((IView)_viewEnhancementProgress, "window_scan",
-					_dictPhotoIdToFramesCount.Count);
+					UiManager.instance.ShowView((IView)_viewEnhancementProgress, "window_scan",
+						_dictPhotoIdToFramesCount.Count);
 
-				_viewEnhancementProgress.UpdateProgress(_processedPhotosCount);
+					_viewEnhancementProgress.UpdateProgress(_processedPhotosCount);
 
-				_isProcessingView = true;
-			}
-			else
-			{
-				throw (new Exception($"_processPagesCount ({_processPagesCount}) is larger than _scannedPhotospages ({_scannedPagesCount})!"));
+					_isProcessingView = true;
+				}
+				else
+				{
+					throw (new Exception($"_processPagesCount ({_processPagesCount}) is larger than _scannedPhotospages ({_scannedPagesCount})!"));
+				}
 			}
         }
 
@@ -351,10 +356,10 @@ namespace FastFotoCore.ScanJob
 						_processedPhotosCount++;
 					}
 				}
+				// Counted even for page numbers not in the dictionary, so completion is measured in
+				// pages, not photos.
+				_processPagesCount++;
 			}
-            // Counted even for page numbers not in the dictionary, so completion is measured in
-            // pages, not photos.
-            _processPagesCount++;
 			Log.Debug("scanning", "processed count updated:_processedPhotosCount={0} _processPagesCount={1}", _processedPhotosCount , _processPagesCount);
             if (!string.IsNullOrEmpty(pathPhotoOrig) && File.Exists(pathPhotoOrig))
             {
@@ -685,6 +690,7 @@ namespace FastFotoCore.ScanJob
                 twainProcess.StartInfo.UseShellExecute = false;
                 twainProcess.Start();
                 twainProcess.WaitForExit();
+                twainProcess.Dispose();
             }
 
             var twainRequest = new TwainRequest {

@@ -74,7 +74,7 @@ namespace FastFotoCore.ScanJob
         public void FinishScanning()
         {
             _isScanningFinished = true;
-            
+            _timerScanning?.Stop();
 
             // If every photo is already enhanced, the job finishes now. Otherwise the enhancement
             // progress view is shown and TimerEnhancementOnTick finishes the job later.
@@ -123,7 +123,7 @@ namespace FastFotoCore.ScanJob
         /**************************** private ***************************************/
         private void TimerScanningOnTick(object sender, EventArgs eventArgs)
         {
-            if (_ticks < _batchSize)
+            if (_ticks < _batchSize && !_isScanningCancelled)
             {
                 ++_scannedPhotosCount;
                 ConfigManager.scannedPhotosCount += 1;
