@@ -151,17 +151,23 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
-		public void DisableDialogCancelKeepsAndDisableUnlinks()
+		public void DisableDialogCancelKeepsAndDisableUnlinksAndSetupAgainKeepsTheSavedKindsAndTakesTheModeChosen()
 		{
 			var app = new App(configured + "}");
 			var output = Run(app, true, true, "wait window_main", "call FastFotoService disableDropbox",
 				"wait window_disable_cloud_service", "press window_disable_cloud_service OnClickCancel:",
 				"call FastFotoService isDropboxConfigured", "call FastFotoService disableDropbox",
 				"wait window_disable_cloud_service", "press window_disable_cloud_service OnClickDisable:",
-				"call FastFotoService isDropboxConfigured");
+				"call FastFotoService isDropboxConfigured", "call FastFotoService startDropboxConfig: " + app.photos,
+				"wait dropbox_what_foto_copy", "show window_dropbox", "set window_dropbox selectPhotosButton on",
+				"press window_dropbox OnClickSelectPhotosButton: selectPhotosButton", "press window_dropbox OnClickOk:", "wait dropbox_is_setup");
 			var first = output.IndexOf("isDropboxConfigured returned");
 			Assert.Contains("isDropboxConfigured returned True", output.Substring(first, 40));
 			Assert.Contains("isDropboxConfigured returned False", output.Substring(first + 10));
+			Assert.Contains("checkBoxBacksides = NSButton title \"Backs of photos\" state On", output);
+			var config = File.ReadAllText(Path.Combine(app.home, "Mivolix", "FastFoto", "config.json"));
+			Assert.Contains("\"should_dropbox_synchronize_backsides\": true", config);
+			Assert.Contains("\"should_import_automatically_dropbox\": false", config);
 		}
 	}
 }

@@ -51,16 +51,24 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
-		public void SignInPageHandsTheCodeToDrive()
+		public void SignInPageHandsTheCodeToDriveAndTheDialogKeepsTheSavedKindsAndTakesTheModeChosen()
 		{
 			var app = NewApp();
-			var output = app.Run(SignIn(app).Concat(new[] { "call FastFotoService isGoogleDriveConfigured" }).ToArray());
+			string config = Path.Combine(app.home, "Mivolix", "FastFoto", "config.json");
+			File.WriteAllText(config, File.ReadAllText(config).Replace("}", ", \"should_scan_photo_back\": true, \"should_google_drive_synchronize_backsides\": true}"));
+			var steps = SignIn(app).ToList();
+			steps.InsertRange(3, new[] { "set window_google_drive automaticUploadButton on",
+				"press window_google_drive OnClickAutomaticallyUploadButton: automaticUploadButton", "show window_google_drive" });
+			var output = app.Run(steps.Concat(new[] { "call FastFotoService isGoogleDriveConfigured" }).ToArray());
 
 			Assert.Matches(@"\[web\] https://accounts\.google\.com/o/oauth2/v2/auth\?.*response_type=code&scope=https%3A%2F%2Fwww\.googleapis\.com%2Fauth%2Fdrive", output);
 			Assert.Contains("[window] hidden: \"\" WindowBrowserController window_browser", output);
 			Assert.Contains("[distributed-notification] GoogleDriveConfigured", output);
 			Assert.Contains("isGoogleDriveConfigured returned True", output);
 			Assert.True(Directory.Exists(Path.Combine(_drive, "FastFoto")));
+			Assert.Contains("checkBoxBacksides = NSButton title \"Backs of photos\" state On", output);
+			Assert.Contains("\"should_google_drive_synchronize_backsides\": true", File.ReadAllText(config));
+			Assert.Contains("\"should_import_automatically_google_drive\": true", File.ReadAllText(config));
 		}
 
 		[Fact]

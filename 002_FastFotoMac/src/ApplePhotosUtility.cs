@@ -57,9 +57,9 @@ namespace FastFotoMac
 			var albumName = "\"" + EscapeAppleScriptString(ConfigManager.actualPathToSavePhoto.Split('/').Last()) + "\"";
 
 			string destinationType = "";
-			// On macOS minor versions below 11 the script searches Photos "container"s for the
-			// album instead of "album"s.
-			if (NSProcessInfo.ProcessInfo.OperatingSystemVersion.Minor < 11)
+			// Before macOS 10.11 the script searches Photos "container"s for the album instead of
+			// "album"s.
+			if (NSProcessInfo.ProcessInfo.OperatingSystemVersion.Major == 10 && NSProcessInfo.ProcessInfo.OperatingSystemVersion.Minor < 11)
 				destinationType = "container";
 			else
 				destinationType = "album";

@@ -24,6 +24,8 @@ namespace FastFotoMac
         internal static extern IntPtr IOIteratorNext (IntPtr iterator);
         [DllImport("/System/Library/Frameworks/IOKit.framework/IOKit", CharSet = CharSet.Ansi, EntryPoint="IOServiceMatching")]
         internal static extern IntPtr IOServiceMatching (string name);
+        [DllImport("/System/Library/Frameworks/IOKit.framework/IOKit", EntryPoint="IOObjectRelease")]
+        internal static extern int IOObjectRelease (IntPtr obj);
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CharSet = CharSet.Ansi, EntryPoint="CFDictionaryAddValue")]
         internal static extern void CFDictionaryAddValue(IntPtr theDict, IntPtr key, IntPtr value);
 
@@ -79,9 +81,12 @@ namespace FastFotoMac
                 // The matching dictionary now requires both vendor and product id, so only that
                 // exact device model matches.
                 CFDictionaryAddValue(IOKitHandle, vendorKey, vendorID);
+                // The dictionary keeps its own reference to each number, so ours is released.
+                OperatingSystemUtils.CFRelease(vendorID);
                 IntPtr prductKey = new CFString(_kUSBProductID).Handle;
                 IntPtr productID = CFNumberCreate(alocator.Handle, 3, ref idProduct);
                 CFDictionaryAddValue(IOKitHandle, prductKey, productID);
+                OperatingSystemUtils.CFRelease(productID);
                 // получаем ссылку на устройство
                 IntPtr deviceIterator = IntPtr.Zero;
                 // The return code is not checked; on failure the iterator stays zero and the next
@@ -92,6 +97,10 @@ namespace FastFotoMac
                 // Only the first match is checked; any one device is enough to report the scanner
                 // connected.
                 found = device != IntPtr.Zero;
+                // The device and the iterator are ours to release; the matching dictionary was
+                // consumed by IOServiceGetMatchingServices.
+                IOObjectRelease(device);
+                IOObjectRelease(deviceIterator);
             }
             catch (Exception ex)
             {

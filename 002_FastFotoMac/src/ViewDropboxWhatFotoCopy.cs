@@ -53,15 +53,16 @@ namespace FastFotoMac
             labelCloudServiceUploadingDescription.NeedsLayout = true;
             nfloat height = label_wee_see.Frame.Size.Height + labelCloudServiceUploadingDescription.Frame.Size.Height + 347;
             SetFrameSize(new CoreGraphics.CGSize(Frame.Size.Width, height));
-            // Enhanced is checked only when enhancements exist. Original is checked only when they
-            // do not, and it stays usable unless enhancements are also applied to the original.
+            // The boxes start from the saved choices. Enhanced is checked only when enhancements
+            // exist, and Original is always checked when they do not; it stays usable unless
+            // enhancements are also applied to the original.
             bool hasEnhancements = ConfigManager.hasEnchancement;
             checkBoxEnchanced.Enabled = hasEnhancements;
-            checkBoxEnchanced.State = hasEnhancements ? NSCellStateValue.On : NSCellStateValue.Off;
+            checkBoxEnchanced.State = hasEnhancements && ConfigManager.shouldDropboxSynchronizeEnchancement ? NSCellStateValue.On : NSCellStateValue.Off;
             checkBoxOriginal.Enabled = !hasEnhancements || !ConfigManager.shouldApplyEnchancementsToOriginal;
-            checkBoxOriginal.State = !hasEnhancements ? NSCellStateValue.On : NSCellStateValue.Off;
+            checkBoxOriginal.State = !hasEnhancements || ConfigManager.shouldDropboxSynchronizeOriginal ? NSCellStateValue.On : NSCellStateValue.Off;
             checkBoxBacksides.Enabled = ConfigManager.shouldScanPhotoBack;
-            checkBoxBacksides.State = NSCellStateValue.Off;
+            checkBoxBacksides.State = ConfigManager.shouldDropboxSynchronizeBacksides ? NSCellStateValue.On : NSCellStateValue.Off;
             labelChooseAnything.Hidden = true;
             labelChooseAnything.TextColor = NSColor.Red;
             // The two import radio buttons are set as opposites from the saved automatic-import
@@ -69,8 +70,8 @@ namespace FastFotoMac
             selectPhotosButton.State = ConfigManager.shouldImportAutomaticallyDropbox ? NSCellStateValue.Off : NSCellStateValue.On;
             automaticImportButton.State = ConfigManager.shouldImportAutomaticallyDropbox ? NSCellStateValue.On : NSCellStateValue.Off;
 
-            // Writes these defaults back to the config at once, so opening the view resets the
-            // saved upload choices.
+            // Writes these states back to the config at once, so the config matches what the
+            // view shows.
             SaveChangesToConfig();
 
             // Read after the setup steps above, so a missing parameter throws only after the
@@ -91,17 +92,15 @@ namespace FastFotoMac
         private void OnClickAutomaticImportButton(NSObject sender)
         {
             selectPhotosButton.State = NSCellStateValue.Off;
-            // The import mode is saved to the config only by SaveChangesToConfig. Switching the
-            // option alone leaves the config unchanged until a checkbox is clicked or the view is
-            // shown again.
-            UpdateButtonsState();
+            // The import mode is saved to the config at once, as a checkbox click is.
+            SaveChangesToConfig();
         }
 
         [Action("OnClickSelectPhotosButton:")]
         private void OnClickSelectPhotosButton(NSObject sender)
         {
             automaticImportButton.State = NSCellStateValue.Off;
-            UpdateButtonsState();
+            SaveChangesToConfig();
         }
 
         [Action("OnClickCheckbox:")]

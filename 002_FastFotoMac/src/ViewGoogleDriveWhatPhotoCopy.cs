@@ -48,25 +48,25 @@ namespace FastFotoMac
         {
             UpdateLocalization();
 
+            // The boxes start from the saved choices.
             bool hasEnchancement = Config.ConfigManager.hasEnchancement;
             checkBoxEnchanced.Enabled = hasEnchancement;
-            checkBoxEnchanced.State = hasEnchancement ? NSCellStateValue.On : NSCellStateValue.Off;
+            checkBoxEnchanced.State = hasEnchancement && Config.ConfigManager.shouldGoogleDriveSynchronizeEnchancement ? NSCellStateValue.On : NSCellStateValue.Off;
 
             // The original box is locked when enhancement exists and is also applied to the
-            // original. It starts checked only when there is no enhancement.
+            // original. It is always checked when there is no enhancement.
             checkBoxOriginal.Enabled = !hasEnchancement || !Config.ConfigManager.shouldApplyEnchancementsToOriginal;
-            checkBoxOriginal.State = !hasEnchancement ? NSCellStateValue.On : NSCellStateValue.Off;
+            checkBoxOriginal.State = !hasEnchancement || Config.ConfigManager.shouldGoogleDriveSynchronizeOriginal ? NSCellStateValue.On : NSCellStateValue.Off;
 
             checkBoxBacksides.Enabled = Config.ConfigManager.shouldScanPhotoBack;
-            checkBoxBacksides.State = NSCellStateValue.Off;
+            checkBoxBacksides.State = Config.ConfigManager.shouldGoogleDriveSynchronizeBacksides ? NSCellStateValue.On : NSCellStateValue.Off;
 
             selectPhotosButton.State = Config.ConfigManager.shouldImportAutomaticallyGoogleDrive ? NSCellStateValue.Off : NSCellStateValue.On;
             automaticUploadButton.State = Config.ConfigManager.shouldImportAutomaticallyGoogleDrive ? NSCellStateValue.On : NSCellStateValue.Off;
 
             labelChooseAnything.Hidden = true;
 
-            // Writes the default states to Config right away, so simply opening the dialog
-            // overwrites the earlier sync choices.
+            // Writes these states to Config right away, so Config matches what the dialog shows.
             SaveChangesToConfig();
 
             // parameters[0] must be a bool. An empty array throws here, after Config has already
@@ -84,7 +84,7 @@ namespace FastFotoMac
         {
             selectPhotosButton.State = NSCellStateValue.Off;
 
-            UpdateButtonsState();
+            SaveChangesToConfig();
         }
 
         [Export("onClickSelectPhotosButton:")]
@@ -92,7 +92,7 @@ namespace FastFotoMac
         {
             automaticUploadButton.State = NSCellStateValue.Off;
 
-            UpdateButtonsState();
+            SaveChangesToConfig();
         }
 
         [Export("OnClickOk:")]

@@ -181,9 +181,10 @@ namespace FastFotoMac
 
 		private void ApplyYearSelection()
 		{
-			// Stored without validation because the value comes from a list item or is blank.
-			ConfigManager.photoPrefixYear = comboBoxYears.StringValue;
-			//Remove the selection if the input is blank
+			// Validated as in OnYearChanged, since the text may still be a partial year typed before
+			// the list was opened and closed without a pick.
+			ConfigManager.photoPrefixYear = (StringUtility.IsYearValid(comboBoxYears.StringValue)) ? comboBoxYears.StringValue : String.Empty;
+			//Remove the selection if the input is blank or not a year
 			if (ConfigManager.photoPrefixYear == String.Empty)
 			{
 				comboBoxYears.DeselectItem(comboBoxYears.SelectedIndex);

@@ -119,6 +119,8 @@ namespace FastFotoMac
                 Thread.Sleep(100);
                 var winlist = OperatingSystemUtils.CGWindowListCopyWindowInfo(CGWindowListOption.All, 0);
                 var arrWindowsBefore = Runtime.GetNSObject<NSArray> (winlist);
+                // The wrapper holds its own reference; the one the copy handed us is released.
+                OperatingSystemUtils.CFRelease(winlist);
                 for (nuint n = 0; n < arrWindowsBefore.Count; n++)
                 {
                     var win = arrWindowsBefore.GetItem<NSDictionary>(n);

@@ -104,8 +104,8 @@ namespace FastFotoMac
                 // the panel (a result other than 1) leaves the folder unchanged.
                 while (!bIsChosenFolder && openPanel.RunModal() == 1)
                 {
-                    Log.Debug("path_to_save", "User wants to choose folder '{0}' (from ViewSetupFolderChoice).", openPanel.Directory);
-                    if(ConfigManager.TrySetPathToSavePhoto(openPanel.Directory))
+                    Log.Debug("path_to_save", "User wants to choose folder '{0}' (from ViewSetupFolderChoice).", openPanel.Url.Path);
+                    if(ConfigManager.TrySetPathToSavePhoto(openPanel.Url.Path))
                         bIsChosenFolder = true;
                 }
             }
@@ -172,13 +172,20 @@ namespace FastFotoMac
             /// </summary>
             void OnTimerPreFadingOut(object sender, ElapsedEventArgs e)
             {
-                _timerFadingOutHintWrongSymbol = new Timer(50);
-                _timerFadingOutHintWrongSymbol.Elapsed += OnTimerFadingOutElapsed;
-                _timerFadingOutHintWrongSymbol.Start();
-                
-                _timerPreFadingOut.Stop();
-                _timerPreFadingOut.Dispose();
-                _timerPreFadingOut = null;
+                // The timer fields belong to the main thread, and a delay replaced by a newer edit
+                // is left to the newer one.
+                BeginInvokeOnMainThread(() =>
+                {
+                    if (sender != _timerPreFadingOut)
+                        return;
+                    _timerFadingOutHintWrongSymbol = new Timer(50);
+                    _timerFadingOutHintWrongSymbol.Elapsed += OnTimerFadingOutElapsed;
+                    _timerFadingOutHintWrongSymbol.Start();
+                    
+                    _timerPreFadingOut.Stop();
+                    _timerPreFadingOut.Dispose();
+                    _timerPreFadingOut = null;
+                });
             }
         
             void OnTimerFadingOutElapsed(object sender, ElapsedEventArgs e)
@@ -190,7 +197,8 @@ namespace FastFotoMac
                     labelHintWrongSymbol.TextColor = NSColor.FromRgba(0, 0, 0, newAlpha);
                     // The fade ends once alpha is within half a step of zero, which also avoids
                     // comparing the float exactly with zero.
-                    if (Math.Abs(newAlpha) < _deltaAlpha / 2)
+                    // A tick queued before the timer was stopped finds it already gone.
+                    if (Math.Abs(newAlpha) < _deltaAlpha / 2 && _timerFadingOutHintWrongSymbol != null)
                     {
                         _timerFadingOutHintWrongSymbol.Stop();
                         _timerFadingOutHintWrongSymbol.Dispose();

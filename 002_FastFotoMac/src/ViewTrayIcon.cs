@@ -30,7 +30,7 @@ namespace FastFotoMac
 			public override void MouseDown(NSEvent theEvent)
 			{
                 Log.Debug("tray", "Tray icon left clicked");
-				base.MouseEntered(theEvent);
+				base.MouseDown(theEvent);
 				
                 _view.ToggleTrayWindow();
 			}
@@ -167,9 +167,9 @@ namespace FastFotoMac
 
 			BeginInvokeOnMainThread(() => 
 			{
-				// Recreation only happens on OS versions whose minor number is below 10, and never
-				// while the popover is open, so a visible menu is not detached from its icon.
-				if (NSProcessInfo.ProcessInfo.OperatingSystemVersion.Minor < 10
+				// Recreation only happens before macOS 10.10, and never while the popover is open,
+				// so a visible menu is not detached from its icon.
+				if (NSProcessInfo.ProcessInfo.OperatingSystemVersion.Major == 10 && NSProcessInfo.ProcessInfo.OperatingSystemVersion.Minor < 10
 				    && 
 					!_popover.Shown)
 				{

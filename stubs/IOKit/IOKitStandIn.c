@@ -22,3 +22,7 @@ int IOServiceGetMatchingServices(int masterPort, void *matchingDictionary, intpt
 }
 
 intptr_t IOIteratorNext(intptr_t iterator) { return iterator; }
+
+int IOObjectRelease(intptr_t object) { return 0; }
+
+void CFRelease(void *cf) { }

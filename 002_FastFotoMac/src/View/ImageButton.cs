@@ -75,9 +75,8 @@ namespace FastFotoMac.View
 				var range = new NSRange ();
 				range.Location = 0;
 				range.Length = AttributedTitle.Length;
-				// Reads the foreground colour at index 1, so a title shorter than two characters
-				// has no index to read.
-				var retunColor = AttributedTitle.GetAttribute (NSStringAttributeKey.ForegroundColor, 1, out range);
+				// Reads the foreground colour at the first character; an empty title has none.
+				var retunColor = range.Length > 0 ? AttributedTitle.GetAttribute (NSStringAttributeKey.ForegroundColor, 0, out range) : null;
 
 				return (NSColor)retunColor;
 			}
@@ -106,11 +105,12 @@ namespace FastFotoMac.View
 		public override string Title {
 			set {
 				// Setting a plain title resets the attributed title, so the colour is saved first
-				// and reapplied after.
+				// and reapplied after, when the title had one.
 				var color = TitleColor;
 				base.Title = value;
 
-				TitleColor = color;
+				if (color != null)
+					TitleColor = color;
 			}
 		}
 

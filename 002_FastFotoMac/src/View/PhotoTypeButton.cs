@@ -69,9 +69,8 @@ namespace FastFotoMac.View
 				var range = new NSRange ();
 				range.Location = 0;
 				range.Length = AttributedTitle.Length;
-				// Index 1 must exist, so a title of fewer than two characters has no colour to
-				// read.
-				var retunColor = AttributedTitle.GetAttribute (NSStringAttributeKey.ForegroundColor, 1, out range);
+				// The colour of the first character; an empty title has none.
+				var retunColor = range.Length > 0 ? AttributedTitle.GetAttribute (NSStringAttributeKey.ForegroundColor, 0, out range) : null;
 
 				return (NSColor)retunColor;
 			}
@@ -95,11 +94,13 @@ namespace FastFotoMac.View
 
 		public override string Title { 
 			set { 
-				// The plain title setter drops the colour, so it is kept and put back after.
+				// The plain title setter drops the colour, so it is kept and put back after, when
+				// the title had one.
 				var color = TitleColor;
 				base.Title = value; 
 
-				TitleColor = color;
+				if (color != null)
+					TitleColor = color;
 			} 
 		}
 
