@@ -172,20 +172,13 @@ namespace FastFotoMac
             /// </summary>
             void OnTimerPreFadingOut(object sender, ElapsedEventArgs e)
             {
-                // The timer fields belong to the main thread, and a delay replaced by a newer edit
-                // is left to the newer one.
-                BeginInvokeOnMainThread(() =>
-                {
-                    if (sender != _timerPreFadingOut)
-                        return;
-                    _timerFadingOutHintWrongSymbol = new Timer(50);
-                    _timerFadingOutHintWrongSymbol.Elapsed += OnTimerFadingOutElapsed;
-                    _timerFadingOutHintWrongSymbol.Start();
-                    
-                    _timerPreFadingOut.Stop();
-                    _timerPreFadingOut.Dispose();
-                    _timerPreFadingOut = null;
-                });
+                _timerFadingOutHintWrongSymbol = new Timer(50);
+                _timerFadingOutHintWrongSymbol.Elapsed += OnTimerFadingOutElapsed;
+                _timerFadingOutHintWrongSymbol.Start();
+                
+                _timerPreFadingOut.Stop();
+                _timerPreFadingOut.Dispose();
+                _timerPreFadingOut = null;
             }
         
             void OnTimerFadingOutElapsed(object sender, ElapsedEventArgs e)
