@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using GoogleDriveStandIn;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -111,6 +112,8 @@ namespace FastFoto.Tests
 
 			Assert.Contains("[window] hidden: \"Facebook Login\" WindowBrowserController window_browser", output);
 			Assert.Contains("loggedInLabel = NSTextField text \"Logged in as FastFoto Tester\"", output);
+			// Both the name and the albums report the rejected token; the sign-in page opens once.
+			Assert.Single(Regex.Matches(output, @"\[web\] https://www\.facebook\.com/dialog/oauth\?").Cast<Match>());
 			var token = (string)JObject.Parse(File.ReadAllText(Path.Combine(app.home, "Mivolix", "FastFoto", "config.json")))["facebook_access_token"];
 			Assert.StartsWith("standin-", token);
 			Assert.NotEqual("standin-old", token);

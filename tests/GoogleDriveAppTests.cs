@@ -102,7 +102,9 @@ namespace FastFoto.Tests
 				.Concat(Enumerable.Repeat(new[] { "sleep 0.1", "show window_google_drive" }, 30).SelectMany(x => x))
 				.Concat(new[] { "wait cloud_service_sync_done", "show window_google_drive", "press window_google_drive onPushOK:", "wait !window_google_drive",
 					"call FastFotoService transferPhotosToGoogleDrive: " + list, "wait google_drive_upload_photos",
-					"press window_google_drive OnClickCancel:", "show window_google_drive", "wait !window_google_drive" }).ToArray());
+					"press window_google_drive OnClickCancel:", "show window_google_drive", "wait !window_google_drive",
+					"call FastFotoService transferPhotosToGoogleDrive: " + list, "wait google_drive_upload_photos", "show window_google_drive",
+					"press window_google_drive OnClickCancel:", "wait !window_google_drive" }).ToArray());
 
 			// The count and the bar move together while the photos go up.
 			var progress = Regex.Matches(output, "labelProgress = NSTextField text \"(\\d+)/150\"\n.*\n.*progressBar = NSProgressIndicator value (\\d+)");
@@ -111,6 +113,8 @@ namespace FastFoto.Tests
 
 			Assert.Contains("buttonCancel = NSButton title \"Cancelling...\" state Off [disabled]", output);
 			Assert.Contains("wait: gone: window_google_drive", output.Substring(output.LastIndexOf("OnClickCancel:")));
+			// The next upload after a cancel can be cancelled again.
+			Assert.Contains("buttonCancel = NSButton title \"Cancel\" state Off\n", output.Substring(output.LastIndexOf("> show window_google_drive")));
 			Assert.InRange(Directory.GetFiles(Path.Combine(_drive, "FastFoto")).Length, 150, 299);
 		}
 	}

@@ -104,7 +104,9 @@ namespace FastFoto.Tests
 				"wait !window_disable_cloud_service", "call FastFotoService isGoogleDriveConfigured",
 				"press window_settings OnClickDisableGoogleDrive:", "wait window_disable_cloud_service", "press window_disable_cloud_service OnClickDisable:",
 				"wait !window_disable_cloud_service", "call FastFotoService isGoogleDriveConfigured",
-				"press window_settings OnCancelButtonClick:", "wait !window_settings", "call FastFotoService dropBoxSetting");
+				"press window_settings OnCancelButtonClick:", "wait !window_settings", "call FastFotoService dropBoxSetting",
+				open, "wait window_settings", "press window_settings OnClickSettingsDropbox:", "close window_settings", "wait !window_settings",
+				open, "wait window_settings", "show window_settings");
 			Assert.Contains("buttonOk = NSButton title \"Save Settings\" state Off [disabled]", output);
 			Assert.Contains("dropBoxSetting returned {shouldSyncAutomatically = 1, shouldSyncEnhanced = 1, shouldSyncBacksides = 0, shouldSyncOriginal = 0}", output);
 			Assert.Contains("labelTitleGoogleDriveSettings = NSTextField text \"Google Drive Settings\"", output);
@@ -112,6 +114,10 @@ namespace FastFoto.Tests
 			Assert.Contains("isGoogleDriveConfigured returned False", gone);
 			Assert.Contains("dropBoxSetting returned {shouldSyncAutomatically = 1, shouldSyncEnhanced = 1, shouldSyncBacksides = 0, shouldSyncOriginal = 1}", gone);
 			Assert.Contains("\"should_remove_red_eyes\": false", Config(app));
+			// Closed with a panel open, the window opens again on the same tab without the panel.
+			var reopened = output.Substring(output.LastIndexOf("> show window_settings", StringComparison.Ordinal));
+			Assert.Contains("buttonOk = NSButton title \"OK\" state Off\n", reopened);
+			Assert.Contains("buttonCancel = NSButton title \"Cancel\" state Off\n", reopened);
 		}
 
 		[Fact]

@@ -134,13 +134,13 @@ namespace FastFotoMac
 					string photoPath = (string)photosPaths[i];
 					photo.ContentType = "image/jpeg";			
 					photo.FileName = Path.GetFileName(photoPath);
-					// The stream opened here is handed to the SDK and is not disposed in this
-					// method.
+					// The stream opened here is handed to the SDK and closed once the photo is sent.
 					photo.SetValue (System.IO.File.OpenRead (photoPath));
 					dynamic fbParams = new ExpandoObject ();
 					fbParams.message = comments;
 					fbParams.source = photo; 
 					dynamic result = await _client.PostTaskAsync(String.Format("/{0}/photos", albumId), fbParams);
+					photo.Value.Dispose ();
 					
 					string url = String.Format ("https://www.facebook.com/photo.php?fbid={0}&makeprofile=1",result.id);
 					Log.Debug ("FacebookParams", "uploaded photo url" + url);	
@@ -206,8 +206,11 @@ namespace FastFotoMac
 				}
 			}
 
-			// Hides the share window after every error, not only a connection error.
-			UiManager.instance.HideWindow("window_facebook_share");
+			// Hides the share window after every error, not only a connection error, unless an
+			// earlier error has hidden it already: hiding again would end the modal loop on top,
+			// such as the sign-in window's.
+			if (UiManager.instance.GetIsWindowOpen("window_facebook_share"))
+				UiManager.instance.HideWindow("window_facebook_share");
 		}
 
 		bool CheckIsNoInternet(Exception ex)

@@ -83,7 +83,8 @@ namespace FastFotoMac
 		}
 
         /// <summary>
-        /// When the token is rejected, the user is sent back through the login flow.
+        /// When the token is rejected, the user is sent back through the login flow, unless the
+        /// other callback has already opened it.
         /// </summary>
         void OnUserNameLoaded(string name, bool isTokenValid)
         {
@@ -96,7 +97,7 @@ namespace FastFotoMac
                     View.userPhotoImageView.Image = new NSImage(new NSUrl(pictureUri.ToString()));
                 }
             }
-            else
+            else if (!UiManager.instance.GetIsWindowOpen("window_browser"))
             {
                 onPushChangeUser(this);
             }
@@ -118,7 +119,7 @@ namespace FastFotoMac
                     View.albumPopupButton.AddItem(key);
                 }
             }
-            else
+            else if (!UiManager.instance.GetIsWindowOpen("window_browser"))
             {
                 onPushChangeUser(this);
             }

@@ -70,6 +70,7 @@ namespace FastFotoMac
                 GoogleDriveUtility.eventOnPhotoUploadingCompleted += OnUploadingPhotosCompleted;
                 viewProgress.Hidden = false;
                 viewQuestion.Hidden = true;
+                buttonCancel.Enabled = true;
                 Window.Title = Localization.StringExtentions.ToLocalize("label_uploading_title");
                 // The count restarts at zero each time the view is shown, so a new run never
                 // continues from an earlier total.

@@ -133,11 +133,13 @@ namespace FastFotoMac
         private void OnConfigChanged ()
         {
             // The config event can arrive from any thread. Off the main thread, the method
-            // re-posts itself, so the UI updates always run on the main thread.
+            // re-posts itself, so the UI updates always run on the main thread. The texts are
+            // refreshed too, since the after-scanning label follows the enhancement settings.
             if (NSThread.Current.IsMainThread)
             {
                 UpdateButtonsSelectedProgramState ();
                 UpdateDropboxView ();
+                UpdateLocalization ();
             }
             else BeginInvokeOnMainThread (OnConfigChanged);
 

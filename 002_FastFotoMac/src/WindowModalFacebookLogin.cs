@@ -16,8 +16,8 @@ namespace FastFotoMac
 		Timer _timerUrlChangingDetector;
 
 		/// <summary>
-		/// The timer treats any browser address starting with this prefix as the end of the login
-		/// flow.
+		/// The timer treats any browser address starting with this prefix, or ending in "close", as
+		/// the end of the login flow.
 		/// </summary>
 		const string _redirectUri = "https://localhost/";
 		const string _clientId = "YOUR_FACEBOOK_APP_ID";
@@ -94,17 +94,17 @@ namespace FastFotoMac
 			if (uri != null && uri.AbsoluteUri.StartsWith(_redirectUri))
 			{
 				Log.Debug("facebook", "1");
-				// After the prefix is removed the fragment still starts with "#", so the first key
-				// is read as "#access_token", as below.
-				var parameters = ParseQueryString(uri.AbsoluteUri.Remove(0, _redirectUri.Length));
+				// The "#" of a fragment or the "?" of a query is dropped with the prefix, so the
+				// first key is read by its own name.
+				var parameters = ParseQueryString(uri.AbsoluteUri.Remove(0, _redirectUri.Length).TrimStart('#', '?'));
 				Log.Debug("facebook", "2");
 
-				// When the response has an error, no token is stored, but the browser still
-				// closes.
-				if (parameters["error"] == null)
+				// When the response has an error or no token, no token is stored, but the browser
+				// still closes.
+				if (parameters["error"] == null && parameters["access_token"] != null && parameters["expires_in"] != null)
 				{
 					var seconds = int.Parse(parameters.GetValues("expires_in").First());
-					var accessToken = parameters.GetValues(@"#access_token").First();
+					var accessToken = parameters.GetValues("access_token").First();
 
 					Log.Debug("facebook", "3");
 
@@ -131,21 +131,22 @@ namespace FastFotoMac
 		{
 			Uri currentUrl = new Uri(_windowBrowser.mainFrameUrl);
 			Log.Debug("facebook", "currentUrl = {0}", currentUrl.GetLeftPart(UriPartial.Path));
-			if(currentUrl.ToString().StartsWith(_redirectUri))
+			if((currentUrl.ToString().StartsWith(_redirectUri) || currentUrl.AbsoluteUri.EndsWith("close")) && TryDisposeTimer())
 			{
-				// The timer is stopped before parsing so the same redirect is handled only once.
-				TryDisposeTimer();
+				// The timer is stopped before parsing, and only the callback that stopped it goes
+				// on, so the same redirect is handled only once.
 				TryGetAccessTokenFromUri(currentUrl);
 			}
 		}
 
-		void TryDisposeTimer()
+		bool TryDisposeTimer()
 		{
-			if (_timerUrlChangingDetector != null) {
-				_timerUrlChangingDetector.Stop ();
-				_timerUrlChangingDetector.Dispose ();
-				_timerUrlChangingDetector = null;
+			Timer timer = System.Threading.Interlocked.Exchange(ref _timerUrlChangingDetector, null);
+			if (timer != null) {
+				timer.Stop ();
+				timer.Dispose ();
 			}
+			return timer != null;
 		}
 	}
 }

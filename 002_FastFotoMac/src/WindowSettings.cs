@@ -169,6 +169,9 @@ namespace FastFotoMac
         /// </summary>
         public void OnShow(string initialTabName)
         {
+            // A panel left open when the window closed is settled by then, so it is dropped
+            // without restoring its snapshot.
+            currentSettingsBackupCloudService = null;
             // An unknown tab name leaves the current tab as it is.
             if (_dictViewIds.ContainsKey(initialTabName))
             {
@@ -652,9 +655,10 @@ namespace FastFotoMac
             _timerFadingOutHintWrongSymbol = new Timer(50);
             _timerFadingOutHintWrongSymbol.Elapsed += OnTimerFadingOutElapsed;
             _timerFadingOutHintWrongSymbol.Start();
-            _timerPreFadingOut.Stop();
-            _timerPreFadingOut.Dispose();
-            _timerPreFadingOut = null;
+            // Stops the timer that fired; a keystroke may already have put a new one in the field.
+            ((Timer)sender).Stop();
+            ((Timer)sender).Dispose();
+            System.Threading.Interlocked.CompareExchange(ref _timerPreFadingOut, null, (Timer)sender);
         }
 
         private void OnTimerFadingOutElapsed(object sender, ElapsedEventArgs e)
@@ -669,8 +673,9 @@ namespace FastFotoMac
                 labelHintWrongSymbol.TextColor = NSColor.FromRgba(0, 0, 0, alphaComponent);
 
                 // The test uses half a step (0.025) rather than exact zero, because float
-                // subtraction from 0.85 may not land exactly on 0.
-                if (Math.Abs(alphaComponent) < _deltaAlpha / 2)
+                // subtraction from 0.85 may not land exactly on 0. A tick queued before the timer
+                // was stopped finds the field already null and leaves it.
+                if (Math.Abs(alphaComponent) < _deltaAlpha / 2 && _timerFadingOutHintWrongSymbol != null)
                 {
                     _timerFadingOutHintWrongSymbol.Stop();
                     _timerFadingOutHintWrongSymbol.Dispose();
@@ -1033,10 +1038,8 @@ namespace FastFotoMac
         [Action("OnSelectFolderClick:")]
         void OnSelectFolderClick(Foundation.NSObject sender)
         {
-            // The path is escaped so that spaces and similar characters form a valid URL for the
-            // panel's start directory.
-            string folderPath = Uri.EscapeUriString(ConfigManager.rootPathToSavePhoto); 
-            Foundation.NSUrl initialURL = Foundation.NSUrl.FromString(folderPath);
+            // The panel's start directory is the saved folder as a file URL.
+            Foundation.NSUrl initialURL = Foundation.NSUrl.FromFilename(ConfigManager.rootPathToSavePhoto);
             NSOpenPanel open = new NSOpenPanel
             {
                 CanChooseDirectories = true,
