@@ -176,9 +176,10 @@ namespace FastFotoMac
                 _timerFadingOutHintWrongSymbol.Elapsed += OnTimerFadingOutElapsed;
                 _timerFadingOutHintWrongSymbol.Start();
                 
-                _timerPreFadingOut.Stop();
-                _timerPreFadingOut.Dispose();
-                _timerPreFadingOut = null;
+                // Stops the timer that fired; a keystroke may already have put a new one in the field.
+                ((Timer)sender).Stop();
+                ((Timer)sender).Dispose();
+                System.Threading.Interlocked.CompareExchange(ref _timerPreFadingOut, null, (Timer)sender);
             }
         
             void OnTimerFadingOutElapsed(object sender, ElapsedEventArgs e)
