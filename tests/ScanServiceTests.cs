@@ -82,39 +82,23 @@ namespace FastFoto.Tests
 		}
 
 		[Fact]
-		public void AfterAnEmptyFeederTheNextBatchEnds()
+		public void AfterACancelledBatchAndAnEmptyFeederTheNextBatchScans()
 		{
 			var home = TestHome.Init();
 			var feeder = Directory.CreateDirectory(Path.Combine(home, "feeder")).FullName;
-			using (var helper = new Helper(feeder, home))
-			{
-				Open(helper);
-				helper.Enable();
-				helper.Next<ErrorMessage>();
-				// The failed enable closed the source; a batch after it, as the app starts one, ends with ScanDone.
-				using (var bitmap = new Bitmap(60, 40))
-					bitmap.Save(Path.Combine(feeder, "1.jpg"), ImageFormat.Jpeg);
-				Open(helper);
-				helper.Enable();
-				helper.Next<ScanUpdate>();
-				Assert.Equal(1, helper.Next<ScanDone>().scannedCount);
-			}
-		}
-
-		[Fact]
-		public void AfterACancelledBatchTheNextBatchScans()
-		{
-			var home = TestHome.Init();
-			var feeder = Directory.CreateDirectory(Path.Combine(home, "feeder")).FullName;
-			using (var bitmap = new Bitmap(60, 40))
-				bitmap.Save(Path.Combine(feeder, "1.jpg"), ImageFormat.Jpeg);
 			using (var helper = new Helper(feeder, home))
 			{
 				Open(helper);
 				helper.Cancel();
 				helper.Enable();
 				helper.Next<ScanDone>();
-				// The cancel ended that batch; the next one opens and scans.
+				// The cancel ended that batch; the next one opens, and its empty feeder fails the enable.
+				Open(helper);
+				helper.Enable();
+				helper.Next<ErrorMessage>();
+				// The failed enable closed the source; a batch after it, as the app starts one, ends with ScanDone.
+				using (var bitmap = new Bitmap(60, 40))
+					bitmap.Save(Path.Combine(feeder, "1.jpg"), ImageFormat.Jpeg);
 				Open(helper);
 				helper.Enable();
 				helper.Next<ScanUpdate>();
