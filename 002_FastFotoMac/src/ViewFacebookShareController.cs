@@ -83,8 +83,7 @@ namespace FastFotoMac
 		}
 
         /// <summary>
-        /// When the token is rejected, the user is sent back through the login flow, unless the
-        /// other callback has already opened it.
+        /// When the token is rejected, the user is sent back through the login flow.
         /// </summary>
         void OnUserNameLoaded(string name, bool isTokenValid)
         {
@@ -97,7 +96,7 @@ namespace FastFotoMac
                     View.userPhotoImageView.Image = new NSImage(new NSUrl(pictureUri.ToString()));
                 }
             }
-            else if (!UiManager.instance.GetIsWindowOpen("window_browser"))
+            else
             {
                 onPushChangeUser(this);
             }
@@ -119,7 +118,7 @@ namespace FastFotoMac
                     View.albumPopupButton.AddItem(key);
                 }
             }
-            else if (!UiManager.instance.GetIsWindowOpen("window_browser"))
+            else
             {
                 onPushChangeUser(this);
             }
@@ -143,6 +142,10 @@ namespace FastFotoMac
 		[Action ("onPushChangeUser:")]
 		void onPushChangeUser(NSObject sender)
 		{
+			// Both the name and the album callbacks come here on a rejected token; the login that
+			// the first one opened is left to finish.
+			if (UiManager.instance.GetIsWindowOpen("window_browser"))
+				return;
 			// Clears the stored token, then opens login in the browser window.
 			UiManager.instance.HideWindow("window_facebook_share");
 			_model.ForgetAccessToken();
