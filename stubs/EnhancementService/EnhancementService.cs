@@ -1,4 +1,4 @@
-// Stand-in for the image-enhancement engine that 001_EnhancementProvider's Provider.ProcessImage starts.
+// Stand-in for the image-enhancement engine that EnhancementProvider's Provider.ProcessImage starts.
 // Arguments, by position: "source path" isBackside saveOrig restore removeRedEyes enhance fileType
 // (booleans as True/False; fileType TIFF, PNG, or else JPEG). Next to the source "dir/name.ext" it writes, in
 // that file type (.tif, .png or .jpg), the original "dir/name.jpg" when saveOrig is True and the enhanced

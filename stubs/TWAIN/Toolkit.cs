@@ -1,5 +1,5 @@
 // Stand-in for the TWAIN Working Group's C# toolkit (TWAINCS): the members of TWAINCSToolkit, TWAIN and Log
-// that the scanner helper (003_ScanService) calls. The toolkit talks to the simulated scanner in Scanner.cs
+// that the scanner helper (ScanService) calls. The toolkit talks to the simulated scanner in Scanner.cs
 // instead of a data source manager. Capabilities are written as CSV, "NAME,TWON_ONEVALUE,TWTY_x,value".
 using System;
 using System.Drawing;
