@@ -206,30 +206,26 @@ namespace ScanService
 
             if (!String.IsNullOrEmpty(a_szFile) && !_cancelPending)
             {
-                int newScannedFrame = 0;
                 int pageNumber = 0;
+                int frameNumber = 0;
                 // The layout string is split on commas and its last two fields are read, so it
                 // needs at least two numeric fields; fewer, or a non-number, makes Int32.Parse or
                 // the index throw inside the driver callback.
                 String[] layout = a_layout.Split(',');
-                pageNumber = Int32.Parse(layout[layout.Length - 1]);
-                newScannedFrame = Int32.Parse(layout[layout.Length - 2]);
+                frameNumber = Int32.Parse(layout[layout.Length - 1]);
+                pageNumber = Int32.Parse(layout[layout.Length - 2]);
 
-                // The running count is replaced by the frame number from the layout, not
-                // incremented, so ScanDone reports the last frame number seen.
-                _photosScanned = newScannedFrame;
+                // The running count is replaced by the page number from the layout, not
+                // incremented, so ScanDone reports the last page number seen.
+                _photosScanned = pageNumber;
                 ScanUpdate scanUpdateProgress = new ScanUpdate();
                 scanUpdateProgress.pathToScannedFoto = a_szFile;
-                scanUpdateProgress.frameNumber = pageNumber;
-                // The second-to-last layout field goes into pageNumber and the last into
-                // frameNumber, swapped relative to the local names; keep the field order in step
-                // with the receiver.
-                scanUpdateProgress.pageNumber = newScannedFrame;
+                scanUpdateProgress.frameNumber = frameNumber;
+                scanUpdateProgress.pageNumber = pageNumber;
                 _transportClient.SendMessageAsync(scanUpdateProgress, 0);
                 if (_cancelPending)
                 {
-                    return TWAINCSToolkit.MSG
-                        .RESET;
+                    return TWAINCSToolkit.MSG.RESET;
                 }
 
                 return TWAINCSToolkit.MSG.ENDXFER;
