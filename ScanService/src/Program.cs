@@ -309,9 +309,8 @@ namespace ScanService
 
             TWAIN.TW_CAPABILITY twCapability = new TWAIN.TW_CAPABILITY();
             String sContainerData = "";
-            twCapability = new TWAIN.TW_CAPABILITY();
             _toolkit.Twain().CsvToCapability(ref twCapability, ref sContainerData, "ICAP_XFERMECH,TWON_ONEVALUE,TWTY_UINT16,1");
-            TWAIN.STS result = _toolkit.Twain().DatCapability(TWAIN.DG.CONTROL, TWAIN.MSG.GET, ref twCapability);
+            _toolkit.Twain().DatCapability(TWAIN.DG.CONTROL, TWAIN.MSG.GET, ref twCapability);
 
             SetCapability("CAP_EP_DESKEWTYPE,TWON_ONEVALUE,TWTY_UINT16,1");//enhanced deskew type
             SetCapability("ICAP_EP_EDGEFILL,TWON_ONEVALUE,TWTY_BOOL,0"); //enhanced edge fill      
@@ -410,9 +409,8 @@ namespace ScanService
         {
             TWAIN.TW_CAPABILITY twCapability = new TWAIN.TW_CAPABILITY();
             String sContainerData = "";
-            twCapability = new TWAIN.TW_CAPABILITY();
             _toolkit.Twain().CsvToCapability(ref twCapability, ref sContainerData, value);
-            TWAIN.STS result = _toolkit.Twain().DatCapability(TWAIN.DG.CONTROL, TWAIN.MSG.SET, ref twCapability);
+            _toolkit.Twain().DatCapability(TWAIN.DG.CONTROL, TWAIN.MSG.SET, ref twCapability);
         }
     }
 }
