@@ -65,15 +65,15 @@ namespace FastFotoMac
 			nfloat height = GetTrayMenuHeight();
 			SetFrameSize(new CGSize(viewHeader.Frame.Width, height));
 
-			nfloat cursorMetalPositionY = 0;
-			TryDrawView(viewDocumentCapture, InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixDocumentCapturePro), ref cursorMetalPositionY);
-			TryDrawView(viewScan, InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixScan), ref cursorMetalPositionY);
+			nfloat cursorPositionY = 0;
+			TryDrawView(viewDocumentCapture, InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixDocumentCapturePro), ref cursorPositionY);
+			TryDrawView(viewScan, InstallationUtility.IsProgramInstalled(PushButtonProgram.MivolixScan), ref cursorPositionY);
 			// The FastFoto row is always shown and the receipt row never, which matches the base
 			// count of 1 in GetTrayMenuHeight.
-			TryDrawView(viewFastFoto, true, ref cursorMetalPositionY);
-			TryDrawView(viewReceiptOrganizer, false, ref cursorMetalPositionY);
+			TryDrawView(viewFastFoto, true, ref cursorPositionY);
+			TryDrawView(viewReceiptOrganizer, false, ref cursorPositionY);
 
-		    viewHeader.SetFrameOrigin(new CGPoint(0, cursorMetalPositionY));
+		    viewHeader.SetFrameOrigin(new CGPoint(0, cursorPositionY));
 
 			UpdateButtonsState();
 			UpdateLocalization();
