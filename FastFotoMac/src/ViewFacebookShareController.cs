@@ -112,10 +112,10 @@ namespace FastFotoMac
                 }
                 // Adds the default album when the user has no album by that name, so the list is
                 // never empty.
-                string key = "FastFoto Photos";
-                if (View.albumPopupButton.IndexOfItem(key) < 0)
+                string defaultAlbumName = "FastFoto Photos";
+                if (View.albumPopupButton.IndexOfItem(defaultAlbumName) < 0)
                 {
-                    View.albumPopupButton.AddItem(key);
+                    View.albumPopupButton.AddItem(defaultAlbumName);
                 }
             }
             else
