@@ -174,23 +174,23 @@ namespace FastFotoMac
             // The preview image name is built from the enabled options in a fixed order, e.g.
             // auto-enhance plus restoration gives "photo_example_autoenhance_restoration"; the
             // bundle needs an image for every combination, including plain "photo_example".
-            var filePath = "photo_example";
+            var imageName = "photo_example";
             if (ConfigManager.isAutoEnhance)
             {
-                filePath += "_autoenhance";
+                imageName += "_autoenhance";
             }
 
             if (ConfigManager.shouldRemoveRedEyes)
             {
-                filePath += "_redeyes";
+                imageName += "_redeyes";
             }
 
             if (ConfigManager.shouldRestoreFadedColor)
             {
-                filePath += "_restoration";
+                imageName += "_restoration";
             }
 
-            imagePhotoEnhanced.Image = NSImage.ImageNamed(filePath);
+            imagePhotoEnhanced.Image = NSImage.ImageNamed(imageName);
             // With no enhancement selected the original/copy choice is hidden, though the stored
             // flag keeps its last value.
             var isEnhanced = ConfigManager.isAutoEnhance ||
