@@ -118,12 +118,12 @@ namespace FastFotoMac
             {
                 Thread.Sleep(100);
                 var winlist = OperatingSystemUtils.CGWindowListCopyWindowInfo(CGWindowListOption.All, 0);
-                var arrWindowsBefore = Runtime.GetNSObject<NSArray> (winlist);
+                var arrWindows = Runtime.GetNSObject<NSArray> (winlist);
                 // The wrapper holds its own reference; the one the copy handed us is released.
                 OperatingSystemUtils.CFRelease(winlist);
-                for (nuint n = 0; n < arrWindowsBefore.Count; n++)
+                for (nuint n = 0; n < arrWindows.Count; n++)
                 {
-                    var win = arrWindowsBefore.GetItem<NSDictionary>(n);
+                    var win = arrWindows.GetItem<NSDictionary>(n);
                     // Matches on the whole dictionary's text, so any window entry containing the
                     // process name counts.
                     if (win.ToString().Contains(_eRegProcessName))
