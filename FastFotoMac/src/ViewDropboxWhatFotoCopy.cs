@@ -141,12 +141,11 @@ namespace FastFotoMac
         /// </summary>
         private void UpdateButtonsState()
         {
-            NSTextField label = labelChooseAnything;
             bool enabled = automaticImportButton.State == NSCellStateValue.Off ||
                 ConfigManager.shouldDropboxSynchronizeOriginal || ConfigManager.shouldDropboxSynchronizeEnchancement ||
                 ConfigManager.shouldDropboxSynchronizeBacksides;
             buttonOk.Enabled = enabled;
-            label.Hidden = enabled;
+            labelChooseAnything.Hidden = enabled;
             // The upload checkboxes and the description are shown only in automatic mode.
             checkBoxOriginal.Hidden = automaticImportButton.State == NSCellStateValue.Off;
             checkBoxBacksides.Hidden = automaticImportButton.State == NSCellStateValue.Off;

@@ -95,8 +95,7 @@ namespace FastFotoMac.View
 		public DateTime? SelectedDate
 		{
 			get {
-				ViewAddDateTag view = View;
-				return view.SelectedDate;
+				return View.SelectedDate;
 			}
 		}
 
