@@ -347,7 +347,7 @@ namespace FastFotoMac
 			{
 				var valueIndex = this._items.FindIndex((string xItem) =>
 					(xItem == null && value == null) || (!string.IsNullOrEmpty(xItem) && xItem.Equals(value, StringComparison.InvariantCultureIgnoreCase)));
-				return (nint)valueIndex;
+				return valueIndex;
 			}
 
 			public override nint ItemCount(NSComboBox comboBox)

@@ -77,7 +77,7 @@ namespace FastFotoMac.View
 					if(! string.IsNullOrEmpty(itMonth))
 					{
 						int month = ConfigManager.dictMonthsNameToNumber[itMonth];
-						menuItemMonth.Tag = (nint)month;
+						menuItemMonth.Tag = month;
 					}
 
 					menuMonths.AddItem(menuItemMonth);
@@ -254,7 +254,7 @@ namespace FastFotoMac.View
 				// April, the last day is chosen instead.
 				if(menuDays.ItemWithTag(dayTaken) == null)
 				{
-					dayTaken = (int)menuDays.ItemArray().Last().Tag;
+					dayTaken = menuDays.ItemArray().Last().Tag;
 				}
 
 				popupButtonDays.SelectItemWithTag(dayTaken);
