@@ -4,6 +4,7 @@ using Foundation;
 using AppKit;
 using System.Timers;
 using FastFotoCore.Localization;
+using FastFotoCore.Config;
 
 namespace FastFotoMac 
 {
@@ -109,7 +110,7 @@ namespace FastFotoMac
                 detectingState = DetectingState.Detecting;
                 // The detector is created with 1000, presumably a polling interval in
                 // milliseconds; its meaning lies in ScannerDetectorMac.
-                _scannerDetector = new ScannerDetectorMac(1000);
+                _scannerDetector = new ScannerDetectorMac(ConfigConstant.delayDeviceDetectionInterval);
                 _scannerDetector.StartDetecting();
                 // The handler is attached after StartDetecting, so a device reported before this
                 // line runs would not be seen here.
@@ -117,7 +118,7 @@ namespace FastFotoMac
                     detectingState = DetectingState.Detected;
                     // Waits 1.5 seconds so the "scanner detected" panel is visible before
                     // switching to the folder choice view.
-                    Timer t = new Timer{ Interval = 1500 };
+                    Timer t = new Timer{ Interval = ConfigConstant.delayDeviceDetected };
                     t.Elapsed += OnTickTimerScannerDetected;
                     t.Start();
                     // Stops the pending timeout so a detected scanner is not later overwritten by
@@ -126,7 +127,7 @@ namespace FastFotoMac
                 };
                 // After 60000 ms (one minute) without a detection the attempt is abandoned and the
                 // retry panel is shown.
-                _timerErrorTimeout = new Timer {Interval = 60000};
+                _timerErrorTimeout = new Timer {Interval = ConfigConstant.delayDeviceIsNotDetected};
                 _timerErrorTimeout.Elapsed += delegate(object sender, ElapsedEventArgs args)
                 {
                     _scannerDetector.StopDetecting();
