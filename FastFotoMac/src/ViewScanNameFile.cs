@@ -257,7 +257,7 @@ namespace FastFotoMac
 		private void RecreateYearsList()
 		{
 			_allYears = new List<string>();
-			for (int year = DateTime.Now.Year; year >= 1900; year--)
+			for (int year = DateTime.Now.Year; year >= ConfigConstant.minimumYearComboboxYears; year--)
 			{
 				// For 1987 this gives 1987 - 7 = 1980, so "1980s".
 				var decade = (year - (year % 10)) + "s";
@@ -266,7 +266,7 @@ namespace FastFotoMac
 					_allYears.Add(decade);
 				}
 				_allYears.Add(year.ToString());
-				if (year % 10 == 0 && year > 1900)
+				if (year % 10 == 0 && year > ConfigConstant.minimumYearComboboxYears)
 				{
 					_allYears.Add(String.Empty);
 				}

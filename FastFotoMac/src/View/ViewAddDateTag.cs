@@ -273,7 +273,7 @@ namespace FastFotoMac.View
 			_allYears = new List<string>();
 
 			int currentYear = DateTime.Now.Year;
-			for (int year = currentYear; year >= 1900; --year)
+			for (int year = currentYear; year >= ConfigConstant.minimumYearComboboxYears; --year)
 			{
 				string lastDigitZeroed = (year - year % 10) + "s";
 				if (! _allYears.Contains(lastDigitZeroed))
@@ -283,7 +283,7 @@ namespace FastFotoMac.View
 				_allYears.Add(year.ToString());
 
 				// The decade entry is added only once, before its first and highest year.
-				if (year % 10 == 0 && year > 1900)
+				if (year % 10 == 0 && year > ConfigConstant.minimumYearComboboxYears)
 					_allYears.Add("");
 			}
 
