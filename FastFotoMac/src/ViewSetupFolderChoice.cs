@@ -137,7 +137,7 @@ namespace FastFotoMac
                 string oldPrefixName = textFieldFilePrefix.StringValue;
                 ConfigManager.defaultPhotoPrefixName = textFieldFilePrefix.StringValue;
                 // Prefixes of 40 characters or more never show the hint.
-                if (oldPrefixName != ConfigManager.defaultPhotoPrefixName && ConfigManager.defaultPhotoPrefixName.Length < 40)
+                if (oldPrefixName != ConfigManager.defaultPhotoPrefixName && ConfigManager.defaultPhotoPrefixName.Length < ConfigConstant.filePrefixMaxLength)
                 {
                     
                     // Cancels any fade or pending delay that is still running, so each edit
