@@ -390,14 +390,14 @@ namespace FastFotoMac
 
             // When both services are in the same group, the Google Drive button sits to the right
             // of the Dropbox one. Otherwise the two sit in different groups at the same x.
-            nfloat xPositionButtonDropbox = ConfigManager.isGoogleDriveConfigured == ConfigManager.isDropboxСonfigured ? buttonSettingsDropbox.Frame.Right : buttonSettingsDropbox.Frame.X;
+            nfloat xPositionButtonGoogleDrive = ConfigManager.isGoogleDriveConfigured == ConfigManager.isDropboxСonfigured ? buttonSettingsDropbox.Frame.Right : buttonSettingsDropbox.Frame.X;
             // Each button is placed just under the label of its group, offset by the button's own
             // height.
             nfloat yPositionButtonDropbox = (ConfigManager.isDropboxСonfigured ? labelUploadCurrentlyEnabled.Frame.Y : labelUploadClickToEnable.Frame.Y) - buttonSettingsDropbox.Frame.Height;
             nfloat yPositionButtonGoogleDrive = (ConfigManager.isGoogleDriveConfigured ? labelUploadCurrentlyEnabled.Frame.Y : labelUploadClickToEnable.Frame.Y) - buttonSettingsGoogleDrive.Frame.Height;
 
             buttonSettingsDropbox.SetFrameOrigin(new CoreGraphics.CGPoint(buttonSettingsDropbox.Frame.X, yPositionButtonDropbox));
-            buttonSettingsGoogleDrive.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionButtonDropbox, yPositionButtonGoogleDrive));
+            buttonSettingsGoogleDrive.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionButtonGoogleDrive, yPositionButtonGoogleDrive));
         }
 
         private void UpdateCheckboxesCloudServiceSettings()
