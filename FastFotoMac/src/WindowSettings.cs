@@ -517,14 +517,14 @@ namespace FastFotoMac
             labelScanButton.StringValue = LocalizationManager.GetLocalizedString("fast_foto_scan_button");
             labelScanButtonHint.StringValue = LocalizationManager.GetLocalizedString("scan_button_hint");
             // The single leading space separates the radio title from its glyph.
-            string hitSpace = " ";
-            buttonDocumentScanning.Title = hitSpace + LocalizationManager.GetLocalizedString("document_scanning_main");
+            string leadingSpace = " ";
+            buttonDocumentScanning.Title = leadingSpace + LocalizationManager.GetLocalizedString("document_scanning_main");
             labelWithDocumentCapturePro.StringValue = LocalizationManager.GetLocalizedString("with_document_capture_pro_version_one_and_half_mac");
-            buttonAdvancedScanning.Title = hitSpace + LocalizationManager.GetLocalizedString("advanced_scanning_main");
+            buttonAdvancedScanning.Title = leadingSpace + LocalizationManager.GetLocalizedString("advanced_scanning_main");
             labelWithMivolixScan.StringValue = LocalizationManager.GetLocalizedString("with_mivolix_scan_version_one_and_half");
-            buttonPhotoScanning.Title = hitSpace + LocalizationManager.GetLocalizedString("photo_scanning");
+            buttonPhotoScanning.Title = leadingSpace + LocalizationManager.GetLocalizedString("photo_scanning");
             labelWithFastFoto.StringValue = LocalizationManager.GetLocalizedString("with_fast_foto");
-            buttonReceiptScanning.Title = hitSpace + LocalizationManager.GetLocalizedString("receipt_scanning");
+            buttonReceiptScanning.Title = leadingSpace + LocalizationManager.GetLocalizedString("receipt_scanning");
             labelWithReceiptOrganizer.StringValue = LocalizationManager.GetLocalizedString("with_receipt_organizer");
             labelAditionalApps.StringValue = LocalizationManager.GetLocalizedString("additional_apps");
             labelAditionalAppsHint.StringValue = LocalizationManager.GetLocalizedString("additional_apps_hint");
