@@ -552,7 +552,7 @@ namespace FastFotoMac
 
         private void UpdateRadiobuttonsSaveTo(bool isPhotosInstalled)
         {
-            var iconWidth = 3f;
+            var iconGap = 3f;
 
             var buttonSaveToPhotosText = LocalizationManager.GetLocalizedString(isPhotosInstalled ? "radiobutton_save_to_photos" : "radiobutton_save_to_iphoto");
             // The localized text must contain "{0}", the place where the icon goes. Without it
@@ -567,8 +567,8 @@ namespace FastFotoMac
             // StringValue is set. Otherwise the width of the old text would be used.
             var xPositionIconPhoto = labelButtonSaveToPhotos.IntrinsicContentSize.Width + labelButtonSaveToPhotos.Frame.X;
 			Log.Debug("config", "IntristicContentSize successfully called");
-            // iconWidth acts as a 3-point gap between the first text part and the icon.
-            iconPhotoSaveToPhotos.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionIconPhoto + iconWidth, iconPhotoSaveToPhotos.Frame.Y));
+            // iconGap is the 3-point gap between the first text part and the icon.
+            iconPhotoSaveToPhotos.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionIconPhoto + iconGap, iconPhotoSaveToPhotos.Frame.Y));
             labelButtonEndSaveToPhotos.StringValue = textBeginAfterPicture;
             // The trailing text starts at the icon's left edge plus the icon's width, without the
             // 3-point gap. The two gaps are therefore not symmetric.
@@ -587,7 +587,7 @@ namespace FastFotoMac
             iconPhotoSaveToBoth.Image = NSImage.ImageNamed(isPhotosInstalled ? "IconViewerPhoto" : "IconIphoto");
             var xPositionBeforeIcon = labelButtonSaveToBoth.IntrinsicContentSize.Width + labelButtonSaveToBoth.Frame.X;
 
-            iconPhotoSaveToBoth.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionBeforeIcon + iconWidth, iconPhotoSaveToBoth.Frame.Y));
+            iconPhotoSaveToBoth.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionBeforeIcon + iconGap, iconPhotoSaveToBoth.Frame.Y));
 
             labelButtonEndSaveToBoth.StringValue = sbAfter;
             labelButtonEndSaveToBoth.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionBeforeIcon + iconPhotoSaveToBoth.Frame.Width, labelButtonEndSaveToBoth.Frame.Y));
