@@ -599,8 +599,7 @@ namespace FastFotoMac
             // A fractional slider position is truncated before being cast to the enum. For
             // example, 1.7 becomes sensitivity 1.
             int newValue = (int)this.sliderBacksidesSensitivity.DoubleValue;
-            ScanSensitivity sensivity = (ScanSensitivity)newValue;
-            ConfigManager.blankPageRemovalScanSensitivity = sensivity;
+            ConfigManager.blankPageRemovalScanSensitivity = (ScanSensitivity)newValue;
 
             UpdateSensitivityDescription();
         }
@@ -1136,8 +1135,7 @@ namespace FastFotoMac
         {
             if (_installationChecker.CheckIsProgramInstalled(_bundleIdSoftwareUpdater, _pathToSoftwareUpdater))
             {
-                ProcessStartInfo processStartInfo = new ProcessStartInfo("open", string.Format("-b {0}", _bundleIdSoftwareUpdater));
-                Process.Start(processStartInfo);
+                Process.Start(new ProcessStartInfo("open", string.Format("-b {0}", _bundleIdSoftwareUpdater)));
             }
             else
             {
