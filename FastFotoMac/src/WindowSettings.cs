@@ -618,7 +618,7 @@ namespace FastFotoMac
             string previousPhotoPrefixName = this.field_prefix.StringValue;
             ConfigManager.defaultPhotoPrefixName = this.field_prefix.StringValue;
 
-			if (previousPhotoPrefixName != ConfigManager.defaultPhotoPrefixName && ConfigManager.defaultPhotoPrefixName.Length < 40) 
+			if (previousPhotoPrefixName != ConfigManager.defaultPhotoPrefixName && ConfigManager.defaultPhotoPrefixName.Length < ConfigConstant.filePrefixMaxLength) 
 			{
 				if (_timerFadingOutHintWrongSymbol != null) 
 				{
