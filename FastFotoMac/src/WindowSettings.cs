@@ -253,7 +253,6 @@ namespace FastFotoMac
 
         public void RepositionTabScanElements()
         {
-            nfloat tabScanHeight = GetTabScanHeight();
             nfloat cursorPositionY = 0;
 
             TryDrawView(viewTabScanTop, true, ref cursorPositionY);
