@@ -330,7 +330,7 @@ namespace FastFotoMac
             // The text after the link starts where the inserted link text ends, so the link text
             // must appear in the result exactly as it was inserted.
             var textAfterHyperlink = textPleaseSee.Substring (textBeforeHyperlink.Length + textFastFotoHyperlink.Length);
-            var fontFastFotoTextRange =
+            var fontBeforeHyperlinkTextRange =
                 new NSRange (0, textBeforeHyperlink.Length);
             var fontHyperlinkTextRange =
                 new NSRange (textBeforeHyperlink.Length, textFastFotoHyperlink.Length);
@@ -341,7 +341,7 @@ namespace FastFotoMac
                 textPleaseSee.Length);
             var attributeString = new NSMutableAttributedString (textPleaseSee);
             attributeString.AddAttribute (NSStringAttributeKey.ForegroundColor, colorNormal,
-                fontFastFotoTextRange);
+                fontBeforeHyperlinkTextRange);
             attributeString.AddAttribute (NSStringAttributeKey.ForegroundColor, colorHyperlink,
                 fontHyperlinkTextRange);
             attributeString.AddAttribute (NSStringAttributeKey.UnderlineStyle, NSNumber.FromInt32 (1),
