@@ -36,7 +36,7 @@ namespace FastFotoMac
 
         #region Constructors
 
-        public ScannerDetectorMac(double detectingInterval = 1000d)
+        public ScannerDetectorMac(double detectingInterval = ConfigConstant.delayDeviceDetectionInterval)
             : base(detectingInterval)
         {
 

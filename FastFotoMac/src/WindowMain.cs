@@ -377,7 +377,7 @@ namespace FastFotoMac
         {
             // The scan starts only if the detector reports a device. Otherwise an error dialog is
             // shown and nothing is launched.
-            var detector = new ScannerDetectorMac (1000d);
+            var detector = new ScannerDetectorMac (ConfigConstant.delayDeviceDetectionInterval);
             if (detector.IsDeviceConnected ())
             {
                 LaunchUtility.StartScan ();
