@@ -70,9 +70,9 @@ namespace FastFotoMac
             {
                 // получаем ссылки на core фреймворк
                 CFAllocator alocator = CFAllocator.Default;
-                IntPtr IOKitHandle;
+                IntPtr matchingDictionary;
                 // получаем ссылку на класс с описанием параметров usb-устройства
-                IOKitHandle = IOServiceMatching(_kIOUSBDeviceClassName);
+                matchingDictionary = IOServiceMatching(_kIOUSBDeviceClassName);
                 // складываем вендор и продукт
                 IntPtr vendorKey = new CFString(_kUSBVendorID).Handle;
                 // Number type 3 is the CoreFoundation code for a 32-bit signed integer, matching
@@ -80,18 +80,18 @@ namespace FastFotoMac
                 IntPtr vendorID = CFNumberCreate(alocator.Handle, 3, ref idVendor);
                 // The matching dictionary now requires both vendor and product id, so only that
                 // exact device model matches.
-                CFDictionaryAddValue(IOKitHandle, vendorKey, vendorID);
+                CFDictionaryAddValue(matchingDictionary, vendorKey, vendorID);
                 // The dictionary keeps its own reference to each number, so ours is released.
                 OperatingSystemUtils.CFRelease(vendorID);
                 IntPtr prductKey = new CFString(_kUSBProductID).Handle;
                 IntPtr productID = CFNumberCreate(alocator.Handle, 3, ref idProduct);
-                CFDictionaryAddValue(IOKitHandle, prductKey, productID);
+                CFDictionaryAddValue(matchingDictionary, prductKey, productID);
                 OperatingSystemUtils.CFRelease(productID);
                 // получаем ссылку на устройство
                 IntPtr deviceIterator = IntPtr.Zero;
                 // The return code is not checked; on failure the iterator stays zero and the next
                 // step reports no device.
-                IOServiceGetMatchingServices(0, IOKitHandle, out deviceIterator);
+                IOServiceGetMatchingServices(0, matchingDictionary, out deviceIterator);
                 //итерируем по найдунному коннекшену для получения нового usb-устрвойства
                 IntPtr device = IOIteratorNext (deviceIterator);
                 // Only the first match is checked; any one device is enough to report the scanner
