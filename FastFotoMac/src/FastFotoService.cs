@@ -568,20 +568,20 @@ namespace FastFotoMac
 			}
 		}
 
-        private bool TransferPhotos(string message)
+        private bool TransferPhotos(string serviceName)
         {
             bool status = false;
 			if (ConfigManager.isRtoLLanguage)
 			{
 				WindowAlertRToLController alert = new WindowAlertRToLController();
-				alert.Message = string.Format("upload_warning".ToLocalize(), message);
+				alert.Message = string.Format("upload_warning".ToLocalize(), serviceName);
 				alert.Button1 = FastFotoCore.ErrorMessageDialog.Enum.ErrorMessageButton.Continue;
 				alert.Button2 = FastFotoCore.ErrorMessageDialog.Enum.ErrorMessageButton.Cancel;
 				status = ((long)alert.RunModal() == (long)NSAlertButtonReturn.First);
 			}
 			else {
 				NSAlert alert = new NSAlert();
-				alert.MessageText = string.Format("upload_warning".ToLocalize(), message);
+				alert.MessageText = string.Format("upload_warning".ToLocalize(), serviceName);
 				alert.AlertStyle = NSAlertStyle.Warning;
 				alert.AddButton("button_continue".ToLocalize());
 				alert.AddButton("button_cancel".ToLocalize());
