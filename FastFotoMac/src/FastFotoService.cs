@@ -509,15 +509,15 @@ namespace FastFotoMac
 						string[] tags = new string[] { };
 						DateTime? capturedDate = null;
 													
-						NSDate cropDateTime = (NSDate)param.ValueForKey(new NSString("date"));
+						NSDate date = (NSDate)param.ValueForKey(new NSString("date"));
 						bool isBack = ((NSNumber)(param.ValueForKey(new NSString("isBackSide")))) == null ? false : ((NSNumber)(param.ValueForKey(new NSString("isBackSide")))).BoolValue;
 						bool isRedEyes = ((NSNumber)(param.ValueForKey(new NSString("isRedEyes")))) == null ? false : ((NSNumber)(param.ValueForKey(new NSString("isRedEyes")))).BoolValue;
 						bool isAutoEnh = ((NSNumber)(param.ValueForKey(new NSString("isAutoEnh")))) == null ? false : ((NSNumber)(param.ValueForKey(new NSString("isAutoEnh")))).BoolValue;
 						bool isColorRestorated = ((NSNumber)(param.ValueForKey(new NSString("isColorRestorated")))) == null ? false : ((NSNumber)(param.ValueForKey(new NSString("isColorRestorated")))).BoolValue;
 
 
-						if (cropDateTime != null) {
-							capturedDate = NSDateToDateTime(cropDateTime);
+						if (date != null) {
+							capturedDate = NSDateToDateTime(date);
 						}
 
 
