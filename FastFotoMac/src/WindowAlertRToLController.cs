@@ -113,9 +113,7 @@ namespace FastFotoMac {
 		/// elsewhere.
 		/// </summary>
 		public nint RunModal() {
-			nint Modal = NSApplication.SharedApplication.RunModalForWindow (Window);
-
-			return Modal;
+			return NSApplication.SharedApplication.RunModalForWindow (Window);
 		}
 			
 		#region events
