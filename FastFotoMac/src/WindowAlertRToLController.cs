@@ -148,16 +148,16 @@ namespace FastFotoMac {
 
 		ErrorMessageDialogEnum.ErrorMessageButton ErrorMessageButtonFromString (string stringButton)
 		{
-			var re = ErrorMessageDialogEnum.ErrorMessageButton.Ok;
+			var button = ErrorMessageDialogEnum.ErrorMessageButton.Ok;
 			// Comparison is against the current localized texts, so changing language while the
 			// alert is open breaks the match.
 			if (stringButton == "button_continue".ToLocalize ()) {
-				re = ErrorMessageDialogEnum.ErrorMessageButton.Continue;
+				button = ErrorMessageDialogEnum.ErrorMessageButton.Continue;
 			} else if (stringButton == "button_cancel".ToLocalize ()) {
-				re = ErrorMessageDialogEnum.ErrorMessageButton.Cancel;
+				button = ErrorMessageDialogEnum.ErrorMessageButton.Cancel;
 			}
 
-			return re;
+			return button;
 		}
 
 		string StringFromErrorMessageButton(ErrorMessageDialogEnum.ErrorMessageButton button) {
