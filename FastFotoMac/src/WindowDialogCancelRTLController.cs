@@ -79,7 +79,7 @@ namespace FastFotoMac
 		#pragma warning disable 67
 		public void Show(params object[] windowParams){
 			// windowParams[0] must be a DialogCancelType; the model is rebuilt on every show.
-			UpdateModel((Type)_dictDialogCancelTypes[(DialogCancelType)windowParams[0]]);
+			UpdateModel(_dictDialogCancelTypes[(DialogCancelType)windowParams[0]]);
 
 			Log.Debug("modal","Starting modal for DialogCancel");
 			// Blocks until StopModal is called, so the model's button handlers must close or hide
