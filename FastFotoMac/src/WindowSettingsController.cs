@@ -57,8 +57,8 @@ namespace FastFotoMac
 				{this.BeginInvokeOnMainThread(()=>{Show(windowParams);}); return;}
 
 			// The parameter is optional. Without it, an empty string is passed to OnShow.
-			string createNewFolder = windowParams.Length > 0 ? (string)windowParams [0] : string.Empty;
-			this.Window.OnShow (createNewFolder);
+			string initialTabName = windowParams.Length > 0 ? (string)windowParams [0] : string.Empty;
+			this.Window.OnShow (initialTabName);
 			this.Window.MakeKeyAndOrderFront(this);
 			Log.Debug (LOG_TAG, "Starting modal for WindowSettings");
 			// Blocks until StopModal is called. The window is made key first so it has focus
