@@ -78,7 +78,6 @@ namespace FastFotoMac
 			else
 				fullAScript = "";
 
-			var success = true;
 			if (String.IsNullOrEmpty(fullAScript) == false)
 			{
 				fullAScript += _appleScriptBodyEnd;
@@ -96,11 +95,9 @@ namespace FastFotoMac
 						messageError += $"'{it.Key}':'{it.Value}'; ";
 					Log.Debug("apple_photos", "ERROR apple script: {0}", messageError);
 					Log.Debug("apple_photos", "scriptwas : {0}", fullAScript);
-					success = false;
 				}
 				else
 				{
-					success = true;
 					Log.Debug("apple_photos", "Showing notification Photos if it is installed");
 					if (PhotoViewersConductor.IsViewerInstalled("Photos") && pathsToPhotos.Count() > 0)
 						_notificationProvider.ShowNotificationPhotos(pathsToPhotos.Count());
