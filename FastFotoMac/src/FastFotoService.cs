@@ -509,15 +509,15 @@ namespace FastFotoMac
 						string[] tags = new string[] { };
 						DateTime? capturedDate = null;
 													
-						NSDate cropDateTime = (NSDate)param.ValueForKey(new NSString("date"));
+						NSDate date = (NSDate)param.ValueForKey(new NSString("date"));
 						bool isBack = ((NSNumber)(param.ValueForKey(new NSString("isBackSide")))) == null ? false : ((NSNumber)(param.ValueForKey(new NSString("isBackSide")))).BoolValue;
 						bool isRedEyes = ((NSNumber)(param.ValueForKey(new NSString("isRedEyes")))) == null ? false : ((NSNumber)(param.ValueForKey(new NSString("isRedEyes")))).BoolValue;
 						bool isAutoEnh = ((NSNumber)(param.ValueForKey(new NSString("isAutoEnh")))) == null ? false : ((NSNumber)(param.ValueForKey(new NSString("isAutoEnh")))).BoolValue;
 						bool isColorRestorated = ((NSNumber)(param.ValueForKey(new NSString("isColorRestorated")))) == null ? false : ((NSNumber)(param.ValueForKey(new NSString("isColorRestorated")))).BoolValue;
 
 
-						if (cropDateTime != null) {
-							capturedDate = NSDateToDateTime(cropDateTime);
+						if (date != null) {
+							capturedDate = NSDateToDateTime(date);
 						}
 
 
@@ -568,20 +568,20 @@ namespace FastFotoMac
 			}
 		}
 
-        private bool TransferPhotos(string message)
+        private bool TransferPhotos(string serviceName)
         {
             bool status = false;
 			if (ConfigManager.isRtoLLanguage)
 			{
 				WindowAlertRToLController alert = new WindowAlertRToLController();
-				alert.Message = string.Format("upload_warning".ToLocalize(), message);
+				alert.Message = string.Format("upload_warning".ToLocalize(), serviceName);
 				alert.Button1 = FastFotoCore.ErrorMessageDialog.Enum.ErrorMessageButton.Continue;
 				alert.Button2 = FastFotoCore.ErrorMessageDialog.Enum.ErrorMessageButton.Cancel;
 				status = ((long)alert.RunModal() == (long)NSAlertButtonReturn.First);
 			}
 			else {
 				NSAlert alert = new NSAlert();
-				alert.MessageText = string.Format("upload_warning".ToLocalize(), message);
+				alert.MessageText = string.Format("upload_warning".ToLocalize(), serviceName);
 				alert.AlertStyle = NSAlertStyle.Warning;
 				alert.AddButton("button_continue".ToLocalize());
 				alert.AddButton("button_cancel".ToLocalize());

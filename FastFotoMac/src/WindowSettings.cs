@@ -253,7 +253,6 @@ namespace FastFotoMac
 
         public void RepositionTabScanElements()
         {
-            nfloat tabScanHeight = GetTabScanHeight();
             nfloat cursorPositionY = 0;
 
             TryDrawView(viewTabScanTop, true, ref cursorPositionY);
@@ -390,14 +389,14 @@ namespace FastFotoMac
 
             // When both services are in the same group, the Google Drive button sits to the right
             // of the Dropbox one. Otherwise the two sit in different groups at the same x.
-            nfloat xPositionButtonDropbox = ConfigManager.isGoogleDriveConfigured == ConfigManager.isDropboxСonfigured ? buttonSettingsDropbox.Frame.Right : buttonSettingsDropbox.Frame.X;
+            nfloat xPositionButtonGoogleDrive = ConfigManager.isGoogleDriveConfigured == ConfigManager.isDropboxСonfigured ? buttonSettingsDropbox.Frame.Right : buttonSettingsDropbox.Frame.X;
             // Each button is placed just under the label of its group, offset by the button's own
             // height.
             nfloat yPositionButtonDropbox = (ConfigManager.isDropboxСonfigured ? labelUploadCurrentlyEnabled.Frame.Y : labelUploadClickToEnable.Frame.Y) - buttonSettingsDropbox.Frame.Height;
             nfloat yPositionButtonGoogleDrive = (ConfigManager.isGoogleDriveConfigured ? labelUploadCurrentlyEnabled.Frame.Y : labelUploadClickToEnable.Frame.Y) - buttonSettingsGoogleDrive.Frame.Height;
 
             buttonSettingsDropbox.SetFrameOrigin(new CoreGraphics.CGPoint(buttonSettingsDropbox.Frame.X, yPositionButtonDropbox));
-            buttonSettingsGoogleDrive.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionButtonDropbox, yPositionButtonGoogleDrive));
+            buttonSettingsGoogleDrive.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionButtonGoogleDrive, yPositionButtonGoogleDrive));
         }
 
         private void UpdateCheckboxesCloudServiceSettings()
@@ -517,14 +516,14 @@ namespace FastFotoMac
             labelScanButton.StringValue = LocalizationManager.GetLocalizedString("fast_foto_scan_button");
             labelScanButtonHint.StringValue = LocalizationManager.GetLocalizedString("scan_button_hint");
             // The single leading space separates the radio title from its glyph.
-            string hitSpace = " ";
-            buttonDocumentScanning.Title = hitSpace + LocalizationManager.GetLocalizedString("document_scanning_main");
+            string leadingSpace = " ";
+            buttonDocumentScanning.Title = leadingSpace + LocalizationManager.GetLocalizedString("document_scanning_main");
             labelWithDocumentCapturePro.StringValue = LocalizationManager.GetLocalizedString("with_document_capture_pro_version_one_and_half_mac");
-            buttonAdvancedScanning.Title = hitSpace + LocalizationManager.GetLocalizedString("advanced_scanning_main");
+            buttonAdvancedScanning.Title = leadingSpace + LocalizationManager.GetLocalizedString("advanced_scanning_main");
             labelWithMivolixScan.StringValue = LocalizationManager.GetLocalizedString("with_mivolix_scan_version_one_and_half");
-            buttonPhotoScanning.Title = hitSpace + LocalizationManager.GetLocalizedString("photo_scanning");
+            buttonPhotoScanning.Title = leadingSpace + LocalizationManager.GetLocalizedString("photo_scanning");
             labelWithFastFoto.StringValue = LocalizationManager.GetLocalizedString("with_fast_foto");
-            buttonReceiptScanning.Title = hitSpace + LocalizationManager.GetLocalizedString("receipt_scanning");
+            buttonReceiptScanning.Title = leadingSpace + LocalizationManager.GetLocalizedString("receipt_scanning");
             labelWithReceiptOrganizer.StringValue = LocalizationManager.GetLocalizedString("with_receipt_organizer");
             labelAditionalApps.StringValue = LocalizationManager.GetLocalizedString("additional_apps");
             labelAditionalAppsHint.StringValue = LocalizationManager.GetLocalizedString("additional_apps_hint");
@@ -552,7 +551,7 @@ namespace FastFotoMac
 
         private void UpdateRadiobuttonsSaveTo(bool isPhotosInstalled)
         {
-            var iconWidth = 3f;
+            var iconGap = 3f;
 
             var buttonSaveToPhotosText = LocalizationManager.GetLocalizedString(isPhotosInstalled ? "radiobutton_save_to_photos" : "radiobutton_save_to_iphoto");
             // The localized text must contain "{0}", the place where the icon goes. Without it
@@ -567,8 +566,8 @@ namespace FastFotoMac
             // StringValue is set. Otherwise the width of the old text would be used.
             var xPositionIconPhoto = labelButtonSaveToPhotos.IntrinsicContentSize.Width + labelButtonSaveToPhotos.Frame.X;
 			Log.Debug("config", "IntristicContentSize successfully called");
-            // iconWidth acts as a 3-point gap between the first text part and the icon.
-            iconPhotoSaveToPhotos.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionIconPhoto + iconWidth, iconPhotoSaveToPhotos.Frame.Y));
+            // iconGap is the 3-point gap between the first text part and the icon.
+            iconPhotoSaveToPhotos.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionIconPhoto + iconGap, iconPhotoSaveToPhotos.Frame.Y));
             labelButtonEndSaveToPhotos.StringValue = textBeginAfterPicture;
             // The trailing text starts at the icon's left edge plus the icon's width, without the
             // 3-point gap. The two gaps are therefore not symmetric.
@@ -587,7 +586,7 @@ namespace FastFotoMac
             iconPhotoSaveToBoth.Image = NSImage.ImageNamed(isPhotosInstalled ? "IconViewerPhoto" : "IconIphoto");
             var xPositionBeforeIcon = labelButtonSaveToBoth.IntrinsicContentSize.Width + labelButtonSaveToBoth.Frame.X;
 
-            iconPhotoSaveToBoth.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionBeforeIcon + iconWidth, iconPhotoSaveToBoth.Frame.Y));
+            iconPhotoSaveToBoth.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionBeforeIcon + iconGap, iconPhotoSaveToBoth.Frame.Y));
 
             labelButtonEndSaveToBoth.StringValue = sbAfter;
             labelButtonEndSaveToBoth.SetFrameOrigin(new CoreGraphics.CGPoint(xPositionBeforeIcon + iconPhotoSaveToBoth.Frame.Width, labelButtonEndSaveToBoth.Frame.Y));
@@ -599,8 +598,7 @@ namespace FastFotoMac
             // A fractional slider position is truncated before being cast to the enum. For
             // example, 1.7 becomes sensitivity 1.
             int newValue = (int)this.sliderBacksidesSensitivity.DoubleValue;
-            ScanSensitivity sensivity = (ScanSensitivity)newValue;
-            ConfigManager.blankPageRemovalScanSensitivity = sensivity;
+            ConfigManager.blankPageRemovalScanSensitivity = (ScanSensitivity)newValue;
 
             UpdateSensitivityDescription();
         }
@@ -619,7 +617,7 @@ namespace FastFotoMac
             string previousPhotoPrefixName = this.field_prefix.StringValue;
             ConfigManager.defaultPhotoPrefixName = this.field_prefix.StringValue;
 
-			if (previousPhotoPrefixName != ConfigManager.defaultPhotoPrefixName && ConfigManager.defaultPhotoPrefixName.Length < 40) 
+			if (previousPhotoPrefixName != ConfigManager.defaultPhotoPrefixName && ConfigManager.defaultPhotoPrefixName.Length < ConfigConstant.filePrefixMaxLength) 
 			{
 				if (_timerFadingOutHintWrongSymbol != null) 
 				{
@@ -1136,8 +1134,7 @@ namespace FastFotoMac
         {
             if (_installationChecker.CheckIsProgramInstalled(_bundleIdSoftwareUpdater, _pathToSoftwareUpdater))
             {
-                ProcessStartInfo processStartInfo = new ProcessStartInfo("open", string.Format("-b {0}", _bundleIdSoftwareUpdater));
-                Process.Start(processStartInfo);
+                Process.Start(new ProcessStartInfo("open", string.Format("-b {0}", _bundleIdSoftwareUpdater)));
             }
             else
             {
