@@ -253,6 +253,7 @@ namespace FastFotoMac
 
         public void RepositionTabScanElements()
         {
+            nfloat tabScanHeight = GetTabScanHeight();
             nfloat cursorPositionY = 0;
 
             TryDrawView(viewTabScanTop, true, ref cursorPositionY);
