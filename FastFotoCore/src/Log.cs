@@ -82,14 +82,14 @@ namespace FastFotoCore {
 				StackTrace stackTrace = new StackTrace (true);
 				stackInfo = stackTrace.ToString ();
 
-				int tryCount = 0;
+				int newlineCount = 0;
 
 				// Drops everything up to the second newline, cutting the frames for LogInternal
 				// and the public Log method so the trace starts at the caller.
 				for (int i = 0; i < stackInfo.Length; i++) {
-					tryCount = stackInfo[i] == '\n' ? tryCount + 1 : tryCount;
+					newlineCount = stackInfo[i] == '\n' ? newlineCount + 1 : newlineCount;
 
-					if (tryCount == 2) {
+					if (newlineCount == 2) {
 						stackInfo = stackInfo.Substring (i + 1);
 						break;
 					}

@@ -535,10 +535,10 @@ namespace FastFotoCore.Config
 			get {
 				// A stored name that does not parse falls back to JPEG. NONE is a valid stored
 				// value and maps to the ".jpg" extension.
-				var outFileType = Enum.GetName(typeof(FileType), FileType.JPEG);
-				var key = TryGetValue("file_type", outFileType);
+				var defaultFileTypeName = Enum.GetName(typeof(FileType), FileType.JPEG);
+				var storedFileTypeName = TryGetValue("file_type", defaultFileTypeName);
 				FileType parsedFileType;
-				var isOK = Enum.TryParse(key, out parsedFileType);
+				var isOK = Enum.TryParse(storedFileTypeName, out parsedFileType);
 				if (!isOK) parsedFileType = FileType.JPEG;
 				return parsedFileType;
 			}
@@ -1263,9 +1263,9 @@ namespace FastFotoCore.Config
 			get
 			{
 				var expiresTimeValid = timeGoogleDriveAccessTokenExpires != null;
-				var isOk = expiresTimeValid == false ||
+				var isExpired = expiresTimeValid == false ||
 					(expiresTimeValid == true && timeGoogleDriveAccessTokenExpires.Value.CompareTo(DateTime.Now) < 1);
-				return isOk;
+				return isExpired;
 			}
 		}
 
@@ -1361,9 +1361,9 @@ namespace FastFotoCore.Config
 				// Same rule as the Google Drive check: a missing or unparsable expiry time counts
 				// as expired.
 				var expiresTimeValid = timeFacebookAccessTokenExpires != null;
-				var isOk = expiresTimeValid == false ||
+				var isExpired = expiresTimeValid == false ||
 					(expiresTimeValid == true && timeFacebookAccessTokenExpires.Value.CompareTo(DateTime.Now) < 1);
-				return isOk;
+				return isExpired;
 			}
 		}
 

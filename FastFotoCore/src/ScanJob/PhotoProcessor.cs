@@ -45,7 +45,7 @@ namespace FastFotoCore.ScanJob
 		/// Offset added to each photo's own number to get the file number. Workers rewrite it when
 		/// a name is taken, so later photos shift too.
 		/// </summary>
-		private volatile int _firstPhotoNumber = 0;
+		private volatile int _photoNumberOffset = 0;
 		private volatile bool _isDisposed = false;
         private volatile bool _isNotEnoughSpaceAlreadyShown = false;
         /// <summary>
@@ -83,7 +83,7 @@ namespace FastFotoCore.ScanJob
         {
             // Fails only when the save folder is not writable, and then the current scan job is
             // cancelled.
-            var isSetupOK = TryRecalculateLastPhotoIndex(out _firstPhotoNumber);
+            var isSetupOK = TryRecalculateLastPhotoIndex(out _photoNumberOffset);
             if (!isSetupOK)
             {
                 BaseScanJob.currentScanJob.CancelScanning();
@@ -374,7 +374,7 @@ namespace FastFotoCore.ScanJob
 					string folderPath = EnsureFolderPath();
 					// E.g. offset 12 and photoNumber 3 give file number 15; the original and the "_a"
 					// enhanced file share it.
-					nextNumber = photoScan.Value.photoNumber + _firstPhotoNumber;
+					nextNumber = photoScan.Value.photoNumber + _photoNumberOffset;
 					fileDstOrig = CombineFilePath(folderPath, ConfigManager.actualPhotoPrefixName, string.Empty, nextNumber) + fileExtensionFF;
 					fileDstEnhc = CombineFilePath(folderPath, ConfigManager.actualPhotoPrefixName, "_a", nextNumber) + fileExtensionFF;
 
@@ -382,11 +382,11 @@ namespace FastFotoCore.ScanJob
 					if (hasVariantRepeated) {
 						Log.Debug("photo_processor", "Name to save photo is occupied {0}, {1}", fileDstOrig, fileDstEnhc);
 
-						int count;
-						if (cntRepeat < maxCntRepeat && TryRecalculateLastPhotoIndex(out count)) {
+						int lastIndex;
+						if (cntRepeat < maxCntRepeat && TryRecalculateLastPhotoIndex(out lastIndex)) {
 							// Rebases the shared offset so this photo lands just above the highest
 							// number found: highest 20, photoNumber 3 -> offset 18 -> 21.
-							_firstPhotoNumber = (count - photoScan.Value.photoNumber) + 1;
+							_photoNumberOffset = (lastIndex - photoScan.Value.photoNumber) + 1;
 						} else {
 							Log.Debug("photo_processor", "Could not calculate destination path to save photos. Retry count: {0}. Can't continue...", cntRepeat);
 							// Null destinations tell the event handler that nothing was saved.

@@ -684,13 +684,13 @@ namespace FastFotoCore.ScanJob
             // the scan waits for it to exit before the data source is opened.
             if(File.Exists(_epsonScan2UtilityPath))
             {
-                var twainProcess = new Process();
-                twainProcess.StartInfo.FileName = _epsonScan2UtilityPath;
-                twainProcess.StartInfo.Arguments = $"-TEMP DNAME {ConfigManager.twainID} IP {ConfigManager.ipAddress}";
-                twainProcess.StartInfo.UseShellExecute = false;
-                twainProcess.Start();
-                twainProcess.WaitForExit();
-                twainProcess.Dispose();
+                var utilityProcess = new Process();
+                utilityProcess.StartInfo.FileName = _epsonScan2UtilityPath;
+                utilityProcess.StartInfo.Arguments = $"-TEMP DNAME {ConfigManager.twainID} IP {ConfigManager.ipAddress}";
+                utilityProcess.StartInfo.UseShellExecute = false;
+                utilityProcess.Start();
+                utilityProcess.WaitForExit();
+                utilityProcess.Dispose();
             }
 
             var twainRequest = new TwainRequest {

@@ -40,12 +40,12 @@ namespace FastFotoCore.TransportClientServer
 
         public void SendMessageAsync<T>(T message, int inheritedId = 0) where T : struct
         {
-            WriteMessageToThread(message, inheritedId);
+            WriteMessage(message, inheritedId);
         }
 
         public void SendMessageSync<T>(T message, Action<object> handler, int inheritedId = 0) where T : struct
         {
-            int messageId = WriteMessageToThread(message, inheritedId);
+            int messageId = WriteMessage(message, inheritedId);
             WaitAndProcessMessageResponse(messageId, handler);
         }
 
@@ -161,7 +161,7 @@ namespace FastFotoCore.TransportClientServer
             }
         }
 
-        private int WriteMessageToThread<T>(T message, int inheritedId = 0) where T : struct
+        private int WriteMessage<T>(T message, int inheritedId = 0) where T : struct
         {
             int writtenMessageId;
             lock (_writeMessageSyncObject)
@@ -178,7 +178,7 @@ namespace FastFotoCore.TransportClientServer
 
                 TransportMessage transportMessage = new TransportMessage(message, writtenMessageId);
                 byte[] bytes = SerializeMessage(transportMessage);
-                WriteToThread(bytes);
+                WriteToStream(bytes);
             }
 
             return writtenMessageId;
@@ -206,10 +206,10 @@ namespace FastFotoCore.TransportClientServer
         {
             if (handler != null)
             {
-                var timeout = DateTime.UtcNow;
+                var startTime = DateTime.UtcNow;
                 var currentTime = DateTime.UtcNow;
 
-                while (!this.responsesQueue.ContainsKey(messageNumber) && (currentTime - timeout).TotalMilliseconds < timeoutMiliseconds)
+                while (!this.responsesQueue.ContainsKey(messageNumber) && (currentTime - startTime).TotalMilliseconds < timeoutMiliseconds)
                 {
                     Thread.Sleep(50);
                     currentTime = DateTime.UtcNow;
@@ -255,7 +255,7 @@ namespace FastFotoCore.TransportClientServer
             return result;
         }
 
-        private void WriteToThread(byte[] msg)
+        private void WriteToStream(byte[] msg)
         {
             try
             {

@@ -35,17 +35,17 @@ namespace FastFotoCore.Utils
                     {
                         // A name no folder has yet, so the delete below never takes an existing one.
                         string tmp = Path.Combine(path, "temp" + Guid.NewGuid().ToString("N"));
-                        string lp = tmp;
+                        string topNewFolder = tmp;
                         // Walks up to the highest ancestor that does not exist yet, so the delete
                         // also removes every folder the probe had to create.
-                        while (!Directory.Exists(Path.GetDirectoryName(lp)))
+                        while (!Directory.Exists(Path.GetDirectoryName(topNewFolder)))
                         {
-                            lp = Path.GetDirectoryName(lp);
+                            topNewFolder = Path.GetDirectoryName(topNewFolder);
                         }
                         Directory.CreateDirectory(tmp);
                         // Deletes recursively from that top-most new folder; if path already
                         // existed, only the probe folder itself is removed.
-                        Directory.Delete(lp, true);
+                        Directory.Delete(topNewFolder, true);
                         isDirWritable = true;
                     }
                 }
