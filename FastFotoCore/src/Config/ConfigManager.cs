@@ -173,7 +173,6 @@ namespace FastFotoCore.Config
 		/// </summary>
 		public static void ResetConfig() {
             Log.Debug("config_manager", "Config Reset");
-			var oldLanguage = language;
 			CreateDefaultConfig();
 			// CreateDefaultConfig skips the setter's subscription, as in Init.
 			configJson.ListChanged += ConfigJsonOnListChanged;
@@ -549,8 +548,7 @@ namespace FastFotoCore.Config
 
 		public static string fileExtension {
 			get {
-				var currentFileType = fileType;
-				switch (currentFileType) {
+				switch (fileType) {
 				case FileType.TIFF: return ".tif";
 				default: return ".jpg";
 				}
@@ -986,7 +984,7 @@ namespace FastFotoCore.Config
 				fileName += string.IsNullOrEmpty(fileName) ? "0001" : "_0001";
 			}
 
-			fileName += fileExtension;
+			fileName += extension;
 			return fileName;
 		}
 		#endregion

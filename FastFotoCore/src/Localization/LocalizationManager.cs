@@ -96,8 +96,7 @@ namespace FastFotoCore.Localization
 
         public static bool HasKey(string key)
         {
-            bool hasKey = jsonObject.TryGetValue(key, out JToken value);
-            return hasKey;
+            return jsonObject.TryGetValue(key, out JToken value);
         }
 
         private static void ParseJSon()
@@ -155,9 +154,7 @@ namespace FastFotoCore.Localization
     {
         public static string ToLocalize(this string str)
         {
-            string localizedString = LocalizationManager.GetLocalizedString(str);
-
-            return localizedString;
+            return LocalizationManager.GetLocalizedString(str);
         }
     }
 }

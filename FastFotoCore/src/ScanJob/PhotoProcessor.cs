@@ -210,8 +210,7 @@ namespace FastFotoCore.ScanJob
 			// Trimming '_' keeps an empty prefix from leaving a leading underscore: "", "", 7
 			// gives "0007" and "", "_a", 7 gives "0007_a".
 			var fileName = string.Format("{0}_{1}{2}", prefix, numberString, suffix).Trim(new char[] { '_' });
-			var combinedPath = Path.Combine(folderPath, fileName);
-			return combinedPath;
+			return Path.Combine(folderPath, fileName);
 		}
 
 		private void WorkerThread()

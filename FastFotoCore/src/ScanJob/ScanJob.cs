@@ -280,7 +280,7 @@ namespace FastFotoCore.ScanJob
 				{
 					_viewEnhancementProgress = UiManager.instance.GetView("enhancement_progress") as IProgressable;
 
-					UiManager.instance.ShowView((IView)_viewEnhancementProgress, "window_scan",
+					UiManager.instance.ShowView(_viewEnhancementProgress, "window_scan",
 						_dictPhotoIdToFramesCount.Count);
 
 					_viewEnhancementProgress.UpdateProgress(_processedPhotosCount);

@@ -122,7 +122,7 @@ namespace FastFotoCore.TransportClientServer
                     if (stream != Stream.Null)
                     {
                         byte[] bytes = new byte[4];
-                        var readBytes = await stream.ReadAsync(bytes, 0, 4);
+                        await stream.ReadAsync(bytes, 0, 4);
                         int length = DeserializeInt(bytes);
                         if (length > 0 && length <= _maxMessageLength)
                         {
@@ -251,8 +251,7 @@ namespace FastFotoCore.TransportClientServer
             {
                 Array.Reverse(byteArray, offset, 4);
             }
-            int result = BitConverter.ToInt32(byteArray, offset);
-            return result;
+            return BitConverter.ToInt32(byteArray, offset);
         }
 
         private void WriteToStream(byte[] msg)

@@ -57,8 +57,7 @@ namespace FastFotoCore.Ui
         private IView CreateView(Type viewType)
         {
             Log.Debug(Log.Service.ui, "Creating view of type {0}", viewType.Name);
-            IView view = Activator.CreateInstance(viewType) as IView;
-            return view;
+            return Activator.CreateInstance(viewType) as IView;
         }
     }
 }

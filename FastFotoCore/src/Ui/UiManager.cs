@@ -89,15 +89,13 @@ namespace FastFotoCore.Ui
 
         public IView GetView(string viewName)
         {
-            IView view = _uiFactory.GetView(viewName);
-            return view;
+            return _uiFactory.GetView(viewName);
         }
 
         public bool GetIsViewShownOnWindow(string viewName, string windowName)
         {
             IView view = _uiFactory.GetView(viewName);
-            bool rets = _dictDisplayingViews.ContainsKey(windowName) && _dictDisplayingViews[windowName].Equals(view);
-            return rets;
+            return _dictDisplayingViews.ContainsKey(windowName) && _dictDisplayingViews[windowName].Equals(view);
         }
 
         public bool GetIsWindowOpen(string windowName)

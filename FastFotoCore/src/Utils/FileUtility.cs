@@ -124,9 +124,8 @@ namespace FastFotoCore.Utils
         public static IEnumerable<string> GetAllImagesInFolder(string folderPath)
         {
             // Extensions are lower-cased before lookup, so ".JPG" matches when ".jpg" is listed.
-            var filePathsInCropFolder = Directory.EnumerateFiles(folderPath, "*.*", SearchOption.AllDirectories)
+            return Directory.EnumerateFiles(folderPath, "*.*", SearchOption.AllDirectories)
                                                      .Where(xFileName => ConfigConstant.supportedExtensions.Contains(Path.GetExtension(xFileName).ToLower()));
-            return filePathsInCropFolder;
         }
 
         /// <summary>

@@ -352,7 +352,7 @@ namespace FastFotoCore.ScanJob.MetaData
 			//write xmp header
 			stream.Write(part1Bytes, 0, part1Bytes.Length);
 			// UTF-8 prefix
-			stream.Write(new byte[] { (byte)0xEF, (byte)0xBB, (byte)0xBF }, 0, 3);
+			stream.Write(new byte[] { 0xEF, 0xBB, 0xBF }, 0, 3);
 			//write xmp data
 			stream.Write(part2Bytes, 0, part2Bytes.Length);
 
