@@ -13,7 +13,7 @@ namespace FastFotoCore
 		/// <summary>
 		/// Timer for detecting device every time interval.
 		/// </summary>
-		Timer _timer = new Timer { Interval = 1000d };
+		Timer _timer = new Timer { Interval = Config.ConfigConstant.delayDeviceDetectionInterval };
 
 		/// <summary>
 		/// Is scanning job started detection device.

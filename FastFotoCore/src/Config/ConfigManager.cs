@@ -624,9 +624,9 @@ namespace FastFotoCore.Config
 			get
 			{
 				var prefixName = TryGetValue("photo_prefix_name", "FastFoto");
-				if (prefixName.Length > 40)
+				if (prefixName.Length > ConfigConstant.filePrefixMaxLength)
 				{
-					prefixName = prefixName.Substring(0, 40);
+					prefixName = prefixName.Substring(0, ConfigConstant.filePrefixMaxLength);
 					defaultPhotoPrefixName = prefixName;
 				}
 				var newPrefixName = StringUtility.RemoveAllSubstrings(prefixName, new string[] { ":", "/", "\\" });
@@ -642,7 +642,7 @@ namespace FastFotoCore.Config
 				var message = string.Format("Setuping new photo prefix name: {0}", value);
 				// Truncates to 40 characters before removing separators, so the result can be
 				// shorter than 40.
-				var newValue = value.Length > 40 ? value.Substring(0, 40) : value;
+				var newValue = value.Length > ConfigConstant.filePrefixMaxLength ? value.Substring(0, ConfigConstant.filePrefixMaxLength) : value;
 				newValue = StringUtility.RemoveAllSubstrings(newValue, new string[] { ":", "/", "\\" });
 				if (newValue != value)
 				{
@@ -690,7 +690,7 @@ namespace FastFotoCore.Config
 			set
 			{
 				var message = string.Format("Setuping new photo prefix subject: {0}", value);
-				var newValue = value.Length > 40 ? value.Substring(0, 40) : value;
+				var newValue = value.Length > ConfigConstant.subjectMaxLength ? value.Substring(0, ConfigConstant.subjectMaxLength) : value;
 				// Spaces become underscores so that arrayPhotoTags can split the subject into tags
 				// on '_'. For example, "Beach Trip" is stored as "Beach_Trip" and gives the tags
 				// "Beach" and "Trip".
@@ -799,7 +799,7 @@ namespace FastFotoCore.Config
 			var index = prefixesList.FindIndex(o => o.Key == prefix);
 			if (index < 0)
 			{
-				if (prefixesList.Count == 100)
+				if (prefixesList.Count == ConfigConstant.maxCountSavedFilePrefixNames)
 				{
 					var itemToRemove = prefixesList.FirstOrDefault();
 					prefixesList.Remove(itemToRemove);

@@ -90,7 +90,7 @@ namespace FastFotoCore.Utils
         public static bool IsEnoughSpaceOnSystemDisk()
         {
             // The threshold is 2 GiB (2 * 1024^3 = 2147483648 bytes).
-            return GetAvailableFreeSpaceOnSystemDisk() > 2147483648;
+            return GetAvailableFreeSpaceOnSystemDisk() > ConfigConstant.minFreeDriveSpaceRequired;
         }
 
         /// <summary>
