@@ -173,7 +173,6 @@ namespace FastFotoCore.Config
 		/// </summary>
 		public static void ResetConfig() {
             Log.Debug("config_manager", "Config Reset");
-			var oldLanguage = language;
 			CreateDefaultConfig();
 			// CreateDefaultConfig skips the setter's subscription, as in Init.
 			configJson.ListChanged += ConfigJsonOnListChanged;
@@ -535,10 +534,10 @@ namespace FastFotoCore.Config
 			get {
 				// A stored name that does not parse falls back to JPEG. NONE is a valid stored
 				// value and maps to the ".jpg" extension.
-				var outFileType = Enum.GetName(typeof(FileType), FileType.JPEG);
-				var key = TryGetValue("file_type", outFileType);
+				var defaultFileTypeName = Enum.GetName(typeof(FileType), FileType.JPEG);
+				var storedFileTypeName = TryGetValue("file_type", defaultFileTypeName);
 				FileType parsedFileType;
-				var isOK = Enum.TryParse(key, out parsedFileType);
+				var isOK = Enum.TryParse(storedFileTypeName, out parsedFileType);
 				if (!isOK) parsedFileType = FileType.JPEG;
 				return parsedFileType;
 			}
@@ -549,8 +548,7 @@ namespace FastFotoCore.Config
 
 		public static string fileExtension {
 			get {
-				var currentFileType = fileType;
-				switch (currentFileType) {
+				switch (fileType) {
 				case FileType.TIFF: return ".tif";
 				default: return ".jpg";
 				}
@@ -626,9 +624,9 @@ namespace FastFotoCore.Config
 			get
 			{
 				var prefixName = TryGetValue("photo_prefix_name", "FastFoto");
-				if (prefixName.Length > 40)
+				if (prefixName.Length > ConfigConstant.filePrefixMaxLength)
 				{
-					prefixName = prefixName.Substring(0, 40);
+					prefixName = prefixName.Substring(0, ConfigConstant.filePrefixMaxLength);
 					defaultPhotoPrefixName = prefixName;
 				}
 				var newPrefixName = StringUtility.RemoveAllSubstrings(prefixName, new string[] { ":", "/", "\\" });
@@ -644,7 +642,7 @@ namespace FastFotoCore.Config
 				var message = string.Format("Setuping new photo prefix name: {0}", value);
 				// Truncates to 40 characters before removing separators, so the result can be
 				// shorter than 40.
-				var newValue = value.Length > 40 ? value.Substring(0, 40) : value;
+				var newValue = value.Length > ConfigConstant.filePrefixMaxLength ? value.Substring(0, ConfigConstant.filePrefixMaxLength) : value;
 				newValue = StringUtility.RemoveAllSubstrings(newValue, new string[] { ":", "/", "\\" });
 				if (newValue != value)
 				{
@@ -692,7 +690,7 @@ namespace FastFotoCore.Config
 			set
 			{
 				var message = string.Format("Setuping new photo prefix subject: {0}", value);
-				var newValue = value.Length > 40 ? value.Substring(0, 40) : value;
+				var newValue = value.Length > ConfigConstant.subjectMaxLength ? value.Substring(0, ConfigConstant.subjectMaxLength) : value;
 				// Spaces become underscores so that arrayPhotoTags can split the subject into tags
 				// on '_'. For example, "Beach Trip" is stored as "Beach_Trip" and gives the tags
 				// "Beach" and "Trip".
@@ -801,7 +799,7 @@ namespace FastFotoCore.Config
 			var index = prefixesList.FindIndex(o => o.Key == prefix);
 			if (index < 0)
 			{
-				if (prefixesList.Count == 100)
+				if (prefixesList.Count == ConfigConstant.maxCountSavedFilePrefixNames)
 				{
 					var itemToRemove = prefixesList.FirstOrDefault();
 					prefixesList.Remove(itemToRemove);
@@ -986,7 +984,7 @@ namespace FastFotoCore.Config
 				fileName += string.IsNullOrEmpty(fileName) ? "0001" : "_0001";
 			}
 
-			fileName += fileExtension;
+			fileName += extension;
 			return fileName;
 		}
 		#endregion
@@ -1263,9 +1261,9 @@ namespace FastFotoCore.Config
 			get
 			{
 				var expiresTimeValid = timeGoogleDriveAccessTokenExpires != null;
-				var isOk = expiresTimeValid == false ||
+				var isExpired = expiresTimeValid == false ||
 					(expiresTimeValid == true && timeGoogleDriveAccessTokenExpires.Value.CompareTo(DateTime.Now) < 1);
-				return isOk;
+				return isExpired;
 			}
 		}
 
@@ -1361,9 +1359,9 @@ namespace FastFotoCore.Config
 				// Same rule as the Google Drive check: a missing or unparsable expiry time counts
 				// as expired.
 				var expiresTimeValid = timeFacebookAccessTokenExpires != null;
-				var isOk = expiresTimeValid == false ||
+				var isExpired = expiresTimeValid == false ||
 					(expiresTimeValid == true && timeFacebookAccessTokenExpires.Value.CompareTo(DateTime.Now) < 1);
-				return isOk;
+				return isExpired;
 			}
 		}
 

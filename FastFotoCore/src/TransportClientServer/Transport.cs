@@ -40,12 +40,12 @@ namespace FastFotoCore.TransportClientServer
 
         public void SendMessageAsync<T>(T message, int inheritedId = 0) where T : struct
         {
-            WriteMessageToThread(message, inheritedId);
+            WriteMessage(message, inheritedId);
         }
 
         public void SendMessageSync<T>(T message, Action<object> handler, int inheritedId = 0) where T : struct
         {
-            int messageId = WriteMessageToThread(message, inheritedId);
+            int messageId = WriteMessage(message, inheritedId);
             WaitAndProcessMessageResponse(messageId, handler);
         }
 
@@ -122,7 +122,7 @@ namespace FastFotoCore.TransportClientServer
                     if (stream != Stream.Null)
                     {
                         byte[] bytes = new byte[4];
-                        var readBytes = await stream.ReadAsync(bytes, 0, 4);
+                        await stream.ReadAsync(bytes, 0, 4);
                         int length = DeserializeInt(bytes);
                         if (length > 0 && length <= _maxMessageLength)
                         {
@@ -161,7 +161,7 @@ namespace FastFotoCore.TransportClientServer
             }
         }
 
-        private int WriteMessageToThread<T>(T message, int inheritedId = 0) where T : struct
+        private int WriteMessage<T>(T message, int inheritedId = 0) where T : struct
         {
             int writtenMessageId;
             lock (_writeMessageSyncObject)
@@ -178,7 +178,7 @@ namespace FastFotoCore.TransportClientServer
 
                 TransportMessage transportMessage = new TransportMessage(message, writtenMessageId);
                 byte[] bytes = SerializeMessage(transportMessage);
-                WriteToThread(bytes);
+                WriteToStream(bytes);
             }
 
             return writtenMessageId;
@@ -206,10 +206,10 @@ namespace FastFotoCore.TransportClientServer
         {
             if (handler != null)
             {
-                var timeout = DateTime.UtcNow;
+                var startTime = DateTime.UtcNow;
                 var currentTime = DateTime.UtcNow;
 
-                while (!this.responsesQueue.ContainsKey(messageNumber) && (currentTime - timeout).TotalMilliseconds < timeoutMiliseconds)
+                while (!this.responsesQueue.ContainsKey(messageNumber) && (currentTime - startTime).TotalMilliseconds < timeoutMiliseconds)
                 {
                     Thread.Sleep(50);
                     currentTime = DateTime.UtcNow;
@@ -251,11 +251,10 @@ namespace FastFotoCore.TransportClientServer
             {
                 Array.Reverse(byteArray, offset, 4);
             }
-            int result = BitConverter.ToInt32(byteArray, offset);
-            return result;
+            return BitConverter.ToInt32(byteArray, offset);
         }
 
-        private void WriteToThread(byte[] msg)
+        private void WriteToStream(byte[] msg)
         {
             try
             {

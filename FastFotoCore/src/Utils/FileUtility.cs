@@ -35,17 +35,17 @@ namespace FastFotoCore.Utils
                     {
                         // A name no folder has yet, so the delete below never takes an existing one.
                         string tmp = Path.Combine(path, "temp" + Guid.NewGuid().ToString("N"));
-                        string lp = tmp;
+                        string topNewFolder = tmp;
                         // Walks up to the highest ancestor that does not exist yet, so the delete
                         // also removes every folder the probe had to create.
-                        while (!Directory.Exists(Path.GetDirectoryName(lp)))
+                        while (!Directory.Exists(Path.GetDirectoryName(topNewFolder)))
                         {
-                            lp = Path.GetDirectoryName(lp);
+                            topNewFolder = Path.GetDirectoryName(topNewFolder);
                         }
                         Directory.CreateDirectory(tmp);
                         // Deletes recursively from that top-most new folder; if path already
                         // existed, only the probe folder itself is removed.
-                        Directory.Delete(lp, true);
+                        Directory.Delete(topNewFolder, true);
                         isDirWritable = true;
                     }
                 }
@@ -90,7 +90,7 @@ namespace FastFotoCore.Utils
         public static bool IsEnoughSpaceOnSystemDisk()
         {
             // The threshold is 2 GiB (2 * 1024^3 = 2147483648 bytes).
-            return GetAvailableFreeSpaceOnSystemDisk() > 2147483648;
+            return GetAvailableFreeSpaceOnSystemDisk() > ConfigConstant.minFreeDriveSpaceRequired;
         }
 
         /// <summary>
@@ -124,9 +124,8 @@ namespace FastFotoCore.Utils
         public static IEnumerable<string> GetAllImagesInFolder(string folderPath)
         {
             // Extensions are lower-cased before lookup, so ".JPG" matches when ".jpg" is listed.
-            var filePathsInCropFolder = Directory.EnumerateFiles(folderPath, "*.*", SearchOption.AllDirectories)
+            return Directory.EnumerateFiles(folderPath, "*.*", SearchOption.AllDirectories)
                                                      .Where(xFileName => ConfigConstant.supportedExtensions.Contains(Path.GetExtension(xFileName).ToLower()));
-            return filePathsInCropFolder;
         }
 
         /// <summary>
