@@ -143,7 +143,7 @@ namespace FastFotoMac
 			}
 
 			// run Dropbox Account configurator
-			if (ConfigManager.isDropboxСonfigured)
+			if (ConfigManager.isDropboxConfigured)
 			{
 				NSApplication.SharedApplication.ActivateIgnoringOtherApps(true);
 				if ((ConfigManager.shouldImportAutomaticallyDropbox && TransferPhotos("Dropbox")) || !ConfigManager.shouldImportAutomaticallyDropbox)
@@ -155,7 +155,7 @@ namespace FastFotoMac
 						photosFileNames.Add((string)photo);
 					}
 						//upload
-					bool status = DropboxManager.TrySynсWithDropbox(photosFileNames, false, false);
+					bool status = DropboxManager.TrySyncWithDropbox(photosFileNames, false, false);
 					if (status)
 					{
 						UiManager.instance.ShowView("dropbox_copy_foto", "window_dropbox", false);
@@ -237,7 +237,7 @@ namespace FastFotoMac
 					NSString photo = photos.GetItem<NSString>(i);
 					photosFileNames.Add((string)photo);
 				}
-				DropboxManager.TrySynсWithDropbox(photosFileNames, true, true);
+				DropboxManager.TrySyncWithDropbox(photosFileNames, true, true);
 			}
 		}
 
@@ -346,7 +346,7 @@ namespace FastFotoMac
 		[Export("isDropboxConfigured")]
 		public bool IsDropboxConfigured()
 		{
-			return ConfigManager.isDropboxСonfigured;
+			return ConfigManager.isDropboxConfigured;
 		}
 
 		[Export("isGoogleDriveConfigured")]

@@ -73,7 +73,7 @@ namespace FastFotoMac
         private void OnClickYes(NSObject sender)
         {
             ShowProgress();
-            DropboxManager.TrySynсWithDropbox(DropboxManager.dropboxConfigurator.fileList);
+            DropboxManager.TrySyncWithDropbox(DropboxManager.dropboxConfigurator.fileList);
             UpdateViewProgress();
         }
 

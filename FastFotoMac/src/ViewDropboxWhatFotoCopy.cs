@@ -117,7 +117,7 @@ namespace FastFotoMac
         {
             if (_isConfigurator)
             {
-                ConfigManager.isDropboxСonfigured = true;
+                ConfigManager.isDropboxConfigured = true;
                 UiManager.instance.ShowView("dropbox_is_setup", "window_dropbox");
             }
             else

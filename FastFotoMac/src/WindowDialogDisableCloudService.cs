@@ -49,7 +49,7 @@ namespace FastFotoMac
 			// Only "dropbox" and "google_drive" are handled; any other name just hides the window.
 			if (_cloudServiceName == "dropbox")
 			{
-				ConfigManager.isDropboxСonfigured = false;
+				ConfigManager.isDropboxConfigured = false;
 			}
 			else if (_cloudServiceName == "google_drive")
 			{

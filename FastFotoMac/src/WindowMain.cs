@@ -455,7 +455,7 @@ namespace FastFotoMac
         {
             // Setup starts only when Dropbox is not yet configured. The button is hidden so that a
             // second click cannot start another configuration while one is running.
-            if (!ConfigManager.isDropboxСonfigured)
+            if (!ConfigManager.isDropboxConfigured)
             {
                 buttonSetupDropbox.Hidden = true;
                 // The handler removes itself in OnDropboxConfigurate, so each setup run subscribes
@@ -470,7 +470,7 @@ namespace FastFotoMac
         {
             // Clearing the flag is the whole of the disable action. The view is refreshed so the
             // setup button and the border come back.
-            ConfigManager.isDropboxСonfigured = false;
+            ConfigManager.isDropboxConfigured = false;
             buttonSetupDropbox.Hidden = false;
             UpdateDropboxView ();
         }
@@ -507,7 +507,7 @@ namespace FastFotoMac
         }
 
         /// <summary>
-        /// CheckDropboxState runs before isDropboxСonfigured is read, so the status label and the
+        /// CheckDropboxState runs before isDropboxConfigured is read, so the status label and the
         /// panels below reflect the current state.
         /// </summary>
         private void UpdateDropboxView ()
@@ -515,12 +515,12 @@ namespace FastFotoMac
             // Sets the setup button's state to On every time the view is refreshed.
             buttonSetupDropbox.State = NSCellStateValue.On;
             DropboxManager.CheckDropboxState (); 
-            labelDropboxStatus.StringValue = ConfigManager.isDropboxСonfigured
+            labelDropboxStatus.StringValue = ConfigManager.isDropboxConfigured
                 ? LocalizationManager.GetLocalizedString ("service_is_setup")
                 : LocalizationManager.GetLocalizedString ("click_now_to_setup");
-            buttonSetupDropbox.Hidden = ConfigManager.isDropboxСonfigured;
+            buttonSetupDropbox.Hidden = ConfigManager.isDropboxConfigured;
             buttonDropboxEnableDisable.Title = LocalizationManager.GetLocalizedString ("disable");
-            if (ConfigManager.isDropboxСonfigured)
+            if (ConfigManager.isDropboxConfigured)
             {
                 borderDropbox.Hidden = true;
                 dropboxView.Hidden = false;

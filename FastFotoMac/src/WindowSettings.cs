@@ -378,9 +378,9 @@ namespace FastFotoMac
         {
             // "Click to enable" is hidden only when both services are configured. "Currently
             // enabled" appears when at least one is.
-            bool areCloudServicesConfigured = ConfigManager.isGoogleDriveConfigured && ConfigManager.isDropboxСonfigured;
+            bool areCloudServicesConfigured = ConfigManager.isGoogleDriveConfigured && ConfigManager.isDropboxConfigured;
             labelUploadClickToEnable.Hidden = areCloudServicesConfigured;
-            labelUploadCurrentlyEnabled.Hidden = !(ConfigManager.isGoogleDriveConfigured || ConfigManager.isDropboxСonfigured);
+            labelUploadCurrentlyEnabled.Hidden = !(ConfigManager.isGoogleDriveConfigured || ConfigManager.isDropboxConfigured);
 
             // With both configured, "currently enabled" takes the top slot. Otherwise it drops
             // below one button row. For example, top Y 200, button height 30, label height 20: 200
@@ -390,10 +390,10 @@ namespace FastFotoMac
 
             // When both services are in the same group, the Google Drive button sits to the right
             // of the Dropbox one. Otherwise the two sit in different groups at the same x.
-            nfloat xPositionButtonGoogleDrive = ConfigManager.isGoogleDriveConfigured == ConfigManager.isDropboxСonfigured ? buttonSettingsDropbox.Frame.Right : buttonSettingsDropbox.Frame.X;
+            nfloat xPositionButtonGoogleDrive = ConfigManager.isGoogleDriveConfigured == ConfigManager.isDropboxConfigured ? buttonSettingsDropbox.Frame.Right : buttonSettingsDropbox.Frame.X;
             // Each button is placed just under the label of its group, offset by the button's own
             // height.
-            nfloat yPositionButtonDropbox = (ConfigManager.isDropboxСonfigured ? labelUploadCurrentlyEnabled.Frame.Y : labelUploadClickToEnable.Frame.Y) - buttonSettingsDropbox.Frame.Height;
+            nfloat yPositionButtonDropbox = (ConfigManager.isDropboxConfigured ? labelUploadCurrentlyEnabled.Frame.Y : labelUploadClickToEnable.Frame.Y) - buttonSettingsDropbox.Frame.Height;
             nfloat yPositionButtonGoogleDrive = (ConfigManager.isGoogleDriveConfigured ? labelUploadCurrentlyEnabled.Frame.Y : labelUploadClickToEnable.Frame.Y) - buttonSettingsGoogleDrive.Frame.Height;
 
             buttonSettingsDropbox.SetFrameOrigin(new CoreGraphics.CGPoint(buttonSettingsDropbox.Frame.X, yPositionButtonDropbox));
@@ -1065,7 +1065,7 @@ namespace FastFotoMac
 
             // If the service is no longer configured after the disable window, its panel is
             // closed, because its settings no longer apply.
-            if (_currentSettingsBackupCloudService is SettingsGoogleDrive && !ConfigManager.isGoogleDriveConfigured || _currentSettingsBackupCloudService is SettingsDropbox && !ConfigManager.isDropboxСonfigured)
+            if (_currentSettingsBackupCloudService is SettingsGoogleDrive && !ConfigManager.isGoogleDriveConfigured || _currentSettingsBackupCloudService is SettingsDropbox && !ConfigManager.isDropboxConfigured)
             {
                 HideCloudServiceSettings();
             }
@@ -1103,7 +1103,7 @@ namespace FastFotoMac
         void OnClickSettingsDropbox(Foundation.NSObject sender)
         {
             // An unconfigured service starts its sign-in instead of opening the panel.
-            if (ConfigManager.isDropboxСonfigured)
+            if (ConfigManager.isDropboxConfigured)
             {
                 currentSettingsBackupCloudService = new SettingsDropbox();
                 viewUploadCommonSettings.Hidden = true;
@@ -1337,7 +1337,7 @@ namespace FastFotoMac
 
             // The warning is relevant only when a cloud service is configured. Otherwise it stays
             // in its current state.
-            if (ConfigManager.isGoogleDriveConfigured || ConfigManager.isDropboxСonfigured)
+            if (ConfigManager.isGoogleDriveConfigured || ConfigManager.isDropboxConfigured)
             {
                 viewWarningChangeNotApplied.Hidden = false;
                 isShown = true;

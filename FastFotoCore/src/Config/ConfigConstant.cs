@@ -184,7 +184,7 @@ namespace FastFotoCore.Config
         /// The "С" in this identifier is a Cyrillic letter, so typing the name with a Latin C will
         /// not resolve; the stored key itself is plain ASCII.
         /// </summary>
-        public const string isDropboxСonfigured = "is_dropbox_configured";
+        public const string isDropboxConfigured = "is_dropbox_configured";
         public const string shouldDropboxSynchronizeOriginal = "should_dropbox_synchronize_original";
         public const string shouldDropboxSynchronizeEnchancement = "should_dropbox_synchronize_enchancement";
         public const string shouldDropboxSynchronizeBacksides = "should_dropbox_synchronize_backsides";

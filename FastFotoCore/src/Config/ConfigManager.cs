@@ -1189,7 +1189,7 @@ namespace FastFotoCore.Config
 			set { SetValue("is_google_drive_configured", value, shouldSaveToRestorationPoint: true); }
 		}
 
-		public static bool isDropboxСonfigured
+		public static bool isDropboxConfigured
 		{
 			get { return TryGetValue("is_dropbox_configured", false); }
 			set { SetValue("is_dropbox_configured", value, shouldSaveToRestorationPoint: true); }

@@ -77,7 +77,7 @@ namespace FastFotoCore.Dropbox {
 
 		public void ConfigurationComplete (bool isSucsess) {
 			// The flag is stored before the event fires so handlers see the new state.
-			ConfigManager.isDropboxСonfigured = isSucsess;
+			ConfigManager.isDropboxConfigured = isSucsess;
 
 			if (eventDropboxConfigurate != null) {
 				eventDropboxConfigurate ();

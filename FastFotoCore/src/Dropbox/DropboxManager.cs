@@ -47,12 +47,12 @@ namespace FastFotoCore.Dropbox {
 
 			ScanJob.ScanJob.scanJobDoneEvent += (photosPaths) => {
 				if (ConfigManager.shouldImportAutomaticallyDropbox) {
-					TrySynсWithDropbox (photosPaths);
+					TrySyncWithDropbox (photosPaths);
 				}
 			};
 		}
 
-		public static bool TrySynсWithDropbox (IEnumerable<string> scannedFotoPaths, bool isAutomaticUploading = true, bool shouldCopyFolderHierarchy = true) {
+		public static bool TrySyncWithDropbox (IEnumerable<string> scannedFotoPaths, bool isAutomaticUploading = true, bool shouldCopyFolderHierarchy = true) {
 			bool result = false;
 
 			Log.Debug ("dropbox_manager", "Start sync with dropbox");
@@ -61,7 +61,7 @@ namespace FastFotoCore.Dropbox {
 
 			CheckDropboxState ();
 
-			if (ConfigManager.isDropboxСonfigured) {
+			if (ConfigManager.isDropboxConfigured) {
 				string[] pathsToPhotosSorted;
 				if (isAutomaticUploading) {
 					pathsToPhotosSorted = scannedFotoPaths.Where ((xPath) => {
@@ -99,11 +99,11 @@ namespace FastFotoCore.Dropbox {
 		}
 
 		public static void CheckDropboxState () {
-			if (ConfigManager.isDropboxСonfigured) {
+			if (ConfigManager.isDropboxConfigured) {
 				if (!_dropboxEnvironment.isAccountLinked || !_dropboxEnvironment.isDropboxInstalled) {
 					Log.Debug ("dropbox_manager", "Drop box state is reset. isAccountLinked : {0}. isDropboxInstalled : {1}", _dropboxEnvironment.isAccountLinked, _dropboxEnvironment.isDropboxInstalled);
 
-					ConfigManager.isDropboxСonfigured = false;
+					ConfigManager.isDropboxConfigured = false;
 					ConfigManager.shouldDropboxSynchronizeOriginal = false;
 					ConfigManager.shouldDropboxSynchronizeEnchancement = true;
 				}
